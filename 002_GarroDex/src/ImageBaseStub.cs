@@ -1,0 +1,9 @@
+namespace GarroDex
+{
+    /// <summary>
+    /// Declares no members and holds no state; nothing in this file depends on it.
+    /// </summary>
+    public class ImageBaseStub
+    {
+    }
+}

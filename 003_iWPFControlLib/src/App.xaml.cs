@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace iWPFControlLib
+{
+    public partial class App : Application
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace iWPFControlLib
+{
+    public struct FilteredResult
+    {
+        public int Id { get; set; }
+    }
+}

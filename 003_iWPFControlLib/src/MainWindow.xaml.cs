@@ -1,0 +1,12 @@
+using System.Windows;
+
+namespace iWPFControlLib
+{
+    public partial class MainWindow : Window
+    {
+        public MainWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -5,4 +5,4 @@ cd "$(dirname "$0")"
 dotnet build PowerRIP.sln -nologo -v q
 export MONO_IOMAP=all
 cd tests/PowerRIP.Tests/bin/Debug/net48
-xvfb-run -a mono ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe PowerRIP.Tests.dll -parallel none
+xvfb-run -a mono xunit.console.exe PowerRIP.Tests.dll -parallel none

@@ -508,8 +508,8 @@ namespace GarroDex
                         double B = double.Parse(vars[2]);
                         Int32 iR = 0, iG = 0, iB = 0;
                         Int32 iH = 0, iS = 0, iV = 0;
-                        ColourConverter.LABtoRGB((int)L, (int)A, (int)B, ref iR, ref iG, ref iB);
-                        ColourConverter.LABtoHSV((int)L, (int)A, (int)B, ref iH, ref iS, ref iV);
+                        ColourConverter.LABtoRGB((int)L, (int)A, (int)B, out iR, out iG, out iB);
+                        ColourConverter.LABtoHSV((int)L, (int)A, (int)B, out iH, out iS, out iV);
                         iCurrLineND++;
                     }
                     catch (Exception exc)

@@ -1,8 +1,7 @@
 using System.Drawing.Imaging;
 using BitMiracle.LibTiff.Classic;
 using LanmeNia;
-using FileImageReader;
-using ImageFileAccess;
+using static GarroDex.FileImageReader;
 
 namespace GarroDex
 {

@@ -1,4 +1,4 @@
-using GarroDex.FileImageReader;
+using static GarroDex.FileImageReader;
 using System.Drawing;
 using LanmeNia;
 
@@ -7,7 +7,7 @@ namespace GarroDex
 	/// <summary>
 	/// Reader that returns the same single line for every line read.
 	/// </summary>
-	public class DumyOneLineReader : FileImageReader.FileImageReader, IMSequentialLineReadable
+	public class DumyOneLineReader : FileImageReader, IMSequentialLineReadable
 	{
 		public DumyOneLineReader()
 			: base()

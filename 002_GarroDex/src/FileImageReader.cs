@@ -205,6 +205,8 @@ namespace GarroDex
                 Cmyk7 = 15,
                 Cmyk8 = 16,
                 Cmyk9 = 17,
+                BGR = 18,
+                Layered = 19,
             }
 
             private byte _channelCount;
@@ -298,6 +300,8 @@ namespace GarroDex
                         if (chcount < 4) throw new MiracleException(@"Invalid pixelformat");
                         break;
                     case MirPixelFormat.Rgb:
+                    case MirPixelFormat.BGR:
+                    case MirPixelFormat.Layered:
                         if (!(chcount >= 3 && (chdepth == 8 || chdepth == 16))) throw new MiracleException(@"Invalid pixelformat");
                         break;
                     case MirPixelFormat.Lab:
@@ -341,6 +345,9 @@ namespace GarroDex
                 // GetChannelName copes with a null array.
                 _colours = colours;
             }
+
+            public PixelDescription(MirPixelFormat pxformat, byte chcount, byte chdepth)
+                : this(pxformat, chcount, chdepth, null) { }
 
             /// <summary>
             /// 動作未定義
@@ -405,7 +412,9 @@ namespace GarroDex
                     case MirPixelFormat.Bitmap: throw new MiracleException("Invalid px format!", "GetLcmsType() err!");
                     case MirPixelFormat.GrayScale: return is16 ? LcmsWrapper.TYPE_GRAY_16 : LcmsWrapper.TYPE_GRAY_8;
                     case MirPixelFormat.Cmyk: return is16 ? LcmsWrapper.TYPE_CMYK_16 : LcmsWrapper.TYPE_CMYK_8;
-                    case MirPixelFormat.Rgb: return is16 ? LcmsWrapper.TYPE_RGB_16 : LcmsWrapper.TYPE_RGB_8;
+                    case MirPixelFormat.Rgb:
+                    case MirPixelFormat.Layered: return is16 ? LcmsWrapper.TYPE_RGB_16 : LcmsWrapper.TYPE_RGB_8;
+                    case MirPixelFormat.BGR: return is16 ? LcmsWrapper.TYPE_BGR_16 : LcmsWrapper.TYPE_BGR_8;
 
                     case MirPixelFormat.Cmyk10: return is16 ? LcmsWrapper.TYPE_CMYK10_16 : LcmsWrapper.TYPE_CMYK10_8;
                     case MirPixelFormat.Cmyk11: return is16 ? LcmsWrapper.TYPE_CMYK11_16 : LcmsWrapper.TYPE_CMYK11_8;
@@ -542,8 +551,27 @@ namespace GarroDex
         {
             get
             {
+                if (_thumbCreator == null)
+                    _thumbCreator = CreateThumbnail();
                 return _thumbCreator.GetThumbnail;
             }
+        }
+
+        private unsafe MirThumbnailCreator CreateThumbnail()
+        {
+            Size sz = Size;
+            MirThumbnailCreator.ComputeThumbSize(ref sz, MiracleConsts.ThumbnailDimention);
+            MirThumbnailCreator creator = new MirThumbnailCreator(PixelDesc, Size, sz);
+            byte[] line = new byte[MiracleUtility.WidthBytes((int)_width * PixelDesc.ChannelDepth * PixelDesc.ChannelCount)];
+            fixed (byte* p = line)
+            {
+                for (uint y = 0; y < _height; y++)
+                {
+                    ReadLine(p, y);
+                    creator.WriteLine(p, y);
+                }
+            }
+            return creator;
         }
 
         public Size Size
@@ -664,6 +692,11 @@ namespace GarroDex
             MiracleObject.AddLog(@" MinIsWhite=" + _minIsWhite.ToString() + "\n");
             MiracleObject.AddLog(@" Size=" + new Size((int)_width, (int)_height) + "\n");
             MiracleObject.AddLog(@" Resolution=" + _resolution.ToString() + "\n");
+        }
+
+        protected void AddLog(string s)
+        {
+            MiracleObject.AddLog(this, s);
         }
         #endregion
 

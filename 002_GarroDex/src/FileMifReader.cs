@@ -286,7 +286,7 @@ namespace GarroDex {
                             opcCode, pressCode, tramSetName);
                     }
                     _extDescriptions = new string[1];
-                    _extDescriptions[0] = data[_variants[0]];
+                    _extDescriptions[0] = data != null ? data[_variants[0]] : Path.GetFileNameWithoutExtension(path);
                 }
                 catch (Exception ex)
                 {

@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 using System.Runtime.InteropServices;
-using FileImageReader;
+using static GarroDex.FileImageReader;
 using LanmeNia;
 
 namespace GarroDex

@@ -5,7 +5,7 @@ using LanmeNia;
 using ColorBase;
 
 using System.Drawing;
-using GarroDex.FileImageReader;
+using static GarroDex.FileImageReader;
 
 namespace GarroDex
 {
@@ -211,7 +211,7 @@ namespace GarroDex
 
                 Rectangle rc;
                 if (vert)
-                    rc = new Rectangle(Math.Min(lineno, _img.Height - 1), Math.Min(iX1, iX2), 1, Math.Abs(iX2 - iX1) + 1);
+                    rc = new Rectangle(Math.Min(lineno, _img.Width - 1), Math.Min(iX1, iX2), 1, Math.Abs(iX2 - iX1) + 1);
                 else
                     rc = new Rectangle(Math.Min(iX1, iX2), Math.Min(lineno, _img.Height - 1), Math.Abs(iX2 - iX1) + 1, 1);
 
@@ -219,7 +219,14 @@ namespace GarroDex
                 BitmapData bmData = (_img as Bitmap).LockBits(rc, ImageLockMode.ReadOnly, _img.PixelFormat);
                 int iW = Math.Abs((int)(x2 - x1)) + 1;
                 IntPtr ptr = bmData.Scan0;
-                ScaleLine(p, (byte*)ptr.ToPointer(), iW, xoffset, _pxDesc.ChannelCount, scaleX);
+                byte* ps = (byte*)ptr.ToPointer();
+                int ch = _pxDesc.ChannelCount;
+                // A locked column keeps the bitmap's row stride, so its pixels are gathered into one run.
+                byte[] column = vert ? new byte[rc.Height * ch] : null;
+                for (int i = 0; vert && i < column.Length; i++)
+                    column[i] = ps[(i / ch) * bmData.Stride + i % ch];
+                fixed (byte* pc = column)
+                    ScaleLine(p, vert ? pc : ps, iW, xoffset, ch, scaleX);
 
                 (_img as Bitmap).UnlockBits(bmData);
 
@@ -249,6 +256,66 @@ namespace GarroDex
                     return _pxDesc;
                 }
             }
+        }
+
+        public SizeF GetScaledSizePX(SizeF scale)
+        {
+            Size sz = Size;
+            return new SizeF(sz.Width * scale.Width, sz.Height * scale.Height);
+        }
+
+        public unsafe int ReadLine(IntPtr ptr, uint line, uint x1, uint x2, bool vert)
+        {
+            return ReadLine((byte*)ptr.ToPointer(), line, x1, x2, vert);
+        }
+
+        public unsafe int ReadLine(byte* p, uint line, uint x1, uint x2, bool vert)
+        {
+            return ReadScaledLine(p, line, x1, x2, vert, new SizeF(1f, 1f));
+        }
+
+        public unsafe Size ReadRegion(IntPtr ptr, uint dStride, Rectangle rc, bool vert)
+        {
+            return ReadRegion((byte*)ptr.ToPointer(), dStride, rc, vert);
+        }
+
+        /// <summary>
+        /// Copies rc (clipped to the image) line by line, rows dStride bytes apart; with vert each
+        /// source column becomes one row. Returns the bytes per row and the row count.
+        /// </summary>
+        public unsafe Size ReadRegion(byte* p, uint dStride, Rectangle rc, bool vert)
+        {
+            rc = Rectangle.Intersect(rc, new Rectangle(Point.Empty, Size));
+            if (rc.IsEmpty)
+                return Size.Empty;
+            int rows = vert ? rc.Width : rc.Height;
+            int len = 0;
+            for (int i = 0; i < rows; i++)
+            {
+                if (vert)
+                    len = ReadLine(p + i * (long)dStride, (uint)(rc.X + i), (uint)rc.Top, (uint)(rc.Bottom - 1), true);
+                else
+                    len = ReadLine(p + i * (long)dStride, (uint)(rc.Y + i), (uint)rc.Left, (uint)(rc.Right - 1), false);
+            }
+            return new Size(len, rows);
+        }
+
+        /// <summary>
+        /// Reads rcS (clipped to the image) scaled to szD, szD.Height rows dStride bytes apart.
+        /// </summary>
+        public unsafe Size ReadScaledRegion(byte* p, int dStride, Size szD, Rectangle rcS, bool vert)
+        {
+            rcS = Rectangle.Intersect(rcS, new Rectangle(Point.Empty, Size));
+            if (rcS.IsEmpty || szD.Width < 1 || szD.Height < 1)
+                return Size.Empty;
+            SizeF scale = vert
+                ? new SizeF((float)szD.Height / rcS.Width, (float)szD.Width / rcS.Height)
+                : new SizeF((float)szD.Width / rcS.Width, (float)szD.Height / rcS.Height);
+            uint line0 = (uint)(vert ? rcS.X * scale.Width : rcS.Y * scale.Height);
+            uint x1 = (uint)(vert ? rcS.Y * scale.Height : rcS.X * scale.Width);
+            for (int i = 0; i < szD.Height; i++)
+                ReadScaledLine(p + i * (long)dStride, line0 + (uint)i, x1, x1 + (uint)szD.Width - 1, vert, scale);
+            return szD;
         }
 
         public void Dispose()

@@ -6,7 +6,7 @@ using System.Drawing;
 
 namespace GarroDex
 {
-	public class MSImageReader : FileImageReader.FileImageReader, IMSequentialLineReadable
+	public class MSImageReader : FileImageReader, IMSequentialLineReadable
 	{
 		private Bitmap _bm;
         
@@ -87,7 +87,7 @@ namespace GarroDex
 			{
 				switch (_pixelDescription.MirPxFormat)
 				{
-				case PixelDescription.MirPixelFormat.BitonalMinIsBlack:
+				case PixelDescription.MirPixelFormat.Bitmap:
 					return PixelDescription.MirPixelFormat.GrayScale;
 				default:
 					return base.PixelFormat;
@@ -115,7 +115,7 @@ namespace GarroDex
 			{
 				switch (_pixelDescription.MirPxFormat)
 				{
-				case PixelDescription.MirPixelFormat.BitonalMinIsBlack:
+				case PixelDescription.MirPixelFormat.Bitmap:
 					return 8;
 				default:
 					return base.ChannelDepth;
@@ -132,7 +132,7 @@ namespace GarroDex
 			{
 				switch (_pixelDescription.MirPxFormat)
 				{
-				case PixelDescription.MirPixelFormat.BitonalMinIsBlack:
+				case PixelDescription.MirPixelFormat.Bitmap:
 					return new PixelDescription(PixelDescription.MirPixelFormat.GrayScale, 1, 8, null);
 
 				case PixelDescription.MirPixelFormat.Rgb:
@@ -190,7 +190,7 @@ namespace GarroDex
                 {
                     MiracleUtility.DeleteChannelFromPixalAlign(p, ps, _pixelDescription.PixelsStride, _pixelDescription.ChannelDepth, 3, (uint)_bm.Width);
                 }
-                else if (_pixelDescription.MirPxFormat == PixelDescription.MirPixelFormat.BitonalMinIsBlack)
+                else if (_pixelDescription.MirPxFormat == PixelDescription.MirPixelFormat.Bitmap)
                 {
                     throw new MiracleException("Henüz hazır değil");
                 }

@@ -2,10 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using LanmeNia;
-using FileImageReader;
+using static GarroDex.FileImageReader;
 using System.IO;
 using System.Runtime.InteropServices;
-using ImageFileAccess;
 
 namespace GarroDex
 {
@@ -386,7 +385,7 @@ namespace GarroDex
         public unsafe void WriteLine(byte* p, uint line)
         {
             if (p == null)
-                throw new MiracleException(MiracleException.Exx.NULL_POINTER, ToString() + "->WriteLine param == null error");
+                throw new MiracleException(MiracleException.Exx.Stop, ToString() + "->WriteLine param == null error");
 
             uint huccal = line;
             // Turns the image line number into a tile row and, via ref, the line within that tile.

@@ -3,9 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 using BaseUtility;
 using System.Threading;
-using FileImageReader;
+using static GarroDex.FileImageReader;
 using System.Drawing;
 using LanmeNia;
+using MifOpener = Hit.MifManipulator.MifOpener;
 
 namespace GarroDex
 {
@@ -32,7 +33,7 @@ namespace GarroDex
             if (_modifiedTime != File.GetLastWriteTime(path)) _modifiedTime = File.GetLastWriteTime(path);
             _path = path;
             //map et
-            _hMif = MifPyramid.MifOpener.ActivateFor(id, path);
+            _hMif = MifOpener.ActivateFor(id, path);
             if (_hMif < 0) throw new MiracleException("Mif dosyası yüklenemedi!", " Loadmif hata döndü!");
             try
             {
@@ -108,6 +109,7 @@ namespace GarroDex
         }
 
 
+#if false // the one MifOpener built is Hit.MifManipulator.MifOpener
         /// <summary>
         /// Keeps one NamedList for each path. It holds the native handle in _Ob and the ids of its
         /// users as items, so every user of a path shares one handle, and all access is under a
@@ -414,6 +416,7 @@ namespace GarroDex
 
 
         }
+#endif
     }
 
     

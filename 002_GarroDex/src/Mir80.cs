@@ -226,8 +226,9 @@ namespace GarroDex
                 Int32 imageResourcesLength = (Int32)Read32(sr);
                 if (imageResourcesLength != 0)
                 {
-                    _resolution = new SizeF(72, 72);
-                    sr.Seek(imageResourcesLength, SeekOrigin.Current);
+                    long resourcesStart = sr.Position;
+                    _resolution = ScanForResolution(sr, imageResourcesLength);
+                    sr.Seek(resourcesStart + imageResourcesLength, SeekOrigin.Begin);
                 }
 
                 UInt32 miscellaneousStuffLength = Read32(sr);
@@ -387,8 +388,8 @@ namespace GarroDex
 
                     }
 
-                    Resolution.Width = (float)ResUnit;
-                    Resolution.Height = (float)DummyUnit;
+                    Resolution.Width = ResUnit / 65536f;
+                    Resolution.Height = DummyUnit / 65536f;
                     return Resolution;
                 }
                 else
@@ -431,14 +432,20 @@ namespace GarroDex
             if (_compression == 0)
             {
 
-                int readbyteCount = _sr.Read(_tempBuf, 0, (int)bcBytesTotal);
-
-                if (readbyteCount != bcBytesTotal)
+                // Raw data is planar: each channel's row is read from that channel's own plane.
+                int rowBytes = (int)bcBytesTotal / PixelDesc.ChannelCount;
+                for (int i = 0; i < PixelDesc.ChannelCount; i++)
                 {
-                    throw new MiracleException("Read error!", "Okunan byte sayısı beklenen değerde değil!");
+                    _sr.Seek(_chPoss[i], SeekOrigin.Begin);
+                    int readbyteCount = _sr.Read(_tempBuf, i * rowBytes, rowBytes);
+                    _chPoss[i] = _sr.Position;
+                    if (readbyteCount != rowBytes)
+                        throw new MiracleException("Read error!", "Okunan byte sayısı beklenen değerde değil!");
                 }
                 fixed (byte* pTemp = _tempBuf)
                 {
+                    if (_minIsWhite == true)
+                        MiracleUtility.Invert255(pTemp, (int)bcBytesTotal);
                     MiracleUtility.ChannelAlignToPixelAlign(p, pTemp, (ushort)bcBytesPerCh, PixelDesc.ChannelCount, _width);
 
                 }

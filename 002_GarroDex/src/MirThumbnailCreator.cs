@@ -5,7 +5,7 @@ using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
 using ColorBase;
 
-using GarroDex.FileImageReader;
+using static GarroDex.FileImageReader;
 
 namespace GarroDex
 {

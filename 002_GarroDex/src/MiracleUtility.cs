@@ -10,7 +10,7 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Security.AccessControl;
 using System.IO;
-using FileImageReader;
+using static GarroDex.FileImageReader;
 
 namespace GarroDex {
     public unsafe static class MiracleUtility {

@@ -55,6 +55,60 @@ namespace RipStr {
             }
         }
         
+        public static string Activation_Activated {
+            get {
+                return ResourceManager.GetString("Activation_Activated", resourceCulture);
+            }
+        }
+        
+        public static string Activation_Already_Activated {
+            get {
+                return ResourceManager.GetString("Activation_Already_Activated", resourceCulture);
+            }
+        }
+        
+        public static string Activation_DeActivated {
+            get {
+                return ResourceManager.GetString("Activation_DeActivated", resourceCulture);
+            }
+        }
+        
+        public static string Activation_Error {
+            get {
+                return ResourceManager.GetString("Activation_Error", resourceCulture);
+            }
+        }
+        
+        public static string Activation_Error_Deactivation {
+            get {
+                return ResourceManager.GetString("Activation_Error_Deactivation", resourceCulture);
+            }
+        }
+        
+        public static string Activation_Expired {
+            get {
+                return ResourceManager.GetString("Activation_Expired", resourceCulture);
+            }
+        }
+        
+        public static string Activation_OK {
+            get {
+                return ResourceManager.GetString("Activation_OK", resourceCulture);
+            }
+        }
+        
+        public static string Activation_TrialDays {
+            get {
+                return ResourceManager.GetString("Activation_TrialDays", resourceCulture);
+            }
+        }
+        
+        public static string AlreadyRunning {
+            get {
+                return ResourceManager.GetString("AlreadyRunning", resourceCulture);
+            }
+        }
+        
         public static string Amount {
             get {
                 return ResourceManager.GetString("Amount", resourceCulture);
@@ -88,6 +142,12 @@ namespace RipStr {
         public static string Calculate {
             get {
                 return ResourceManager.GetString("Calculate", resourceCulture);
+            }
+        }
+        
+        public static string Cancel_All {
+            get {
+                return ResourceManager.GetString("Cancel_All", resourceCulture);
             }
         }
         
@@ -253,6 +313,12 @@ namespace RipStr {
             }
         }
         
+        public static string ErroronLoadSettings {
+            get {
+                return ResourceManager.GetString("ErroronLoadSettings", resourceCulture);
+            }
+        }
+        
         public static string Estimate {
             get {
                 return ResourceManager.GetString("Estimate", resourceCulture);
@@ -274,6 +340,12 @@ namespace RipStr {
         public static string Filter {
             get {
                 return ResourceManager.GetString("Filter", resourceCulture);
+            }
+        }
+        
+        public static string HeaderScale {
+            get {
+                return ResourceManager.GetString("HeaderScale", resourceCulture);
             }
         }
         
@@ -607,6 +679,12 @@ namespace RipStr {
             }
         }
         
+        public static string Registration {
+            get {
+                return ResourceManager.GetString("Registration", resourceCulture);
+            }
+        }
+        
         public static string RepeatFactor {
             get {
                 return ResourceManager.GetString("RepeatFactor", resourceCulture);
@@ -700,6 +778,18 @@ namespace RipStr {
         public static string Unit {
             get {
                 return ResourceManager.GetString("Unit", resourceCulture);
+            }
+        }
+        
+        public static string UnRegister {
+            get {
+                return ResourceManager.GetString("UnRegister", resourceCulture);
+            }
+        }
+        
+        public static string UpdateRegister {
+            get {
+                return ResourceManager.GetString("UpdateRegister", resourceCulture);
             }
         }
         

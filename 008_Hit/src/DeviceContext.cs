@@ -6,7 +6,6 @@ using System.Drawing;
 
 using LanmeNia;
 using GarroDex;
-using PaintNet;
 using Hit.LCMS;
 using ColorBase;
 
@@ -255,7 +254,7 @@ namespace Hit
             _isProfileStatic = false;
             // LoadProfile can update the pixel type through the ref argument to match the loaded
             // profile; the bit depth is then forced by IsBitCount16 below.
-            _hPrinterProfile = LcmsWrapper.LoadProfile(printerProfilePath, ref _cmsPrinterPxType, isBitCount16);
+            _hPrinterProfile = LcmsWrapper.LoadProfile(printerProfilePath, out _cmsPrinterPxType, isBitCount16);
             IsBitCount16 = isBitCount16;
             IsPcsLab = isPcsLab;
             _dcCount++;
@@ -473,9 +472,9 @@ namespace Hit
                 // described through the CMY-family type for that channel count and the current bit
                 // depth.
                 if (ChannelCount == 1)
-                    return new FileImageReader.PixelDescription(FileImageReader.PixelDescription.MirPixelFormat.GRAYSCALE, 1, ChannelDepth, null);
+                    return new FileImageReader.PixelDescription(FileImageReader.PixelDescription.MirPixelFormat.GrayScale, 1, ChannelDepth, null);
                 if (ChannelCount == 3)
-                    return new FileImageReader.PixelDescription(FileImageReader.PixelDescription.MirPixelFormat.RGB, (byte)ChannelCount, ChannelDepth, null);
+                    return new FileImageReader.PixelDescription(FileImageReader.PixelDescription.MirPixelFormat.Rgb, (byte)ChannelCount, ChannelDepth, null);
 
                 return new FileImageReader.PixelDescription(
                     FileImageReader.PixelDescription.FromLcmsType(LcmsWrapper.CmyChannelCountToLcmsType((uint)ChannelCount, IsBitCount16)),

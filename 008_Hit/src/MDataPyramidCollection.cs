@@ -136,6 +136,9 @@ namespace Hit
             MDataManipulator parent)
             : base(sz, reso, location, parent)
         { }
+        public HIT(Size sz, SizeF reso, PointF location)
+            : this(sz, reso, location, null)
+        { }
         public HIT(FileImageReader.PixelDescription pxDesc, Size sz, SizeF reso, PointF location, MDataManipulator parent)
             : base(pxDesc, sz, reso, location, parent)
         { }

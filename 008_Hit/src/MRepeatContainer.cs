@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using PaintNet;
+using System.Drawing;
 using LanmeNia;
 using Rectangle = System.Drawing.Rectangle;
 using GarroDex;
@@ -219,7 +219,7 @@ namespace Hit
         {
             bool vert = !IsVertical ? this.RepeatVertical : !this.RepeatVertical;
 
-            DeviceContextBase dcb = new LanmeNia.DeviceContextBase(new SizeF(1f, 1f), mnp.Resolution);
+            DeviceContextBase dcb = new Hit.DeviceContextBase(new SizeF(1f, 1f), mnp.Resolution);
             SizeF mnorigsz = mnp.GetDimensionPX(dcb);
 
             SizeF origsz = this.GetDimensionPX(dcb);

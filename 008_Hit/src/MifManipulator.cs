@@ -569,7 +569,7 @@ namespace Hit
         {
             lock (this)
             {
-                DeviceContextBase dcb = dcm._DCBase;
+                DeviceContextBase dcb = dcm.DCBase;
 
                 // ManipulateParams may adjust line and range for the device context. When it
                 // returns false, nothing is written and 0 pixels are reported.
@@ -1301,7 +1301,7 @@ namespace Hit
             /// The pixel description is shared and static. It is always 4-channel CMYK at 8 bits,
             /// whatever the file holds, and the default input profiles are chosen from it.
             /// </summary>
-            private static FileImageReader.PixelDescription _pxDesc = new FileImageReader.PixelDescription(FileImageReader.PixelDescription.MirPixelFormat.CMYK, 4, 8, null);
+            private static FileImageReader.PixelDescription _pxDesc = new FileImageReader.PixelDescription(FileImageReader.PixelDescription.MirPixelFormat.Cmyk, 4, 8, null);
 
             #region IMDataAliase Members
             public void RegisterFor(string sID)

@@ -22,7 +22,7 @@ namespace WearDesign
             try
             {
                 // A negative handle means the file could not be opened.
-                int hf =  GarroDex.MifPyramid.MifOpener.ActivateFor(_id, path);
+                int hf =  Hit.MifManipulator.MifOpener.ActivateFor(_id, path);
                 if (hf < 0 ) throw new Exception(Properties.lang.InvalidPath );
 
                 Size itemSize = new Size(120, 120);
@@ -39,7 +39,7 @@ namespace WearDesign
                 // reported.
                 try
                 {
-                    GarroDex.MifPyramid.MifOpener.DisposeFor(_id, path);
+                    Hit.MifManipulator.MifOpener.DisposeFor(_id, path);
                 }
                 catch
                 {
@@ -55,7 +55,7 @@ namespace WearDesign
         {
             try
             {
-                int hf = GarroDex.MifPyramid.MifOpener.ActivateFor(_id, path);
+                int hf = Hit.MifManipulator.MifOpener.ActivateFor(_id, path);
                 if (hf < 0 ) throw new Exception(Properties.lang.InvalidPath ); 
                 MifWrapper.mfSetActiveColorway(hf, 0);
 
@@ -87,7 +87,7 @@ namespace WearDesign
 
                 try
                 {
-                    GarroDex.MifPyramid.MifOpener.DisposeFor(_id, path);
+                    Hit.MifManipulator.MifOpener.DisposeFor(_id, path);
                 }
                 catch
                 {

@@ -172,13 +172,13 @@ namespace WearDesign
                 // A handle below zero means the file could not be opened. If loading throws after
                 // a successful open, DisposeFor is skipped, because the catch does not release the
                 // handle.
-                handle = GarroDex.MifPyramid.MifOpener.ActivateFor("----", mifPath);
+                handle = Hit.MifManipulator.MifOpener.ActivateFor("----", mifPath);
                 if (handle < 0)
                     throw new Exception("LoadColorwayList() : " + Properties.lang.MIFDllNotLoadFile);
 
                 List<ListItem> toret = LoadListBoxColorwaysFromHandle(handle, szPreview);
 
-                GarroDex.MifPyramid.MifOpener.DisposeFor("----", mifPath);
+                Hit.MifManipulator.MifOpener.DisposeFor("----", mifPath);
                 return toret;
             }
             catch (Exception ex)

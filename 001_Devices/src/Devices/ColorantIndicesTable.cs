@@ -9,10 +9,10 @@ using System.Linq;
 using ControlBase;
 using Hit;
 using Hit.LCMS;
-using Hit.ProfileApplicator;
-using ValneviaPaint;
-using ValneviaPaint.Effects;
-using ValneviaPaint.UnaryPixelOps;
+using static Hit.ProfileApplicator;
+using MirPaint;
+using MirPaint.Effects;
+using MirPaint.UnaryPixelOps;
 using Sharp3D.Math.Core;
 using LanmeNia;
 
@@ -759,7 +759,7 @@ namespace Devices
             {
                 IntPtr clrsRGBProfile = LcmsWrapper.cmsCreate_sRGBProfile();
                 IntPtr profileTransform = LcmsWrapper.cmsCreateTransform(prf, pxType, clrsRGBProfile,
-                    LcmsWrapper.TYPE_BGR_8, MDefaultProfiles.IntendType, 0);
+                    LcmsWrapper.TYPE_BGR_8, MDefaultProfiles.IntendType, MDefaultProfiles.UseBPC ? LcmsWrapper.cmsFLAGS_BLACKPOINTCOMPENSATION : 0);
 
                 byte[] clrsDev = new byte[profileColorCount * profileColorCount];
                 byte[] clrsProfile = new byte[profileColorCount * 3];

@@ -608,7 +608,7 @@ namespace Devices
 			, BackgroundWorker worker
 			, DoWorkEventArgs e)
 		{
-			mnp._IntendType = DeviceContext.IntendType.Perchental;
+			mnp._IntendType = DeviceContext.IntendType.Picture;
 			SizeF szf = mnp.GetDimensionPX(DeviceContext);
 			Size cmSzPx = new Size((int)szf.Width, (int)szf.Height);
 			_outChannelStride = MiracleUtility.WidthBytes((int)(_szOut.Width * DitherBitCount));
@@ -1119,7 +1119,7 @@ namespace Devices
 					mnpReader.Open(
 					szPX
 					, new FileImageReader.PixelDescription(
-						FileImageReader.PixelDescription.MirPixelFormat.Gray,
+						FileImageReader.PixelDescription.MirPixelFormat.GrayScale,
 						1, 8)
 					, res, bm);
 					mnp = MDataManipulator.Fabric(mnpReader);
@@ -1386,7 +1386,7 @@ namespace Devices
 					mnpReader.Open(
 					szPX
 					, new FileImageReader.PixelDescription(
-						FileImageReader.PixelDescription.MirPixelFormat.Gray,
+						FileImageReader.PixelDescription.MirPixelFormat.GrayScale,
 						1, 8)
 					, res, bm);
 					mnp = MDataManipulator.Fabric(mnpReader);
@@ -1472,7 +1472,7 @@ namespace Devices
 					mnpReader.Open(
 					szPX
 					, new FileImageReader.PixelDescription(
-						FileImageReader.PixelDescription.MirPixelFormat.Gray,
+						FileImageReader.PixelDescription.MirPixelFormat.GrayScale,
 						1, 8)
 					, res, bm);
 					mnp = MDataManipulator.Fabric(mnpReader);
@@ -1646,7 +1646,7 @@ namespace Devices
 					mnpReader.Open(
 					szPX
 					, new FileImageReader.PixelDescription(
-						FileImageReader.PixelDescription.MirPixelFormat.Gray,
+						FileImageReader.PixelDescription.MirPixelFormat.GrayScale,
 						1, 8)
 					, res, bm);
 					mnp = MDataManipulator.Fabric(mnpReader);

@@ -11,7 +11,6 @@ using PropertyGridEx;
 
 using Hit;
 using Hit.LCMS;
-using PaintNet;
 
 using BaseUtility;
 using LanmeNia;
@@ -326,7 +325,7 @@ namespace Devices
         }
         protected override unsafe void PrintData(MDataManipulator mnp, BackgroundWorker worker, DoWorkEventArgs e)
         {
-            mnp._IntendType = DeviceContext.IntendType.ABSOLUT_COLORIMETRIC;            
+            mnp._IntendType = DeviceContext.IntendType.Logo;            
             SizeF dbgDim = mnp.GetDimensionPX((DeviceContextBase)this.DeviceContext);
 
             Size szMnp = new Size((int)dbgDim.Width, (int)dbgDim.Height);
@@ -357,7 +356,7 @@ namespace Devices
                 int hSrc = _szOut.Height;
                 int lineLast = -1;
                 int lineSrc, lineY, widthSrc;
-                uint rc;
+                int rc;
                     
                 lineSrc = szMnp.Height;
                 widthSrc = szMnp.Width;
@@ -601,7 +600,7 @@ namespace Devices
             if (childs == null) return;
             if (childs.Length != 1) return;
             if (!(childs[0] is MContainer)) return;
-            ((childs[0] as MContainer)).HeaderAnchor = MContainer.HeaderAnchorOrientation.RELATIVE;
+            ((childs[0] as MContainer)).HeaderAnchor = MContainer.HeaderAnchorOrientation.Top;
 
             // The header height is the child's headered height minus its physical height. A header
             // under 0.1 inch is skipped.

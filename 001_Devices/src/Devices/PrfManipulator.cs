@@ -1,8 +1,6 @@
 using System;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
-using Hit.DLLImport;
-using PaintDotNet;
 using Hit.LCMS;
 using GarroDex;
 

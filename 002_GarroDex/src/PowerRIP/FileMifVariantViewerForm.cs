@@ -51,6 +51,19 @@ namespace PowerRIP
         }
 
         /// <summary>
+        /// The colorway picker FileMifReader asks through its ViewAndGetVariants hook: the chosen
+        /// colorway indices with their names, or null when cancelled.
+        /// </summary>
+        public static Dictionary<int, string> ViewAndGetVariants(string dirPath, string jobName)
+        {
+            using (FileMifVariantViewerForm form = new FileMifVariantViewerForm())
+            {
+                form.LoadVariants(dirPath, jobName);
+                return form.ShowDialog() == DialogResult.OK ? form.SelectedIndices : null;
+            }
+        }
+
+        /// <summary>
         /// Builds the list from the *.jpg previews in dirPath.
         /// </summary>
         public void LoadVariants(string dirPath, string jobName)
@@ -64,6 +77,7 @@ namespace PowerRIP
             string[] files = Directory.GetFiles(dirPath, "*.jpg");
             if (files == null)
                 return;
+            Array.Sort(files, StringComparer.Ordinal);
             foreach (string file in files)
             {
                 Image img = Image.FromFile(file);

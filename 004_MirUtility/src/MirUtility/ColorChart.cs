@@ -148,7 +148,7 @@ namespace MirUtility
         }
 
         public static MDataManipulator ColorChartMnp(SizeF reso, Color[] clrs, Size szStepCount, int cellSizePx, bool swapRedBlue, BackgroundWorker worker, DoWorkEventArgs e) {
-            return new MDataManipulator(ColorChartPyramid(clrs, szStepCount, cellSizePx, swapRedBlue, worker, e), reso);
+            return new MDataManipulator(ColorChartPyramid(clrs, szStepCount, cellSizePx, swapRedBlue, worker, e), reso, new PointF(), null);
         }
 
         public static MBitmapData[,] ColorChartData(Color[,] clrs, int cellSizePx, bool swapRedBlue, BackgroundWorker worker, DoWorkEventArgs e) {
@@ -190,7 +190,7 @@ namespace MirUtility
         }
 
         public static MDataManipulator ColorChartMnp(SizeF reso, Color[,] clrs, int cellSizePx, bool swapRedBlue, BackgroundWorker worker, DoWorkEventArgs e) {
-            return new MDataManipulator(ColorChartPyramid(clrs, cellSizePx, swapRedBlue, worker, e), reso);
+            return new MDataManipulator(ColorChartPyramid(clrs, cellSizePx, swapRedBlue, worker, e), reso, new PointF(), null);
         }
 
         public struct ColorsAndSize
@@ -202,7 +202,7 @@ namespace MirUtility
             // Converts the cell size from cm to pixels at 96 dpi; a 1 cm cell gives (int)37.8 = 37
             // px.
             MDataManipulator mnp = ColorChartMnp(new SizeF(96, 96), cs._clrs, (int)(cs._cellSizeCm * 96f / 2.54f), true, worker, e);
-            HIT hit = new HIT(new Size(1, 1), new SizeF(960, 960), new Point(0, 0)); hit.Name = "ColorChart";
+            HIT hit = new HIT(new Size(1, 1), new SizeF(960, 960), new Point(0, 0), null); hit.Name = "ColorChart";
             hit.AddManipulator(mnp);
             hit.Flatten();
             return hit;

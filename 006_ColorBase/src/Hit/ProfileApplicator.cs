@@ -61,6 +61,15 @@ namespace Hit
 		/// </summary>
 		public class MDefaultProfiles
 		{
+			/// <summary>Rendering intent (LcmsWrapper.INTENT_*) of the transforms made from the settings.</summary>
+			public static int IntendType = LcmsWrapper.INTENT_PERCEPTUAL;
+
+			/// <summary>true = AdobeRGB, false = sRGB as the default RGB input profile (read when it is first opened).</summary>
+			public static bool IsAdobeRGB;
+
+			/// <summary>Black point compensation for the transforms made with IntendType.</summary>
+			public static bool UseBPC;
+
 			/// <summary>
 			/// Builds the default profile path without opening the file. It covers only the 8-bit
 			/// formats listed here, and any other format, including the 16-bit ones, throws
@@ -110,7 +119,7 @@ namespace Hit
 							{
 								return text + "outDefaultRgb" + text2;
 							}
-							return text + "inDefaultRGb" + text2;
+							return text + "inDefaultRgb" + text2;
 						}
 						else
 						{
@@ -489,7 +498,7 @@ namespace Hit
 									{
 										return _inRGB;
 									}
-									nint num = LcmsWrapper.cmsOpenProfileFromFile(path + "inDefaultRgb" + text, "r");
+									nint num = LcmsWrapper.cmsOpenProfileFromFile(path + (IsAdobeRGB ? "inDefaultAdobeRgb" : "inDefaultRgb") + text, "r");
 									_inRGB = num;
 									return num;
 								}
@@ -707,7 +716,7 @@ namespace Hit
 									{
 										return _inRGBMcm;
 									}
-									nint num = LcmsWrapper.cmsOpenProfileFromFile(path + "inDefaultRgb" + text, "r");
+									nint num = LcmsWrapper.cmsOpenProfileFromFile(path + (IsAdobeRGB ? "inDefaultAdobeRgb" : "inDefaultRgb") + text, "r");
 									_inRGBMcm = num;
 									return num;
 								}

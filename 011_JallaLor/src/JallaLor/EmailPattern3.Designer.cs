@@ -1,5 +1,4 @@
 namespace JallaLor {
-    using SolneDex.New_Folder;
 
     partial class EmailPattern3 {
         private System.ComponentModel.IContainer components = null;
@@ -42,7 +41,7 @@ namespace JallaLor {
             this.label2 = new System.Windows.Forms.Label();
             this.tabControl1 = new System.Windows.Forms.TabControl();
             this.splitContainer1 = new System.Windows.Forms.SplitContainer();
-            this.hitBox = new HitBox();
+            this.hitBox = new ScrollablePictureBoxUC();
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox2)).BeginInit();
             this.tabPage2.SuspendLayout();
             this.tabPage1.SuspendLayout();
@@ -388,7 +387,7 @@ namespace JallaLor {
             // hitBox
             // 
             this.hitBox._Hit = null;
-            this.hitBox._MouseCaptureMode = HitBox.MouseCaptureMode.Empty;
+            this.hitBox._MouseCaptureMode = ScrollablePictureBoxUC.MouseCaptureMode.Empty;
             this.hitBox.AllowDrop = true;
             this.hitBox.Dock = System.Windows.Forms.DockStyle.Fill;
             this.hitBox.Location = new System.Drawing.Point(0, 0);
@@ -424,7 +423,7 @@ namespace JallaLor {
             this.ResumeLayout(false);
         }
 
-        private HitBox hitBox;
+        private ScrollablePictureBoxUC hitBox;
         private System.Windows.Forms.Button btnSaveFile;
         private System.Windows.Forms.ComboBox comboBox3;
         private System.Windows.Forms.PropertyGrid propertyGrid1;

@@ -1,6 +1,6 @@
 namespace JallaLor
 {
-	partial class HitBox
+	partial class ScrollablePictureBoxUC
 	{
 		/// <summary> 
 		/// Required designer variable.
@@ -109,7 +109,7 @@ namespace JallaLor
 			this.Controls.Add(this.vScrollBar1);
 			this.Controls.Add(this.pictureBox1);
 			this.DoubleBuffered = true;
-			this.Name = "HitBox";
+			this.Name = "ScrollablePictureBoxUC";
 			this.Load += new System.EventHandler(this.UserControlScrollablePictureBox_Load);
 			this.DragDrop += new System.Windows.Forms.DragEventHandler(this.ScrollablePictureBoxUC_DragDrop);
 			this.DragEnter += new System.Windows.Forms.DragEventHandler(this.ScrollablePictureBoxUC_DragEnter);

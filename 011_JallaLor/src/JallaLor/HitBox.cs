@@ -8,7 +8,7 @@ using MDataManipulator = Hit.MDataManipulator;
 
 namespace JallaLor
 {
-	public partial class HitBox : UserControl, IRefresh
+	public partial class ScrollablePictureBoxUC : UserControl, IRefresh
 	{
 		/// <summary>
 		/// Rebuilt on each paint at the size of the painted region.
@@ -42,6 +42,16 @@ namespace JallaLor
 
 		// frame helper
 		private MTreeViewCC.MTreeNode _selectionCombinedNode;
+
+		/// <summary>
+		/// The job node the view shows: setting it draws the node's HIT, null empties the view.
+		/// </summary>
+		private MTreeViewCC.MTreeNode _mTreeNode;
+		public MTreeViewCC.MTreeNode _MTreeNode
+		{
+			get { return _mTreeNode; }
+			set { _mTreeNode = value; _Hit = value == null ? null : value.Manipulator as Hit.HIT; }
+		}
 
 		// positions
 		private RectangleF[] _rcfsChildsMouseDown;
@@ -135,6 +145,9 @@ namespace JallaLor
 			PanEmpty,
 			ZoomIn,
 			ZoomOut,
+			// The main window's names for the pan and selection tools, as the context menu sets them.
+			Hand = PanEmpty,
+			Selection = Empty,
 		};
 
 		/// <summary>
@@ -143,7 +156,7 @@ namespace JallaLor
 		/// </summary>
 		public static MouseCaptureMode _mouseCaptureMode = MouseCaptureMode.Empty;
 
-		public HitBox()
+		public ScrollablePictureBoxUC()
 		{
 			this.InitializeComponent();
 			MirPaint.SystemLayer.UI.InitScaling(this);
@@ -174,14 +187,14 @@ namespace JallaLor
 			// cursor fields stay null.
 			if (!startupPath.Contains("Visual"))
 			{
-				_cursorZoomIn = new Cursor(startupPath + "\\Cursors\\zoomIn.cur");
-				_cursorZoomOut = new Cursor(startupPath + "\\Cursors\\zoomOut.cur");
-				_cursorClosedHand = new Cursor(startupPath + "\\Cursors\\closedhand.cur");
-				_cursorOpenHand = new Cursor(startupPath + "\\Cursors\\openHand.cur");
-				_cursorWE = new Cursor(startupPath + "\\Cursors\\lwe.cur");
-				_cursorLNS = new Cursor(startupPath + "\\Cursors\\lns.cur");
-				_cursorLNSW = new Cursor(startupPath + "\\Cursors\\lnesw.cur");
-				_cursorLNWSE = new Cursor(startupPath + "\\Cursors\\lnwse.cur");
+				_cursorZoomIn = new Cursor(System.IO.Path.Combine(startupPath, "Cursors", "zoomIn.cur"));
+				_cursorZoomOut = new Cursor(System.IO.Path.Combine(startupPath, "Cursors", "zoomOut.cur"));
+				_cursorClosedHand = new Cursor(System.IO.Path.Combine(startupPath, "Cursors", "closedhand.cur"));
+				_cursorOpenHand = new Cursor(System.IO.Path.Combine(startupPath, "Cursors", "openHand.cur"));
+				_cursorWE = new Cursor(System.IO.Path.Combine(startupPath, "Cursors", "lwe.cur"));
+				_cursorLNS = new Cursor(System.IO.Path.Combine(startupPath, "Cursors", "lns.cur"));
+				_cursorLNSW = new Cursor(System.IO.Path.Combine(startupPath, "Cursors", "lnesw.cur"));
+				_cursorLNWSE = new Cursor(System.IO.Path.Combine(startupPath, "Cursors", "lnwse.cur"));
 				// Reassigning the current mode reapplies its cursor now that the cursor files are
 				// loaded.
 				_MouseCaptureMode = _MouseCaptureMode;
@@ -212,6 +225,10 @@ namespace JallaLor
 				if (sizePX.Width < clientSize.Width && sizePX.Height < clientSize.Height) break;
 				MyMouseWheel(new MouseEventArgs(MouseButtons.None, 0, 0, 0, -100));
 			}
+			// Only the zoom steps size the image rectangle: a document that fits at once gets its
+			// size here, its top-left kept.
+			sizePX = _hit.GetDimensionPX(_dc);
+			SetImageRectSize(new Size((int)sizePX.Width, (int)sizePX.Height), Point.Empty, false);
 			UpdateRulers();
 			pictureBox1.Invalidate(true);
 		}
@@ -342,9 +359,8 @@ namespace JallaLor
 				// Prefilled white, so pixels that ReadRegion leaves untouched show as white.
 				GarroDex.MiracleUtility.MemSet(start, 255, bmd.Height * bmd.Stride);
 				_hit.ReadRegion(start, (uint)bmd.Stride, rcEvMask, _dc);
-				// The pointer is valid only until UnlockBits, so the channel swap has to happen
-				// first.
-				GarroDex.MiracleUtility.SwapRedBlue(start, bmd.Stride, _bm.Width, _bm.Height);
+				// ReadRegion writes the dc's TYPE_BGR_8, which is already GDI's 24-bit order (as in
+				// MDataManipulator.GetImage): no channel swap.
 				_bm.UnlockBits(bmd);
 				e.Graphics.DrawImage(_bm, locationInDevice);
 				// Drawn after the image, so the frame and handles lie over it.
@@ -2265,5 +2281,15 @@ namespace JallaLor
 			this.Focus();
 		}
 
+		/// <summary>
+		/// A picture box that can take focus, so a click on it brings key events to the view.
+		/// </summary>
+		public class MyPictureBox : PictureBox
+		{
+			public MyPictureBox()
+			{
+				SetStyle(ControlStyles.Selectable | ControlStyles.OptimizedDoubleBuffer, true);
+			}
+		}
 	}
 }

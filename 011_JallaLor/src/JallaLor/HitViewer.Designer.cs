@@ -29,7 +29,7 @@ namespace JallaLor
         private void InitializeComponent()
         {
             this.splitContainer1 = new System.Windows.Forms.SplitContainer();
-            this.hitBox = new JallaLor.HitBox();
+            this.hitBox = new JallaLor.ScrollablePictureBoxUC();
             this.propertyGrid1 = new System.Windows.Forms.PropertyGrid();
             this.btnOK = new System.Windows.Forms.Button();
             this.btnCancel = new System.Windows.Forms.Button();
@@ -55,7 +55,7 @@ namespace JallaLor
             // hitBox
             // 
             this.hitBox._Hit = null;
-            this.hitBox._MouseCaptureMode = JallaLor.HitBox.MouseCaptureMode.Empty;
+            this.hitBox._MouseCaptureMode = JallaLor.ScrollablePictureBoxUC.MouseCaptureMode.Empty;
             this.hitBox.AllowDrop = true;
             this.hitBox.Dock = System.Windows.Forms.DockStyle.Fill;
             this.hitBox.Location = new System.Drawing.Point(0, 0);
@@ -125,7 +125,7 @@ namespace JallaLor
 
         #endregion
 
-        private HitBox hitBox;
+        private ScrollablePictureBoxUC hitBox;
         private System.Windows.Forms.SplitContainer splitContainer1;
         private System.Windows.Forms.PropertyGrid propertyGrid1;
         private System.Windows.Forms.Button btnCancel;

@@ -15,7 +15,7 @@ namespace JallaLor
             hitBox._parent = this;
 
 
-            Size = new Size(1200, 600);
+            Size = new System.Drawing.Size(1200, 600);
         }
 
         /// <summary>
@@ -29,7 +29,7 @@ namespace JallaLor
             {
                 hitBox._Hit = value;
 
-                var m = hitBox._Hit;
+                Hit.MDataManipulator m = hitBox._Hit;
                 var c = m.Childs;
                 if (c != null && c.Length > 0)
                     m = c[0];
@@ -115,13 +115,13 @@ namespace JallaLor
             /// The getter truncates toward zero, so 12.9 displays as 12.
             /// </summary>
             [DisplayName("尺寸 (1/10 mm)")]
-            public Size? DimentionsMM
+            public System.Drawing.Size? DimentionsMM
             {
                 get
                 {
                     if (_mnp == null)
                         return null;
-                    return new Size(
+                    return new System.Drawing.Size(
                         (int)_mnp.PysicalDimensionsMM.Width,
                         (int)_mnp.PysicalDimensionsMM.Height
                         );
@@ -198,13 +198,13 @@ namespace JallaLor
 
 
             [DisplayName("位置 (1/10 mm)")]
-            public Point? LocationsMM
+            public System.Drawing.Point? LocationsMM
             {
                 get 
                 {
                     if(_mnp == null)
                         return null;
-                    return new Point(
+                    return new System.Drawing.Point(
                         (int)_mnp.PysicalLocationMM.X,
                         (int)_mnp.PysicalLocationMM.Y
                         );

@@ -1,7 +1,6 @@
 using Hit;
 using LanmeNia;
 using GarroDex;
-using PaintNet;
 using RipStr;
 using System;
 using System.Collections.Generic;
@@ -104,13 +103,13 @@ namespace JallaLor
             System.GC.Collect();
             System.GC.WaitForPendingFinalizers();
 
-            if (mTreeNode.HeaderAnchor == MContainer.HeaderAnchorOrientation.Head_None)
+            if (mTreeNode.HeaderAnchor == MContainer.HeaderAnchorOrientation.None)
             {
                 mTreeNode.HeaderAnchor = _headerOrientationDefault;
             }
             else
             {
-                mTreeNode.HeaderAnchor = MContainer.HeaderAnchorOrientation.Head_None;
+                mTreeNode.HeaderAnchor = MContainer.HeaderAnchorOrientation.None;
             }
 
             OnNotifyNodeEvent(new NodeHandlerNotifier.NodeEventArgs(GetMainMnp(mTreeNode), mTreeNode, NodeHandlerNotifier.NodeEventArgs.Hapened.PropertyChanged));
@@ -246,8 +245,8 @@ namespace JallaLor
                 MDeviceNode deviceNode = node as MDeviceNode;
 
                 // The cast is unchecked, so every entry in DeviceNodes is expected to be an
-                // MDeviceNode.
-                if (deviceNode.Running) { StopAllPrintFor(deviceNode); }
+                // MDeviceNode. Idle devices are stopped too, so their waiting jobs don't start.
+                StopAllPrintFor(deviceNode);
                 int idle = 0;
                 while (deviceNode.Running)
                 {

@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
-using ImageLogic;
 using System.Windows.Forms;
 using System.IO;
 using System.Security.Cryptography;
 using System.IO.Ports;
 
-using PaintNet;
 using Hit;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -59,11 +57,11 @@ namespace JallaLor
                         cm.Items.Add(new ToolStripSeparator());
 
                         cm.Items.Add(new MyToolStripItem(MStrings.Edit, Keys.Control | Keys.Z, MStrings.JallaLor_Undo, GetIcon("Undo.png")));
-                        // GetMainMnpNode can return null, so Undo and Redo need the node to sit
-                        // inside a known layout.
-                        cm.Items[cm.Items.Count - 1].Enabled = GetMainMnpNode(node as MTreeNode).CanUndo;
+                        // GetMainMnpNode returns null below a layout's direct children (in a
+                        // group); Undo and Redo are then disabled.
+                        cm.Items[cm.Items.Count - 1].Enabled = GetMainMnpNode(node as MTreeNode)?.CanUndo == true;
                         cm.Items.Add(new MyToolStripItem(MStrings.Edit, Keys.Control | Keys.Shift | Keys.Z, MStrings.JallaLor_Redo, GetIcon("Redo.png")));
-                        cm.Items[cm.Items.Count - 1].Enabled = GetMainMnpNode(node as MTreeNode).CanRedo;
+                        cm.Items[cm.Items.Count - 1].Enabled = GetMainMnpNode(node as MTreeNode)?.CanRedo == true;
                         cm.Items.Add(new ToolStripSeparator());
                         cm.Items.Add(new MyToolStripItem(MStrings.Edit, Keys.Control | Keys.H, MStrings.JallaLor_Header, GetIcon("Header.png")));
 

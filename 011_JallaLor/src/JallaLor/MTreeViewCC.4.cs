@@ -11,7 +11,6 @@ using Hit;
 using LanmeNia;
 using GarroDex;
 using RipStr;
-using MiracleUtility;
 using System.Text;
 using GenericUndoRedo;
 using System.Collections.Generic;
@@ -22,8 +21,45 @@ namespace JallaLor
     public partial class MTreeViewCC : TreeView, NodeHandlerNotifier.INodeEventHandlerNotifier
     {
         #region MTreeNode
+        [Serializable]
         public partial class MTreeNode : MyTreeNode, IManipulatorOwner, ISerializable, ICloneable
         {
+            internal MDataManipulator _mnp;
+            System.Drawing.Image _thumbnail;
+            System.Drawing.Image _thumbnailCropped;
+            internal bool _isActive;
+            bool _dirty;
+            string _createdFromPath;
+            string _createdFromLastWriteTime;
+            PrintStatus _printStatus = PrintStatus.Waiting;
+            DateTime _lastModifiedTime;
+            /// <summary>
+            /// Undo points of a layout; made by the first Do(), not saved with the node.
+            /// </summary>
+            internal UndoRedoHistory<MDataManipulator> _history;
+
+            public MTreeNode(MDataManipulator mnp) : base(mnp, mnp.Name)
+            {
+                _mnp = mnp;
+                _createdFromPath = String.Empty;
+                _createdFromLastWriteTime = new DateTime().ToString();
+                _lastModifiedTime = DateTime.Now;
+            }
+
+            /// <summary>
+            /// Records an undo point: a copy of the manipulator as it is before the change that
+            /// follows. Called on the layout node.
+            /// </summary>
+            public void Do()
+            {
+                if (_history == null) { _history = new UndoRedoHistory<MDataManipulator>(20); }
+                _history.Do((MDataManipulator)_mnp.Clone());
+            }
+
+            public bool CanUndo { get { return _history != null && _history.CanUndo; } }
+
+            public bool CanRedo { get { return _history != null && _history.CanRedo; } }
+
             #region Normal Methodes
 
             // returns thumbnail, thumbnail may be not correct in ratio.
@@ -438,6 +474,7 @@ namespace JallaLor
                 si.AddValue("_mnp", _mnp, typeof(MDataManipulator));
                 si.AddValue("_createdFromLastWrite", _createdFromLastWriteTime, typeof(string));
                 si.AddValue("_createdFromPath", _createdFromPath, typeof(string));
+                si.AddValue("_printStatus", _printStatus, typeof(PrintStatus));
                 // The write of _lastModifiedTime is wrapped so that its failure cannot stop
                 // serialization. Deserialize still needs the key and throws when it is missing.
                 try
@@ -457,6 +494,7 @@ namespace JallaLor
                 }
                 this._createdFromLastWriteTime = serializationInfo.GetString("_createdFromLastWrite");
                 this._createdFromPath = serializationInfo.GetString("_createdFromPath");
+                _printStatus = (PrintStatus)serializationInfo.GetValue("_printStatus", typeof(PrintStatus));
 
                 // This throws for streams that were written without _lastModifiedTime.
                 _lastModifiedTime = serializationInfo.GetDateTime("_lastModifiedTime");
@@ -476,9 +514,9 @@ namespace JallaLor
             public MContainer.HeaderAnchorOrientation HeaderAnchor
             {
                 // Below the main node, the anchor is read from the MContainer manipulator, and
-                // Left is returned when there is none. At the main node, Left is returned if any
-                // direct child is Left, otherwise the view-wide default.
-                get { if (MainMnpNode != this) { if (_mnp is MContainer) { return (_mnp as MContainer).HeaderAnchor; } } else { foreach (MyTreeNode node in this.Nodes) { if ((node as MTreeNode).HeaderAnchor == MContainer.HeaderAnchorOrientation.Left) { return MContainer.HeaderAnchorOrientation.Left; } } return MTreeViewCC._headerOrientationDefault; } return MContainer.HeaderAnchorOrientation.Left; }
+                // None is returned when there is none. At the main node, None is returned if any
+                // direct child is None, otherwise the view-wide default.
+                get { if (MainMnpNode != this) { if (_mnp is MContainer) { return (_mnp as MContainer).HeaderAnchor; } } else { foreach (MyTreeNode node in this.Nodes) { if ((node as MTreeNode).HeaderAnchor == MContainer.HeaderAnchorOrientation.None) { return MContainer.HeaderAnchorOrientation.None; } } return MTreeViewCC._headerOrientationDefault; } return MContainer.HeaderAnchorOrientation.None; }
                 // Setting the anchor at the main node fans it out to the direct children only.
                 // Non-container manipulators ignore it.
                 set { if (MainMnpNode != this) { if (_mnp is MContainer) { (_mnp as MContainer).HeaderAnchor = value; } } else { foreach (MyTreeNode node in this.Nodes) { (node as MTreeNode).HeaderAnchor = value; } } }

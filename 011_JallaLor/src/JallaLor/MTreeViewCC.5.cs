@@ -12,10 +12,8 @@ using System.Runtime.Serialization.Formatters.Binary;
 using Devices;
 using LanmeNia;
 using ControlBase;
-using BaseUtility;
 using System.ComponentModel.Design;
 using RipStr;
-using GenericUndoRedo;
 using ColorBase;
 
 
@@ -33,11 +31,6 @@ namespace JallaLor
 				_mnp = mnpEdited;
 			}
 
-			public MTreeNode(SerializationInfo si, StreamingContext context) : base(si, context)
-			{
-				_mnp = (MDataManipulator)si.GetValue("_mnp", typeof(MDataManipulator));
-				_Dirty = (bool)si.GetValue("_Dirty", typeof(bool));
-			}
 			#endregion
 
 			#region Scusurlar
@@ -1042,7 +1035,7 @@ namespace JallaLor
 					var image = new MSImage(bm);
 
 					MDataManipulator mnp = new MDataManipulator(image, new SizeF(bm.HorizontalResolution, bm.VerticalResolution), new PointF(), null);
-					mnp._IntendType = DeviceContext.IntendType.IntendNone;
+					mnp._IntendType = DeviceContext.IntendType.DirectData;
 
 
 					var hit = new HIT(new System.Drawing.Size(100000, 100000), new SizeF(96f, 96f), new PointF(0, 0), null);

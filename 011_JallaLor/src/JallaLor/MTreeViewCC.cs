@@ -8,7 +8,7 @@ using System.Windows.Forms;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 using LanmeNia;
-using NodeHandlerNotifier;
+using static JallaLor.NodeHandlerNotifier;
 using Hit;
 using GarroDex;
 using PowerRIP.GalroFen;
@@ -424,7 +424,7 @@ namespace JallaLor
             }
             if (d != null)
             {
-                if (d.ShowPropertyDialog(Devices.Device.PropertyGridLoadType.NewDevice) == DialogResult.OK)
+                if (d.ShowPropertyDialog(Devices.Device.PropertyGridLoadType.PhsicalDevice) == DialogResult.OK)
                 {
                     MDeviceNode nn = new MDeviceNode(d);
                     Nodes[0].Nodes[1].Nodes.Add(nn);
@@ -532,7 +532,7 @@ namespace JallaLor
             {
                 Devices.Device d = (Nodes[0].Nodes[1].Nodes[ff._ComboSelectedItem] as MDeviceNode).Device;
                 if (d != null)
-                    if (d.ShowPropertyDialog(Devices.Device.PropertyGridLoadType.Print) == DialogResult.OK)
+                    if (d.ShowPropertyDialog(Devices.Device.PropertyGridLoadType.SendPrint) == DialogResult.OK)
                     {
                         MTreeNode o = (MTreeNode)node.Clone();
                         o.ActivateFor();
@@ -670,7 +670,7 @@ namespace JallaLor
             if (mTreeNode == null) return;
             GetMainMnp(mTreeNode).Do();
             HeaderAnchorOrientation hao = mTreeNode.HeaderAnchor;
-            mTreeNode.HeaderAnchor = HeaderAnchorOrientation.none;
+            mTreeNode.HeaderAnchor = HeaderAnchorOrientation.None;
             MTreeNode temp = (MTreeNode)mTreeNode.Clone();
 
             temp.ActivateFor();
@@ -704,7 +704,6 @@ namespace JallaLor
 
                 temp.Repeat = true;
                 temp.HeaderAnchor = hao;
-                SizeF r = mTreeNode.PysicalLocationMM;
                 TreeNode o = mTreeNode.Parent;
                 DoDeleteNode(mTreeNode);
                 (o as MTreeNode).AddNode(temp);
@@ -735,6 +734,290 @@ namespace JallaLor
         static public HeaderAnchorOrientation HeaderOrientationDefault { get { return _headerOrientationDefault; } set { try { _headerOrientationDefault = value; } catch { LanmeNia.MiracleObject.AddLog("Container.HeaderAnchorOrientation geçersiz değere set edilmak istendi!"); } } }
     #endregion
 
+        #region Settings
+        static HeaderAnchorOrientation _headerOrientationDefault = HeaderAnchorOrientation.Top;
+        static UInt16 _maxLayoutCount = 20;
+        /// <summary>
+        /// Size in cm offered by the New layout dialog; it keeps the last size accepted.
+        /// </summary>
+        public static Size _szLastAddedMnp = new Size(150, 200);
 
+        /// <summary>
+        /// How many layouts (and archived jobs) SaveSolution keeps; the oldest over the count are
+        /// deleted. At least one is kept.
+        /// </summary>
+        public static UInt16 _MaxLayoutCount
+        {
+            get { return _maxLayoutCount; }
+            set { _maxLayoutCount = value < 1 ? (UInt16)1 : value; }
+        }
+
+        /// <summary>
+        /// As _MaxLayoutCount, but lowering the count asks first.
+        /// </summary>
+        public static UInt16 _MaxLayoutCountWithDialog
+        {
+            get { return _maxLayoutCount; }
+            set
+            {
+                if (value < _maxLayoutCount && MessageBox.Show("The oldest layouts over " + value + " will be deleted when the program closes." + Environment.NewLine + "Continue?", "?", MessageBoxButtons.YesNo) != DialogResult.Yes) return;
+                _MaxLayoutCount = value;
+            }
+        }
+        #endregion
+
+        #region Notifier
+        public event NodeSelectionChangedEventDelegate ToNodeSelectionChangedEvent
+        {
+            add { bg += value; }
+            remove { bg -= value; }
+        }
+
+        protected void OnNotifyNodeEvent(NodeEventArgs e)
+        {
+            if (bg != null)
+                bg(this, e);
+        }
+
+        /// <summary>
+        /// A node of this tree chosen or changed in another view becomes the selected and the
+        /// context node, with its menu rebuilt, so the toolbar copied from that menu acts on it.
+        /// </summary>
+        public void FromNodeSelectionChanged(NodeEventArgs nodeEventArg)
+        {
+            MyTreeNode node = nodeEventArg == null ? null : nodeEventArg._childs;
+            if (node == null || node.TreeView != this) return;
+            _CurrentContextNode = node;
+            node.ContextMenuStrip = GetMenu(node);
+            if (SelectedNode != node) SelectedNode = node;
+        }
+        #endregion
+
+        #region Printing queue
+        public TreeNodeCollection DeviceNodes
+        {
+            get { return Nodes.Count > 0 ? Nodes[0].Nodes[1].Nodes : null; }
+        }
+
+        public bool HavePrintingOrWaiting
+        {
+            get
+            {
+                if (DeviceNodes == null) return false;
+                foreach (TreeNode t in DeviceNodes)
+                {
+                    MDeviceNode d = t as MDeviceNode;
+                    if (d != null && (d.Running || d.FirstWaitingNode != null || d.PrintingNode != null)) return true;
+                }
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// The print queue pump. Each idle device moves its first printed job to the Jobs
+        /// archive (Garbage) and starts its first waiting job; the jobs' colours show their state.
+        /// </summary>
+        private void timer1_Tick(object sender, EventArgs e)
+        {
+            if (DeviceNodes == null) return;
+            foreach (TreeNode t in DeviceNodes)
+            {
+                MDeviceNode d = t as MDeviceNode;
+                if (d == null) continue;
+                foreach (TreeNode j in d.Nodes)
+                {
+                    if (!(j is MTreeNode)) continue;
+                    MTreeNode.PrintStatus st = (j as MTreeNode)._PrintStatus;
+                    Color c = st == MTreeNode.PrintStatus.Printing ? Color.Blue : (st == MTreeNode.PrintStatus.Canceled || st == MTreeNode.PrintStatus.Stoped) ? Color.Red : SystemColors.WindowText;
+                    if (j.ForeColor != c) j.ForeColor = c;
+                }
+                if (d.Running || d.IsBusy) continue;
+                MTreeNode done = d.FirstComplatedNode as MTreeNode;
+                if (done != null)
+                {
+                    d.Nodes.Remove(done);
+                    done.DisposeFor();
+                    Nodes[0].Nodes[3].Nodes.Add(done);
+                }
+                MTreeNode next = d.FirstWaitingNode as MTreeNode;
+                if (next == null) continue;
+                next._PrintStatus = MTreeNode.PrintStatus.Printing;
+                try
+                {
+                    d.Print(next.Manipulator);
+                }
+                catch (Exception ex)
+                {
+                    next._PrintStatus = MTreeNode.PrintStatus.Canceled;
+                    MiracleObject.AddLog(ex.ToString());
+                }
+                OnNotifyNodeEvent(new NodeEventArgs(null, d, NodeEventArgs.Hapened.PropertyChanged));
+            }
+        }
+        #endregion
+
+        #region Layout contents
+        /// <summary>
+        /// Prunes the Jobs archive to the newest _maxLayoutCount jobs, as SaveSolution prunes the
+        /// layouts.
+        /// </summary>
+        void DeleteArchiave(List<MTreeNode> delete)
+        {
+            if (delete.Count <= _maxLayoutCount) return;
+            delete.Sort(new Comparison<MTreeNode>(CompareLastOpenedTime));
+            delete.RemoveRange(0, _maxLayoutCount);
+            string dirPath = System.Windows.Forms.Application.StartupPath + "\\Archieve\\Jobs";
+            foreach (MTreeNode node in delete)
+            {
+                CloseNode(node);
+                DeleteNode(dirPath, node);
+                node.DeletePerminentlyFor();
+                Nodes[0].Nodes[3].Nodes.Remove(node);
+            }
+        }
+
+        public void Import(MTreeNode node)
+        {
+            if (node == null) return;
+            OpenFileDialog dlg = new OpenFileDialog();
+            dlg.Multiselect = true;
+            dlg.Filter = "Images|*.tif;*.tiff;*.jpg;*.jpeg;*.bmp;*.png;*.gif;*.psd;*.mif|All files|*.*";
+            if (dlg.ShowDialog() == DialogResult.OK)
+                Import(node, dlg.FileNames);
+        }
+
+        /// <summary>
+        /// Opens each image file as a job of its own inside the layout; a file that can't be
+        /// read is reported and skipped.
+        /// </summary>
+        public void Import(MTreeNode node, string[] paths)
+        {
+            GetMainMnp(node).Do();
+            foreach (string path in paths)
+            {
+                try
+                {
+                    FileImageReader fir = MTreeNode.Open(path);
+                    MTreeNode n;
+                    try { n = MTreeNode.Fabric(fir, null, null); }
+                    finally { fir.Close(); }
+                    n.NameMnp = Path.GetFileName(path);
+                    n._CreatedFromPath = path;
+                    n._CreatedFromLastWriteTime = File.GetLastWriteTime(path).ToString();
+                    node.AddNode(n);
+                    n.ActivateFor();
+                }
+                catch (Exception ex)
+                {
+                    MiracleObject.AddLog(ex.ToString());
+                    MessageBox.Show(path + Environment.NewLine + ex.Message);
+                }
+            }
+            OnNotifyNodeEvent(new NodeEventArgs(GetMainMnp(node), node, NodeEventArgs.Hapened.PropertyChanged));
+        }
+
+        /// <summary>
+        /// Puts a copy of a job from the Jobs archive into the layout.
+        /// </summary>
+        public void ImportFromArchieve(MTreeNode node)
+        {
+            if (node == null) return;
+            TreeNodeCollection jobs = Nodes[0].Nodes[3].Nodes;
+            if (jobs.Count < 1) return;
+            string[] names = new string[jobs.Count];
+            for (int i = 0; i < jobs.Count; i++)
+            {
+                names[i] = (i + 1) + ". " + jobs[i].Text;
+            }
+            ComboBoxForm f = new ComboBoxForm();
+            f.Text = RipStr.MStrings.JallaLor_Jobs;
+            f._LabelText = RipStr.MStrings.JallaLor_Jobs;
+            f._ComboItems = names;
+            f._ComboSelectedItem = names[0];
+            if (f.ShowDialog() != DialogResult.OK) return;
+            int index = Array.IndexOf(names, f._ComboSelectedItem);
+            if (index < 0) return;
+            GetMainMnp(node).Do();
+            MTreeNode n = (MTreeNode)(jobs[index] as MTreeNode).Clone();
+            node.AddNode(n);
+            n.ActivateFor();
+            OnNotifyNodeEvent(new NodeEventArgs(GetMainMnp(node), n, NodeEventArgs.Hapened.PropertyChanged));
+        }
+
+        /// <summary>
+        /// Asks the four corner colours (top left, top right, bottom left, bottom right), the
+        /// sample count and the cell size, then adds the chart to the layout.
+        /// </summary>
+        public void ImportFromColorChart(MTreeNode node)
+        {
+            if (node == null) return;
+            Color[] corners = _colorChartLastColors != null ? (Color[])_colorChartLastColors.Clone() : new Color[] { Color.Cyan, Color.Magenta, Color.Yellow, Color.Black };
+            ColorDialog cd = new ColorDialog();
+            cd.FullOpen = true;
+            for (int i = 0; i < corners.Length; i++)
+            {
+                cd.Color = corners[i];
+                if (cd.ShowDialog() != DialogResult.OK) return;
+                corners[i] = cd.Color;
+            }
+            SizeForm sf = new SizeForm();
+            sf.Text = RipStr.MStrings.ColorChart;
+            sf._MinSize = new Size(1, 1);
+            sf._MaxSize = new Size(100, 100);
+            sf._Size = _colorChartLastSampleCount;
+            if (sf.ShowDialog() != DialogResult.OK) return;
+            InBox box = new InBox();
+            box.Masked = ControlBase.Mask.Number;
+            box.TextBoxValue = _colorChartCellSize.ToString();
+            box.LabelText = RipStr.MStrings.ColorChart + " (cm)";
+            int cell;
+            if (box.ShowDialog() != DialogResult.OK || !int.TryParse(box.TextBoxValue, out cell) || cell < 1) return;
+            _colorChartLastColors = corners;
+            _colorChartLastSampleCount = sf._Size;
+            _colorChartCellSize = cell;
+            ImportFromColorChart(node, corners, sf._Size, cell);
+        }
+
+        public void ImportFromColorChart(MTreeNode node, Color[] corners, Size sampleCount, int cellSizeCm)
+        {
+            MirUtility.ColorChart.ColorsAndSize cs = new MirUtility.ColorChart.ColorsAndSize();
+            cs._clrs = new Color[sampleCount.Height, sampleCount.Width];
+            for (int y = 0; y < sampleCount.Height; y++)
+                for (int x = 0; x < sampleCount.Width; x++)
+                    cs._clrs[y, x] = MirUtility.ColorChart.StepColor(corners, sampleCount, new Point(x, y));
+            cs._cellSizeCm = cellSizeCm;
+            GetMainMnp(node).Do();
+            MTreeNode n = new MTreeNode(MirUtility.ColorChart._GetHIT(cs, null, null));
+            node.AddNode(n);
+            n.ActivateFor();
+            OnNotifyNodeEvent(new NodeEventArgs(GetMainMnp(node), n, NodeEventArgs.Hapened.PropertyChanged));
+        }
+
+        /// <summary>
+        /// Puts the layout back to its last undo point; the replaced state is kept for Redo.
+        /// </summary>
+        public void Undo(MTreeNode node)
+        {
+            if (node == null || !node.CanUndo) return;
+            MDataManipulator current = node.Manipulator;
+            node.Manipulator = node._history.Undo(current);
+            Replaced(node, current);
+        }
+
+        public void Redo(MTreeNode node)
+        {
+            if (node == null || !node.CanRedo) return;
+            MDataManipulator current = node.Manipulator;
+            node.Manipulator = node._history.Redo(current);
+            Replaced(node, current);
+        }
+
+        void Replaced(MTreeNode node, MDataManipulator old)
+        {
+            if (node._isActive) old.DisposeFor("----");
+            node._Dirty = true;
+            OnNotifyNodeEvent(new NodeEventArgs(node, node, NodeEventArgs.Hapened.PropertyChanged));
+        }
+        #endregion
     }
 }

@@ -1,13 +1,11 @@
 using Devices;
 using PropertyGridEx;
-using SerializingUtility;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.Runtime.Serialization;
 using System.Windows.Forms;
-using Utility;
 namespace JallaLor
 {
     public partial class MTreeViewCC : TreeView, NodeHandlerNotifier.INodeEventHandlerNotifier, NodeHandlerNotifier.INodeEventHandler, NodeHandlerNotifier.INodeEventNotifier
@@ -107,6 +105,122 @@ namespace JallaLor
 
 
         public delegate void CloseNodeDelegate(MTreeViewCC.MTreeNode n);
+
+        /// <summary>
+        /// A node of the tree. Name is kept equal to Text, as nodes are looked up by key. The node
+        /// saves its own text, name, guid and children, so a saved node reads back the same on
+        /// every runtime.
+        /// </summary>
+        [Serializable]
+        public class MyTreeNode : TreeNode, ISerializable
+        {
+            string _guid;
+
+            public MyTreeNode(string name) : base(name)
+            {
+                Name = name;
+                _guid = Guid.NewGuid().ToString();
+            }
+
+            public MyTreeNode(Hit.MDataManipulator mnp, string name) : this(name)
+            {
+                if (mnp != null) _guid = mnp.GUID;
+            }
+
+            public MyTreeNode(SerializationInfo si, StreamingContext context) : base()
+            {
+                Deserialize(si, context);
+            }
+
+            /// <summary>
+            /// The name of the file the node is saved in.
+            /// </summary>
+            public virtual string GUID
+            {
+                get { return _guid; }
+            }
+
+            protected override void Serialize(SerializationInfo si, StreamingContext context)
+            {
+                si.AddValue("Text", Text);
+                si.AddValue("Name", Name);
+                si.AddValue("_guid", _guid);
+                si.AddValue("ChildCount", Nodes.Count);
+                for (int i = 0; i < Nodes.Count; i++)
+                {
+                    si.AddValue("children" + i, Nodes[i], typeof(TreeNode));
+                }
+            }
+
+            protected override void Deserialize(SerializationInfo si, StreamingContext context)
+            {
+                Text = si.GetString("Text");
+                Name = si.GetString("Name");
+                _guid = si.GetString("_guid");
+                int count = si.GetInt32("ChildCount");
+                for (int i = 0; i < count; i++)
+                {
+                    Nodes.Add((TreeNode)si.GetValue("children" + i, typeof(TreeNode)));
+                }
+            }
+
+            public void GetObjectData(SerializationInfo info, StreamingContext context)
+            {
+                Serialize(info, context);
+            }
+
+            /// <summary>
+            /// True for the node itself and for any node below it.
+            /// </summary>
+            public bool Contains(TreeNode node)
+            {
+                for (TreeNode n = node; n != null; n = n.Parent)
+                {
+                    if (n == this) return true;
+                }
+                return false;
+            }
+        }
+
+        public class MyContextMenuStrip : ContextMenuStrip
+        {
+            public ContextMenuStripType _Type;
+            /// <summary>
+            /// The menu's handler, so RipMainForm can hook it to the toolbar and menus it copies
+            /// the items to.
+            /// </summary>
+            public ToolStripItemClickedEventHandler _ItemClickedFunction;
+
+            public MyContextMenuStrip(ContextMenuStripType type)
+            {
+                _Type = type;
+            }
+        }
+
+        public class MyToolStripItem : ToolStripMenuItem
+        {
+            public string _SubName;
+            /// <summary>
+            /// A fixed-size copy of the image for the toolbar, which shows images unscaled; 32 px
+            /// fits RipMainForm's 52 px toolbar with the text below.
+            /// </summary>
+            public System.Drawing.Image _ImageFix64;
+            public bool _VisibleInToolBar;
+
+            public MyToolStripItem(string subName, Keys keys, string text, System.Drawing.Image image)
+                : this(subName, keys, text, image, true)
+            {
+            }
+
+            public MyToolStripItem(string subName, Keys keys, string text, System.Drawing.Image image, bool visibleInToolBar)
+                : base(text, image)
+            {
+                _SubName = subName;
+                ShortcutKeys = keys;
+                _VisibleInToolBar = visibleInToolBar;
+                if (image != null) _ImageFix64 = new System.Drawing.Bitmap(image, 32, 32);
+            }
+        }
 
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using Hit;
-using Hit.WhVTypes;
 using System.Drawing.Imaging;
 using System.Drawing;
 using System.Xml.Serialization;
@@ -9,7 +8,6 @@ using System.Windows.Forms;
 
 namespace JallaLor
 {
-    using ApplicationCore;
     using System.Drawing.Printing;
     using System.IO;
     using System.Runtime.InteropServices;

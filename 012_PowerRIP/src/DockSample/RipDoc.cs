@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using WeifenLuo.WinFormsUI.Docking;
 using LanmeNia;
-using JallaLor.MTreeViewCC;
+using static JallaLor.MTreeViewCC;
 using JallaLor;
 using DockSample;
 
@@ -15,7 +15,7 @@ namespace DockSample
     /// Document window around a single ScrollablePictureBoxUC. Scale, tree node, mouse mode and
     /// fit-to-window pass straight through to it, so the form keeps no view state of its own.
     /// </summary>
-    public class RipDoc : DockContent, DockPaneStripBase.IMainManipulatorProvider
+    public class RipDoc : DockContent
     {
         private IContainer components;
         private ToolTip toolTip1;

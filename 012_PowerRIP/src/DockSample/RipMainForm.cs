@@ -168,7 +168,7 @@ namespace DockSample
 		public RipMainForm()
 		{
 			try{
-            Bitmap Splashbmp = (Bitmap)Image.FromFile(Application.StartupPath + "\\settings\\icons\\miracle-powerrip.png");
+            Bitmap Splashbmp = (Bitmap)Image.FromFile(Path.Combine(Application.StartupPath, "Settings", "Icons", "miracle-powerrip.png"));
             new Splash(Splashbmp);
             OldRipWrapper.mirActivateProduct();
             RipMnpRegisters._nodeHandlerNotifier = new NodeHandlerNotifier();
@@ -453,6 +453,7 @@ namespace DockSample
 			}
 			try{
 				FileMifReader.GetColorwayPath = new FileMifReader.GetColorwayPathDelegate(AppStatics.GetColorwayDir);
+				FileMifReader._ViewAndGetVariants = new FileMifReader.ViewAndGetVariants(FileMifVariantViewerForm.ViewAndGetVariants);
 			}catch{}
 			
 			LanguageRefreshUI();
@@ -489,7 +490,7 @@ namespace DockSample
 				Image img = null;
 
 				try{
-					img = Image.FromFile(Application.StartupPath+"\\Settings\\Icons\\PropertiesForm.png");
+					img = Image.FromFile(Path.Combine(Application.StartupPath, "Settings", "Icons", "PropertiesForm.png"));
 					_propertyWindow.DocCommentImage = img;
 				}catch{}
 
@@ -2042,7 +2043,7 @@ namespace DockSample
 			dockPaneStripToolWindowGradient1.InactiveTabGradient = tabGradient7;
 			dockPaneStripSkin1.ToolWindowGradient = dockPaneStripToolWindowGradient1;
 			dockPanelSkin1.DockPaneStripSkin = dockPaneStripSkin1;
-			this.dockPanel1.Skin = dockPanelSkin1;
+			this.dockPanel1.Theme = new RipDockTheme(dockPanelSkin1);
 			this.dockPanel1.TabIndex = 3;
 
 			this.timerRamStatus.Interval = 5000;

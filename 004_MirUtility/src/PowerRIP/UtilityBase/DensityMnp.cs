@@ -17,7 +17,7 @@ namespace PowerRIP.UtilityBase
 	{
         public static MDataManipulator DensityChartMnp(SizeF reso, byte chCount, byte[] values, byte blackIndex, Size cellSizePx, BackgroundWorker worker, DoWorkEventArgs e)
         {
-            return new MDataManipulator(DensityChartPyramid(chCount, values, blackIndex, cellSizePx, worker, e), reso);
+            return new MDataManipulator(DensityChartPyramid(chCount, values, blackIndex, cellSizePx, worker, e), reso, new PointF(), null);
         }
         private static IMScaledRegionReadable DensityChartPyramid(byte chCount, byte[] values, byte blackIndex, Size cellSizePx, BackgroundWorker worker, DoWorkEventArgs e)
         {
@@ -51,7 +51,7 @@ namespace PowerRIP.UtilityBase
 
         public static MDataManipulator InkLimitChartMnp(SizeF reso, byte[,] values, Size cellSizePx)
         {
-            return new MDataManipulator(InkLimitPyramid(values, cellSizePx), reso);
+            return new MDataManipulator(InkLimitPyramid(values, cellSizePx), reso, new PointF(), null);
         }
         private static IMScaledRegionReadable InkLimitPyramid(byte[,] values, Size cellSizePx)
         {

@@ -1,0 +1,144 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using BaseUtility;
+using GarroDex;
+using Hit;
+using Hit.LCMS;
+using Xunit;
+
+namespace PowerRIP.Tests
+{
+	public class ImageCoreTests
+	{
+		static ImageCoreTests()
+		{
+			MDataPyramid._tempDirPath = Path.Combine(Path.GetTempPath(), "powerrip-imagecore");
+		}
+
+		static string Data(string name)
+		{
+			return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", name);
+		}
+
+		static unsafe byte[] DataLine(MDataManipulator mnp, uint line)
+		{
+			IMScaledLineReadable data = mnp.ReelDatum[0];
+			byte[] buf = new byte[mnp.Size.Width * data.PxDesc.PixelsStride];
+			fixed (byte* p = buf)
+				data.ReadScaledLine(p, line, 0, (uint)mnp.Size.Width - 1, false, new SizeF(1f, 1f));
+			return buf;
+		}
+
+		// Each file is 4x3 px of one colour with a second colour at (1,2); the reader is picked by extension.
+		[Theory]
+		[InlineData("rgb4x3.tif", 150, 3, new byte[] { 10, 20, 30 }, new byte[] { 200, 100, 50 })]
+		[InlineData("cmyk4x3.tif", 200, 4, new byte[] { 25, 51, 76, 102 }, new byte[] { 0, 255, 127, 102 })]
+		[InlineData("rgb4x3.png", 127, 3, new byte[] { 10, 20, 30 }, new byte[] { 200, 100, 50 })]
+		[InlineData("rgb4x3.psd", 300, 3, new byte[] { 10, 20, 30 }, new byte[] { 200, 100, 50 })]
+		public void Fabric_OpensFileAndReadsItsPixels(string file, int dpi, int channels, byte[] ground, byte[] spot)
+		{
+			MDataManipulator mnp = MDataManipulator.Fabric(Data(file), null, null);
+
+			Assert.Equal(new Size(4, 3), mnp.Size);
+			Assert.Equal(new SizeF(dpi, dpi), mnp.Resolution);
+			Assert.Equal(channels, mnp.PxDesc.ChannelCount);
+			byte[] line = DataLine(mnp, 2);
+			Assert.Equal(ground, Pixel(line, 0, channels));
+			Assert.Equal(spot, Pixel(line, 1, channels));
+		}
+
+		static byte[] Pixel(byte[] line, int x, int stride)
+		{
+			byte[] px = new byte[stride];
+			Array.Copy(line, x * stride, px, 0, stride);
+			return px;
+		}
+
+		static DeviceContext Rgb150()
+		{
+			return new DeviceContext(new SizeF(1f, 1f), new SizeF(150f, 150f), LcmsWrapper.TYPE_RGB_8, false, false);
+		}
+
+		static MDataManipulator Tile()
+		{
+			MDataManipulator mnp = MDataManipulator.Fabric(Data("rgb4x3.tif"), null, null);
+			mnp._IntendType = DeviceContext.IntendType.DirectData;
+			return mnp;
+		}
+
+		static unsafe byte[] ReadLine(MDataManipulator mnp, uint line, int width, DeviceContext dc)
+		{
+			byte[] buf = new byte[width * 3];
+			fixed (byte* p = buf)
+				mnp.ReadLine(p, line, 0, (uint)width, dc);
+			return buf;
+		}
+
+		[Fact]
+		public void Hit_ComposesTwoChildrenSideBySide()
+		{
+			HIT hit = new HIT(new Size(8, 3), new SizeF(150f, 150f), PointF.Empty);
+			MDataManipulator right = Tile();
+			right.PysicalLocationINCH = new PointF(4 / 150f, 0f);
+			hit.AddManipulator(Tile());
+			hit.AddManipulator(right);
+
+			byte[] line = ReadLine(hit, 2, 8, Rgb150());
+
+			for (int x = 0; x < 8; x++)
+				Assert.Equal(x % 4 == 1 ? new byte[] { 200, 100, 50 } : new byte[] { 10, 20, 30 }, Pixel(line, x, 3));
+		}
+
+		[Fact]
+		public void RepeatContainer_ShiftsEachTileRowByTheRepeatFactor()
+		{
+			MRepeatContainer rep = new MRepeatContainer(new Size(8, 6), new SizeF(150f, 150f), PointF.Empty, null);
+			rep.AddManipulator(Tile());
+			rep.RepeatVertical = false;
+			rep.RepeatFactor = 0.5f;
+			rep.Repeat = true;
+
+			// Line 5 is tile row 2 of the second tile row, which starts half a tile (2 px) in.
+			byte[] line = ReadLine(rep, 5, 8, Rgb150());
+
+			for (int x = 0; x < 8; x++)
+				Assert.Equal(x % 4 == 3 ? new byte[] { 200, 100, 50 } : new byte[] { 10, 20, 30 }, Pixel(line, x, 3));
+		}
+
+		[Fact]
+		public unsafe void MSImage_ReadRegionVertical_ReadsTheRequestedColumn()
+		{
+			Bitmap bm = new Bitmap(4, 3, PixelFormat.Format24bppRgb);
+			for (int y = 0; y < 3; y++)
+				bm.SetPixel(3, y, Color.FromArgb(0, 0, 9));
+			MSImage img = new MSImage(bm);
+
+			byte[] buf = new byte[3 * 3];
+			Size read;
+			fixed (byte* p = buf)
+				read = img.ReadRegion(p, 9, new Rectangle(3, -2, 5, 10), true);
+
+			Assert.Equal(new Size(9, 1), read);
+			for (int y = 0; y < 3; y++)
+				Assert.Equal(new byte[] { 9, 0, 0 }, Pixel(buf, y, 3));
+		}
+
+		[Fact]
+		public void NamedList_IsFoundByNameWhateverItCarries()
+		{
+			List<NamedList> refs = new List<NamedList>();
+			NamedList stored = new NamedList("a.mif", 7);
+			stored.Add("id1");
+			refs.Add(stored);
+
+			int n = refs.IndexOf(new NamedList("a.mif", 0));
+
+			Assert.Equal(0, n);
+			Assert.Equal(7, refs[n]._Ob);
+			Assert.Equal(-1, refs.IndexOf(new NamedList("b.mif", 7)));
+		}
+	}
+}

@@ -1,0 +1,182 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using Devices;
+using JallaLor;
+using RipStr;
+using Xunit;
+using MTreeNode = JallaLor.MTreeViewCC.MTreeNode;
+using MDeviceNode = JallaLor.MTreeViewCC.MDeviceNode;
+using MyTreeNode = JallaLor.MTreeViewCC.MyTreeNode;
+using MyContextMenuStrip = JallaLor.MTreeViewCC.MyContextMenuStrip;
+using NodeEventArgs = JallaLor.NodeHandlerNotifier.NodeEventArgs;
+
+namespace PowerRIP.Tests
+{
+	public class JobTreeTests
+	{
+		static string Data(string name)
+		{
+			return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", name);
+		}
+
+		// The tree as RipMainForm builds it: the notifier first, then the tree with its main nodes.
+		static MTreeViewCC NewTree()
+		{
+			GarroDex.MDataPyramid._tempDirPath = Path.Combine(Path.GetTempPath(), "powerrip-jobtree");
+			RipMnpRegisters._nodeHandlerNotifier = new NodeHandlerNotifier();
+			MTreeViewCC tree = new MTreeViewCC();
+			tree.InitMainNodes();
+			return tree;
+		}
+
+		// A device as CreateNewDevice leaves it once its property dialog is accepted.
+		static MDeviceNode NewDevice(MTreeViewCC tree, string name)
+		{
+			Device d = new MTDevice();
+			d.Name = name;
+			d.IsParamsOK(Device.PropertyGridLoadType.PhsicalDevice);
+			MDeviceNode node = new MDeviceNode(d);
+			tree.DeviceNodes.Add(node);
+			return node;
+		}
+
+		// What SendPrint queues once a device is chosen.
+		static MTreeNode Queue(MDeviceNode device, MTreeNode layout)
+		{
+			MTreeNode o = (MTreeNode)layout.Clone();
+			o.ActivateFor();
+			o.FlattenBottomRight();
+			o.ActivateFor();
+			device.Nodes.Add(o);
+			return o;
+		}
+
+		static MTreeNode LayoutWithTwoImages(MTreeViewCC tree, string name)
+		{
+			MTreeNode layout = tree.AddNewMainManipulator(new Size(50, 40), name, "test");
+			tree.Import(layout, new[] { Data("rgb4x3.png"), Data("rgb4x3.tif") });
+			return layout;
+		}
+
+		// Another view selects the node, then its context menu item is clicked, as the toolbar
+		// copied from that menu does.
+		static void Click(MTreeViewCC tree, MyTreeNode node, string text)
+		{
+			tree.FromNodeSelectionChanged(new NodeEventArgs(null, node, NodeEventArgs.Hapened.SelectNode));
+			MyContextMenuStrip cm = (MyContextMenuStrip)node.ContextMenuStrip;
+			ToolStripItem item = cm.Items.Cast<ToolStripItem>().First(i => i.Text == text);
+			Assert.True(item.Enabled, text);
+			cm._ItemClickedFunction(cm, new ToolStripItemClickedEventArgs(item));
+		}
+
+		[Fact]
+		public void EditMenu_RotateDeleteUndoRedo_OnImportedLayout()
+		{
+			MTreeViewCC tree = NewTree();
+			MTreeNode layout = LayoutWithTwoImages(tree, "Edit1");
+			Assert.Equal(2, layout.Nodes.Count);
+			Assert.Equal(2, layout.Manipulator.Childs.Length);
+			Assert.Equal("rgb4x3.png", layout.Nodes[0].Text);
+
+			MTreeNode job = (MTreeNode)layout.Nodes[0];
+			SizeF before = job.PysicalDimensionsCM;
+			Click(tree, job, MStrings.JallaLor_Rotate90cw);
+			Assert.Equal(before.Height, job.PysicalDimensionsCM.Width, 3);
+
+			tree.Copy(job);
+			tree.Paste(layout);
+			Assert.Equal(3, layout.Manipulator.Childs.Length);
+
+			Click(tree, (MTreeNode)layout.Nodes[1], MStrings.JallaLor_Delete);
+			Assert.Equal(2, layout.Nodes.Count);
+			Assert.Equal(2, layout.Manipulator.Childs.Length);
+
+			// Undo puts back the deleted job; the tree is rebuilt from the restored manipulator.
+			Click(tree, layout, MStrings.JallaLor_Undo);
+			Assert.Equal(3, layout.Nodes.Count);
+			Assert.Equal(3, layout.Manipulator.Childs.Length);
+			Click(tree, layout, MStrings.JallaLor_Redo);
+			Assert.Equal(2, layout.Nodes.Count);
+			Click(tree, layout, MStrings.JallaLor_Undo);
+			Click(tree, layout, MStrings.JallaLor_Undo);
+			// Back before the rotation (the paste made no undo point).
+			Assert.Equal(2, layout.Nodes.Count);
+			Assert.Equal(before.Width, ((MTreeNode)layout.Nodes["rgb4x3.png"]).PysicalDimensionsCM.Width, 3);
+		}
+
+		[Fact]
+		public void SaveSolution_KeepsNewestLayoutsAndDeviceQueue_LoadSolutionFindsThem()
+		{
+			string archive = Path.Combine(Application.StartupPath, "Archieve");
+			if (Directory.Exists(archive)) Directory.Delete(archive, true);
+			UInt16 max = MTreeViewCC._MaxLayoutCount;
+			try
+			{
+				MTreeViewCC tree = NewTree();
+				MTreeNode old = LayoutWithTwoImages(tree, "Old");
+				old._LastModifiedTime = DateTime.Now.AddDays(-1);
+				MTreeNode kept = LayoutWithTwoImages(tree, "Kept");
+				MDeviceNode device = NewDevice(tree, "Dev1");
+				Queue(device, kept)._PrintStatus = MTreeNode.PrintStatus.Stoped;
+				MTreeViewCC._MaxLayoutCount = 1;
+				tree.SaveSolution();
+
+				MTreeViewCC loaded = new MTreeViewCC();
+				loaded.LoadSolution();
+				TreeNodeCollection edit = loaded.Nodes["Project"].Nodes["Edit"].Nodes;
+				Assert.Single(edit.Cast<TreeNode>());
+				MTreeNode layout = (MTreeNode)edit["Kept"];
+				Assert.Equal(kept.GUID, layout.GUID);
+				Assert.Equal(new[] { "rgb4x3.png", "rgb4x3.tif" }, layout.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray());
+				Assert.Equal(2, layout.Manipulator.Childs.Length);
+				MDeviceNode dev = (MDeviceNode)loaded.DeviceNodes["Dev1"];
+				MTreeNode queued = (MTreeNode)dev.Nodes[0];
+				Assert.Equal("Kept", queued.Text);
+				Assert.Equal(2, queued.Manipulator.Childs.Length);
+				// A stopped job stays stopped: it does not print again at the next start.
+				Assert.Equal(MTreeNode.PrintStatus.Stoped, queued._PrintStatus);
+				Assert.False(loaded.HavePrintingOrWaiting);
+			}
+			finally
+			{
+				MTreeViewCC._MaxLayoutCount = max;
+				if (Directory.Exists(archive)) Directory.Delete(archive, true);
+			}
+		}
+
+		// Completions come back on the pool, so the engine's error box there does not stop the test.
+		class PoolContext : SynchronizationContext { }
+
+		[Fact]
+		public void PrintQueue_TimerStartsWaitingJob_EndsCanceledAtProtectionError()
+		{
+			SynchronizationContext saved = SynchronizationContext.Current;
+			try
+			{
+				MTreeViewCC tree = NewTree();
+				SynchronizationContext.SetSynchronizationContext(new PoolContext());
+				MTreeNode layout = LayoutWithTwoImages(tree, "Print1");
+				MTreeNode job = Queue(NewDevice(tree, "Dev2"), layout);
+				Assert.True(tree.HavePrintingOrWaiting);
+
+				DateTime end = DateTime.Now.AddSeconds(20);
+				while (tree.HavePrintingOrWaiting && DateTime.Now < end)
+				{
+					Application.DoEvents();
+					Thread.Sleep(50);
+				}
+				Assert.False(tree.HavePrintingOrWaiting);
+				Assert.Equal(MTreeNode.PrintStatus.Canceled, job._PrintStatus);
+				Assert.IsType<MDeviceNode>(job.Parent);
+			}
+			finally
+			{
+				SynchronizationContext.SetSynchronizationContext(saved);
+			}
+		}
+	}
+}

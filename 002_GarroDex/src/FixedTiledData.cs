@@ -305,8 +305,12 @@ namespace GarroDex
 		/// </summary>
 		public override void Dispose()
 		{
-			QueueSaveAll();
-			QueueUnloadAll();
+			// A tile set whose Create failed has no tiles to save, and the finalizer must not throw.
+			if(_lListReferences != null)
+			{
+				QueueSaveAll();
+				QueueUnloadAll();
+			}
 			CloseFile();
 		}
 	}

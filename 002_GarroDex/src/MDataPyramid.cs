@@ -19,7 +19,7 @@ namespace GarroDex
         /// Base folder used by InitDirPaths when given an empty path. It is static, so it applies
         /// to every instance at once.
         /// </summary>
-        public static string _tempDirPath = @"c:\tempDir2";
+        public static string _tempDirPath = Path.Combine(Path.GetTempPath(), "tempDir2");
 
         #region ISerializable members
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using Util;
+using static WearDesign.Util;
 using GarroDex;
 using Hit;
 using System.Drawing;
@@ -160,7 +160,7 @@ namespace WearDesign
 						{
 							_thubs.Add(NON_MIF_FILES_FAMILY_NAME, new List<ListItem>());
 						}
-						_thubs[NON_MIF_FILES_FAMILY_NAME].Add(new ListItem(extra as string, Path.GetFileName(extra as string), Util.Util.BitmapImageFromBitmap((Bitmap)childs[i].GetThumbnail(_szThumbnail))));
+						_thubs[NON_MIF_FILES_FAMILY_NAME].Add(new ListItem(extra as string, Path.GetFileName(extra as string), Util.BitmapImageFromBitmap((Bitmap)childs[i].GetThumbnail(_szThumbnail))));
 					}
 				}
 			}
@@ -337,7 +337,7 @@ namespace WearDesign
 			int num = 0;
 			foreach (KeyValuePair<string, Image> item in dic)
 			{
-				list.Add(new ListItem(mnp.Name, item.Key, num, Util.Util.BitmapImageFromBitmap((Bitmap)item.Value)));
+				list.Add(new ListItem(mnp.Name, item.Key, num, Util.BitmapImageFromBitmap((Bitmap)item.Value)));
 				num++;
 			}
 			return list;
@@ -366,7 +366,7 @@ namespace WearDesign
                     return null;
                 }
                 list = new List<ListItem>();
-                list.Add(new ListItem(mnp.Name, mnp.Description, Util.Util.BitmapImageFromBitmap(bitmapImageFromBitmap)));
+                list.Add(new ListItem(mnp.Name, mnp.Description, Util.BitmapImageFromBitmap(bitmapImageFromBitmap)));
             }
             return list;
         }
@@ -431,7 +431,7 @@ namespace WearDesign
 					{
 						this._thubs.Add(NON_MIF_FILES_FAMILY_NAME, new List<ListItem>());
 					}
-					this._thubs[NON_MIF_FILES_FAMILY_NAME].Add(new ListItem(path, Path.GetFileName(path), Util.Util.BitmapImageFromBitmap((Bitmap)thumbnail)));
+					this._thubs[NON_MIF_FILES_FAMILY_NAME].Add(new ListItem(path, Path.GetFileName(path), Util.BitmapImageFromBitmap((Bitmap)thumbnail)));
 					mDataManipulator.SetExtra("Path", path);
 					_tempHit9999.AddManipulator(mDataManipulator);
 					_tempHit9999.ActivateFor(PARENT_INDICATOR);

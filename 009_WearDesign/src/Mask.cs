@@ -4,8 +4,6 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Xml;
 using System.Runtime.InteropServices;
-using RtpSpc;
-using MiracleRipStr;
 using LanmeNia;
 using GarroDex;
 using System.Windows.Media.Imaging;

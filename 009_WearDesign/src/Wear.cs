@@ -718,6 +718,11 @@ namespace WearDesign
             return new Util.ListItem(_bm00Path, null, 0, Util.BitmapImageFromBitmap(bm));
         }
 
+        public List<Util.ListItem> InitialItems
+        {
+            get { return new List<Util.ListItem> { ActivateBase(_bm00Path) }; }
+        }
+
         public List<Util.ListItem> ImageList(string path)
         {
             List<Util.ListItem> ret = null;
@@ -748,11 +753,11 @@ namespace WearDesign
         }
         public float GetReport(string path)
         {
-            return GarroDex.Mask._imgServer.GetReport(path);
+            return Mask._imgServer.GetReport(path);
         }
         public void SetReport(string path, float val)
         {
-            GarroDex.Mask._imgServer.SetReport(path, val);
+            Mask._imgServer.SetReport(path, val);
             SoterRefresh(path);
         }
         /// <summary>
@@ -761,22 +766,22 @@ namespace WearDesign
         /// </summary>
         public void SetScale(string path, float val)
         {
-            GarroDex.Mask._imgServer.SetScale(path, val);
+            Mask._imgServer.SetScale(path, val);
             for (int i = 0; i < _listMask.Count; i++)
                 SetProcessType(i, GetProcessType(i));
             SoterRefresh(path);
         }
         public float GetScale(string path)
         {
-            return GarroDex.Mask._imgServer.GetScale(path);
+            return Mask._imgServer.GetScale(path);
         }
         public bool IsReportVertical(string path)
         {
-            return GarroDex.Mask._imgServer.IsReportVertical(path);
+            return Mask._imgServer.IsReportVertical(path);
         }
         public void SetReportVertical(string path, bool vert)
         {
-            GarroDex.Mask._imgServer.SetReportVertical(path, vert);
+            Mask._imgServer.SetReportVertical(path, vert);
             SoterRefresh(path);
         }
         public GarroDex.FileImageReader.NamedColorref[] GetNamedColors(int index)

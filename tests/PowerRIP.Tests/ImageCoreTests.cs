@@ -13,11 +13,6 @@ namespace PowerRIP.Tests
 {
 	public class ImageCoreTests
 	{
-		static ImageCoreTests()
-		{
-			MDataPyramid._tempDirPath = Path.Combine(Path.GetTempPath(), "powerrip-imagecore");
-		}
-
 		static string Data(string name)
 		{
 			return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", name);

@@ -158,10 +158,11 @@ namespace PowerRIP.Tests
 			try
 			{
 				MTreeViewCC tree = NewTree();
-				SynchronizationContext.SetSynchronizationContext(new PoolContext());
 				MTreeNode layout = LayoutWithTwoImages(tree, "Print1");
 				MTreeNode job = Queue(NewDevice(tree, "Dev2"), layout);
 				Assert.True(tree.HavePrintingOrWaiting);
+				// Set after the controls are made, as making one installs the UI context.
+				SynchronizationContext.SetSynchronizationContext(new PoolContext());
 
 				DateTime end = DateTime.Now.AddSeconds(20);
 				while (tree.HavePrintingOrWaiting && DateTime.Now < end)

@@ -773,23 +773,33 @@ namespace JallaLor
             remove { bg -= value; }
         }
 
+        /// <summary>
+        /// The views take e._childs as the selected node and copy its menu to the toolbar, so it
+        /// first becomes the context node with a menu built for its present state.
+        /// </summary>
         protected void OnNotifyNodeEvent(NodeEventArgs e)
         {
+            SetContextNode(e._childs);
             if (bg != null)
                 bg(this, e);
         }
 
         /// <summary>
         /// A node of this tree chosen or changed in another view becomes the selected and the
-        /// context node, with its menu rebuilt, so the toolbar copied from that menu acts on it.
+        /// context node, so the toolbar copied from its menu acts on it.
         /// </summary>
         public void FromNodeSelectionChanged(NodeEventArgs nodeEventArg)
         {
-            MyTreeNode node = nodeEventArg == null ? null : nodeEventArg._childs;
-            if (node == null || node.TreeView != this) return;
+            if (nodeEventArg != null && SetContextNode(nodeEventArg._childs) && SelectedNode != nodeEventArg._childs)
+                SelectedNode = nodeEventArg._childs;
+        }
+
+        bool SetContextNode(MyTreeNode node)
+        {
+            if (node == null || node.TreeView != this) return false;
             _CurrentContextNode = node;
             node.ContextMenuStrip = GetMenu(node);
-            if (SelectedNode != node) SelectedNode = node;
+            return true;
         }
         #endregion
 

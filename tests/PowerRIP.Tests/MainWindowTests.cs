@@ -1,0 +1,84 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Windows.Forms;
+using DockSample;
+using Hit;
+using JallaLor;
+using LanmeNia;
+using WeifenLuo.WinFormsUI.Docking;
+using Xunit;
+using MDefaultProfiles = Hit.ProfileApplicator.MDefaultProfiles;
+
+namespace PowerRIP.Tests
+{
+	public class MainWindowTests
+	{
+		// The main window with its panels reachable (they are protected fields of RipMainForm).
+		class MainWindow : RipMainForm
+		{
+			public RipSolutionExplorerForm Explorer { get { return _solutionExplorer; } }
+			public DockContent[] Panels { get { return new DockContent[] { _solutionExplorer, _propertyWindow, _devicesWindow, _outputWindow }; } }
+		}
+
+		[Fact]
+		public void Load_DocksTheFourPanelsAndBuildsTheTreesMainNodes()
+		{
+			MainWindow form = new MainWindow();
+			try
+			{
+				form.Show();
+				Application.DoEvents();
+
+				DockState[] states = form.Panels.Select(p => p.DockState).ToArray();
+				Assert.Equal(new[] { DockState.DockLeft, DockState.DockRight, DockState.DockRight, DockState.DockBottomAutoHide }, states);
+				TreeNode project = form.Explorer.Tree.Nodes[0];
+				Assert.Equal("Project", project.Text);
+				Assert.Equal(new[] { "Edit", "Printing", "Printed", "Garbage" }, project.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray());
+			}
+			finally
+			{
+				MiracleObject._logViewer = null;
+				MiracleObject._statusViewer = null;
+				foreach (Form f in Application.OpenForms.Cast<Form>().ToArray()) f.Dispose();
+			}
+		}
+
+		[Fact]
+		public void SaveSettingsThenLoadSettings_KeepsIntentWithBpcAndClampsHeaderScale()
+		{
+			string file = Path.Combine(Application.StartupPath, "Settings", "set.xxf");
+			byte[] shipped = File.ReadAllBytes(file);
+			object form = FormatterServices.GetUninitializedObject(typeof(RipMainForm));
+			MethodInfo save = typeof(RipMainForm).GetMethod("SaveSettings", BindingFlags.NonPublic | BindingFlags.Instance);
+			MethodInfo load = typeof(RipMainForm).GetMethod("LoadSettings", BindingFlags.NonPublic | BindingFlags.Instance);
+			try
+			{
+				RipStr.MStrings.Culture = new CultureInfo("en-US");
+				MDefaultProfiles.IntendType = Hit.LCMS.LcmsWrapper.INTENT_RELATIVE_COLORIMETRIC;
+				MDefaultProfiles.UseBPC = true;
+				MContainer.HeaderScale = 12.0;
+				save.Invoke(form, null);
+
+				MDefaultProfiles.IntendType = Hit.LCMS.LcmsWrapper.INTENT_PERCEPTUAL;
+				MDefaultProfiles.UseBPC = false;
+				MContainer.HeaderScale = 1.0;
+				load.Invoke(form, null);
+
+				Assert.Equal(Hit.LCMS.LcmsWrapper.INTENT_RELATIVE_COLORIMETRIC, MDefaultProfiles.IntendType);
+				Assert.True(MDefaultProfiles.UseBPC);
+				Assert.Equal(9.0, MContainer.HeaderScale);
+			}
+			finally
+			{
+				File.WriteAllBytes(file, shipped);
+				MDefaultProfiles.IntendType = Hit.LCMS.LcmsWrapper.INTENT_PERCEPTUAL;
+				MDefaultProfiles.UseBPC = false;
+				MContainer.HeaderScale = 1.0;
+			}
+		}
+	}
+}

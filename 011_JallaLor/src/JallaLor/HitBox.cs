@@ -8,7 +8,7 @@ using MDataManipulator = Hit.MDataManipulator;
 
 namespace JallaLor
 {
-	public partial class ScrollablePictureBoxUC : UserControl, IRefresh
+	public partial class ScrollablePictureBoxUC : UserControl, IRefresh, NodeHandlerNotifier.INodeEventHandler
 	{
 		/// <summary>
 		/// Rebuilt on each paint at the size of the painted region.
@@ -161,6 +161,7 @@ namespace JallaLor
 			this.InitializeComponent();
 			MirPaint.SystemLayer.UI.InitScaling(this);
 			_MouseCaptureMode = MouseCaptureMode.Empty;
+			if (RipMnpRegisters._nodeHandlerNotifier != null) RipMnpRegisters._nodeHandlerNotifier.RegisterHandler(this);
 		}
 
 		/// <summary>
@@ -723,8 +724,15 @@ namespace JallaLor
 				_myFD(_hit, _selectedChildMnp);
 		}
 
+		/// <summary>
+		/// A change the tree made to this view's layout is drawn at once; after Undo or Redo the
+		/// layout holds another HIT, so it is read again from the node.
+		/// </summary>
 		public void /* IRefresh Members */ FromNodeSelectionChanged(NodeHandlerNotifier.NodeEventArgs nodeEventArg)
 		{
+			if (_mTreeNode == null || nodeEventArg._main != _mTreeNode) return;
+			if (_hit != _mTreeNode.Manipulator) _selectedChildMnp = null;
+			_MTreeNode = _mTreeNode;
 		}
 
 		/// <summary>
@@ -964,6 +972,7 @@ namespace JallaLor
 		/// </summary>
 		public void Closing()
 		{
+			if (RipMnpRegisters._nodeHandlerNotifier != null) RipMnpRegisters._nodeHandlerNotifier.UnRegisterHandler(this);
 			if (_selectionCombinedNode != null)
 			{
 				(_selectionCombinedNode.Parent as MTreeViewCC.MTreeNode).UnCombine(_selectionCombinedNode);

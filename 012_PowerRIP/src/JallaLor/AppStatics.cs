@@ -90,7 +90,7 @@ namespace JallaLor
 		/// </summary>
 		public string TempDir
 		{
-			get { return _tempDir; }
+			get { return Path.IsPathRooted(_tempDir) ? _tempDir : Path.Combine(Path.GetTempPath(), "TempDir"); }
 			set { _tempDir = value; }
 		}
 		public string ColorwayDir

@@ -968,7 +968,7 @@ namespace Hit
 			foreach(MDataManipulator mnp in _listManipulator)
 			{
 				if(rc.Width < mnp.PysicalDimensionsINCH.Width + spaceCM.Width / 2.54f)
-					return false;
+					{ PysicalDimensionsINCH = szOld; return false; }	// a job too wide leaves the layout as it was
 				dicSize.Add(mnp, false);
 			}
 			SizeF szSpace = new SizeF(spaceCM.Width / 2.54f, spaceCM.Height / 2.54f);	// インチに変換して使用。

@@ -32,7 +32,7 @@ namespace JallaLor
         /// </summary>
         void LoadIcons()
         {
-            string path = System.Windows.Forms.Application.StartupPath + "\\" + "Settings\\icons\\";
+            string path = Path.Combine(System.Windows.Forms.Application.StartupPath, "Settings", "Icons");
 
             if (!System.IO.Directory.Exists(path)) { return; }
 

@@ -649,10 +649,12 @@ namespace JallaLor
             {
                 MTreeNode mm = (MTreeNode)mTreeNode.Clone();
                 mm.SetCropAddPX(new RectangleF(_sensPX, 0, dimNew.Width, dimOld.Height), x);
+                mm.SetDimensionPX(new SizeF(Math.Min(dimNew.Width, dimOld.Width - _sensPX), dimOld.Height), x);
                 nodes.Add(mm);
                 _sensPX = _sensPX + dimNew.Width - overlay;
             }
             while (_sensPX < dimOld.Width);
+            m.Do();
             m.RemoveNode(mTreeNode);
             foreach (MTreeNode n in nodes)
             {

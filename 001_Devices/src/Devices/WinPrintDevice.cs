@@ -147,6 +147,11 @@ namespace Devices
 			e.HasMorePages = false;
 		}
 
+		// The page went to the printer whole at the end of PrintData: nothing follows it.
+		protected override void PrintFooter()
+		{
+		}
+
 		protected override void CloseDevice()
 		{
 			if (_page != null)

@@ -108,7 +108,7 @@ namespace JallaLor
                     // Paste is enabled only after something has been copied.
                     cm.Items[cm.Items.Count - 1].Enabled = (_clipBoardNode != null);
                     cm.Items.Add(new ToolStripSeparator());
-                    cm.Items.Add("Delete");
+                    cm.Items.Add(MStrings.JallaLor_Delete);
 
                     cm.ItemClicked += new ToolStripItemClickedEventHandler(cm_PrintedChild_ItemClicked);
                     cm._ItemClickedFunction = cm_PrintedChild_ItemClicked;
@@ -117,6 +117,7 @@ namespace JallaLor
                 else if (Type == ContextMenuStripType.Garbage)
                 {
                     cm = new MyContextMenuStrip(Type);
+                    cm.Items.Add(MStrings.JallaLor_Delete);
                     cm.ItemClicked += new ToolStripItemClickedEventHandler(cm_GarbageChild_ItemClicked);
                     cm._ItemClickedFunction = cm_GarbageChild_ItemClicked;
                 }
@@ -130,7 +131,7 @@ namespace JallaLor
                         cm.Items.Add(MStrings.JallaLor_Print);
                         // Print and delete are disabled while the job is printing.
                         cm.Items[cm.Items.Count - 1].Enabled = (node as MTreeNode)._PrintStatus != MTreeNode.PrintStatus.Printing;
-                        cm.Items.Add("Stop");
+                        cm.Items.Add(MStrings.Stop);
                         // Stop is enabled only while the parent device is running.
                         cm.Items[cm.Items.Count - 1].Enabled = (node.Parent as MDeviceNode).Running;
                         cm.Items.Add(new ToolStripSeparator());
@@ -205,6 +206,7 @@ namespace JallaLor
             {
                 if (_CurrentContextNode is MTreeNode)
                 {
+                    DeleteNode(System.Windows.Forms.Application.StartupPath + "\\Archieve\\Jobs", _CurrentContextNode);
                     SendToGarbage(_CurrentContextNode as MTreeNode);
                 }
                 return;

@@ -249,9 +249,10 @@ namespace JallaLor
                 MTreeNode node = new MTreeNode((MDataManipulator)_mnp.CloneUnChild());
                 // Nodes[i].Clone() calls the overridden Clone, so the extended descriptions and
                 // colour references are copied at every level.
-                for (int i = Nodes.Count - 1; i >= 0; i--)
+                // In the stacking order of the children, whichever order the tree lists them in.
+                foreach (MDataManipulator m in _mnp.Childs)
                 {
-                    node.AddNode((MTreeNode)Nodes[i].Clone());
+                    node.AddNode((MTreeNode)FindNode(m).Clone());
                 }
                 return node;
             }

@@ -314,6 +314,9 @@ namespace DockSample
 				return Font.Height + 8;
 			}
 
+			/// <summary>A tab's text is read when painting, so a changed TabText needs a repaint.</summary>
+			protected override void OnRefreshChanges() { Invalidate(); }
+
 			/// <summary>
 			/// The strip spans the whole panel and relies on a window region to let the dock windows
 			/// show through; where regions are not honoured (Mono) it must lie behind them.

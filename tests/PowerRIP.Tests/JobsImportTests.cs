@@ -1,0 +1,109 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Hit;
+using Hit.LCMS;
+using JallaLor;
+using RipStr;
+using Xunit;
+using MTreeNode = JallaLor.MTreeViewCC.MTreeNode;
+using MyContextMenuStrip = JallaLor.MTreeViewCC.MyContextMenuStrip;
+using NodeEventArgs = JallaLor.NodeHandlerNotifier.NodeEventArgs;
+
+namespace PowerRIP.Tests
+{
+	public class JobsImportTests
+	{
+		static string Data(string name)
+		{
+			return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", name);
+		}
+
+		static MTreeViewCC NewTree()
+		{
+			GarroDex.MDataPyramid._tempDirPath = Path.Combine(Path.GetTempPath(), "powerrip-jobsimport");
+			RipMnpRegisters._nodeHandlerNotifier = new NodeHandlerNotifier();
+			MTreeViewCC tree = new MTreeViewCC();
+			tree.InitMainNodes();
+			return tree;
+		}
+
+		[Fact]
+		public void Import_UnderTheShippedTempDirSetting_ReadsTheImage()
+		{
+			// Settings/set.xxf holds the Windows folder; RipMainForm_Load hands it to the pyramids.
+			AppStatics settings = new AppStatics();
+			string saved = settings.TempDir;
+			settings.TempDir = @"c:\TempDir";
+			GarroDex.MDataPyramid._tempDirPath = settings.TempDir;
+			try
+			{
+				GarroDex.FileImageReader fir = MTreeNode.Open(Data("rgb4x3.png"));
+				MTreeNode n;
+				try { n = MTreeNode.Fabric(fir, null, null); }
+				finally { fir.Close(); }
+				Assert.Single(n.Manipulator.Childs);
+			}
+			finally { settings.TempDir = saved; }
+		}
+
+		[Fact]
+		public unsafe void ColorChart_DrawsTheChosenColour()
+		{
+			MTreeViewCC tree = NewTree();
+			MTreeNode layout = tree.AddNewMainManipulator(new Size(10, 10), "CC", "");
+			Color red = Color.FromArgb(255, 0, 0);
+			tree.ImportFromColorChart(layout, new[] { red, red, red, red }, new Size(1, 1), 1);
+
+			// One 1 cm cell: 37 px at the chart's 96 dpi, the colour above its label strip.
+			byte[] line = new byte[37 * 3];
+			DeviceContext dc = new DeviceContext(new SizeF(1f, 1f), new SizeF(96f, 96f), LcmsWrapper.TYPE_RGB_8, false, false);
+			fixed (byte* p = line)
+				((MTreeNode)layout.Nodes[0]).Manipulator.ReadLine(p, 10, 0, 37, dc);
+			Assert.True(line[18 * 3] > 180 && line[18 * 3 + 2] < 80, line[18 * 3] + "/" + line[18 * 3 + 1] + "/" + line[18 * 3 + 2]);
+		}
+
+		[Fact]
+		public void Job_CloneOfALayout_KeepsItsStacking()
+		{
+			MTreeViewCC tree = NewTree();
+			MTreeNode layout = tree.AddNewMainManipulator(new Size(10, 10), "S", "");
+			tree.Import(layout, new[] { Data("rgb4x3.png"), Data("rgb4x3.tif") });
+			// The copy the print queue archives and Jobs brings back into a layout.
+			MTreeNode job = (MTreeNode)layout.Clone();
+			Assert.Equal(layout.Manipulator.Childs.Select(m => m.Name), job.Manipulator.Childs.Select(m => m.Name));
+		}
+
+		[Fact]
+		public void GarbageJob_Delete_RemovesItAndItsArchiveFile()
+		{
+			string archive = Path.Combine(Application.StartupPath, "Archieve");
+			try
+			{
+				MTreeViewCC tree = NewTree();
+				MTreeNode layout = tree.AddNewMainManipulator(new Size(10, 10), "J", "");
+				tree.Import(layout, new[] { Data("rgb4x3.png") });
+				// A printed job, as the queue moves it into the Jobs archive (Garbage).
+				MTreeNode job = (MTreeNode)layout.Clone();
+				TreeNode garbage = tree.Nodes["Project"].Nodes["Garbage"];
+				garbage.Nodes.Add(job);
+				tree.SaveSolution();
+				string file = Path.Combine(archive, "Jobs", job.GUID + ".mit");
+				Assert.True(File.Exists(file));
+
+				tree.FromNodeSelectionChanged(new NodeEventArgs(null, job, NodeEventArgs.Hapened.SelectNode));
+				MyContextMenuStrip cm = (MyContextMenuStrip)job.ContextMenuStrip;
+				cm._ItemClickedFunction(cm, new ToolStripItemClickedEventArgs(cm.Items.Cast<ToolStripItem>().First(i => i.Text == MStrings.JallaLor_Delete)));
+
+				Assert.Empty(garbage.Nodes);
+				Assert.False(File.Exists(file));
+			}
+			finally
+			{
+				if (Directory.Exists(archive)) Directory.Delete(archive, true);
+			}
+		}
+	}
+}

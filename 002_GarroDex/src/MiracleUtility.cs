@@ -958,7 +958,7 @@ namespace GarroDex {
             for (int i = 0; i < width; i++)
                 for (int j = 0; j < chCount; j++)
                     for (int k = 0; k < chdepth; k++) {
-                            pd[i * pxStride + j + k] = *(ps + i + width * j + k);
+                            pd[i * pxStride + j * chdepth + k] = ps[(i + width * j) * chdepth + chdepth - 1 - k]; // planar big-endian in, host order out
                     }
 
         }

@@ -105,5 +105,33 @@ namespace PowerRIP.Tests
 				if (Directory.Exists(archive)) Directory.Delete(archive, true);
 			}
 		}
+
+		[Fact]
+		public unsafe void Import_16BitRgbPsd_KeepsAllChannelsInHostByteOrder()
+		{
+			// Planar big-endian samples R=0xC832, G=0x6417, B=0x32FA.
+			MDataManipulator mnp = MDataManipulator.Fabric(Data("rgb16_4x3.psd"), null, null);
+			GarroDex.IMScaledLineReadable data = mnp.ReelDatum[0];
+			ushort[] line = new ushort[4 * 3];
+			fixed (ushort* p = line)
+				data.ReadScaledLine((byte*)p, 2, 0, 3, false, new SizeF(1f, 1f));
+			Assert.Equal(new ushort[] { 0xC832, 0x6417, 0x32FA }, line.Skip(3).Take(3).ToArray());
+		}
+
+		[Fact]
+		public void LayoutView_SizedAfterLoad_FitsTheLayoutToItsRealSize()
+		{
+			MTreeNode layout = NewTree().AddNewMainManipulator(new Size(155, 200), "F", "");
+			using (Form form = new Form())
+			{
+				ScrollablePictureBoxUC view = new ScrollablePictureBoxUC { Size = new Size(231, 81), _MTreeNode = layout };
+				form.Controls.Add(view);
+				form.Show();
+				// As the first document: loaded at 231x81, then docked to its size.
+				view.Size = new Size(400, 300);
+				Application.DoEvents();
+				Assert.True(view.ViewScale.Width > 1f / 50, view.ViewScale.ToString());
+			}
+		}
 	}
 }

@@ -178,6 +178,8 @@ namespace JallaLor
 				false, true);
 
 			_Hit = _hit;
+			// A docked view gets its real size after Load: fit again from scale 1 once it has.
+			BeginInvoke((MethodInvoker)delegate { _dc._viewScale = new SizeF(1f, 1f); _Hit = _hit; });
 			if (_hit != null)
 			{
 				// Paired with the DisposeFor call in Closing, which uses the same key.

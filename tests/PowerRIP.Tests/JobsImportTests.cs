@@ -129,7 +129,7 @@ namespace PowerRIP.Tests
 				form.Show();
 				// As the first document: loaded at 231x81, then docked to its size.
 				view.Size = new Size(400, 300);
-				Application.DoEvents();
+				for (int i = 0; i < 200 && view.ViewScale.Width <= 1f / 50; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(10); }
 				Assert.True(view.ViewScale.Width > 1f / 50, view.ViewScale.ToString());
 			}
 		}

@@ -26,22 +26,34 @@ namespace WearDesign
         public MainWindow(string[] args, string archiveDirPath)
         {
             InitializeComponent();
-            mnFile.Header = Properties.lang.mnFile;
-            mnOpen.Header = Properties.lang.mnOpen;
-            mnSave.Header = Properties.lang.mnSave;
-            mnExit.Header = Properties.lang.mnExit;
-            mnEdit.Header = Properties.lang.mnEdit;
-            mnSetColor.Header = Properties.lang.mnSetColor;
-            mnSettings.Header = Properties.lang.Settings;
-            mnFabric.Header = Properties.lang.mnFabric;
-            mnGlossy.Header = Properties.lang.mnGlossy;
-            grpParts.Header = Properties.lang.maskParts;
+            ApplyTexts();
 
             Mask._imgServer = new ImageServer(archiveDirPath);
             imageList.ImageListProvider = Mask._imgServer;
             imageList._reporter = Mask._imgServer;
             if (args != null && args.Length > 0)
                 OpenWear(args[0]);
+        }
+
+        void ApplyTexts()
+        {
+            mnFile.Header = Properties.lang.mnFile;
+            mnOpen.Header = Properties.lang.mnOpen;
+            mnSave.Header = Properties.lang.mnSave;
+            mnExit.Header = Properties.lang.mnExit;
+            mnEdit.Header = Properties.lang.mnEdit;
+            mnSetColor.Header = Properties.lang.mnSetColor;
+            mnCustom.Header = Properties.lang.mnCustom;
+            mnExtrusion.Header = Properties.lang.mnExtrusion;
+            mnFabric.Header = Properties.lang.mnFabric;
+            mnAddFabric.Header = Properties.lang.mnAddFabric;
+            mnSellectFabric.Header = Properties.lang.mnSellectFabric;
+            mnRemoveFabric.Header = Properties.lang.mnRemoveFabric;
+            mnGlossy.Header = Properties.lang.mnGlossy;
+            mnLanguage.Header = Properties.lang.mnLanguage;
+            mnTr.Header = Properties.lang.mnTr;
+            mnEng.Header = Properties.lang.mnEng;
+            grpParts.Header = Properties.lang.maskParts;
         }
 
         void OpenWear(string dir)
@@ -116,17 +128,29 @@ namespace WearDesign
         /// </summary>
         private void mnSetColor_Click(object sender, RoutedEventArgs e)
         {
+            System.Windows.Media.Color c = imageList.CurrentColor;
+            SetPartColor(System.Drawing.Color.FromArgb(c.R, c.G, c.B));
+        }
+
+        private void mnCustom_Click(object sender, RoutedEventArgs e)
+        {
+            System.Windows.Forms.ColorDialog cd = new System.Windows.Forms.ColorDialog();
+            if (_wear != null && cd.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                SetPartColor(cd.Color);
+        }
+
+        void SetPartColor(System.Drawing.Color c)
+        {
             if (_wear == null)
                 return;
-            System.Windows.Media.Color c = imageList.CurrentColor;
-            _wear.SetParameters(_part, new Util.ListItem(System.Drawing.Color.FromArgb(c.R, c.G, c.B)));
+            _wear.SetParameters(_part, new Util.ListItem(c));
             RefreshWear();
         }
 
         /// <summary>
         /// Angle and 3D effect of the selected part change live; Cancel puts the old values back.
         /// </summary>
-        private void mnSettings_Click(object sender, RoutedEventArgs e)
+        private void mnExtrusion_Click(object sender, RoutedEventArgs e)
         {
             if (_wear == null || _part < 0)
                 return;
@@ -170,6 +194,61 @@ namespace WearDesign
             else
                 _wear.ChangeLevels(fabric, new LevelValues(old));
             RefreshWear();
+        }
+
+        /// <summary>
+        /// A new fabric gets the levels and name given in the glossy window and goes on the selected part (or all parts).
+        /// </summary>
+        private void mnAddFabric_Click(object sender, RoutedEventArgs e)
+        {
+            if (_wear == null)
+                return;
+            GlossyWindow g = new GlossyWindow();
+            g.Owner = this;
+            g.Levels = new LevelValues().Values;
+            if (g.ShowDialog() != true || string.IsNullOrEmpty(g._FabricName) || _wear.FabricNames.Contains(g._FabricName))
+                return;
+            _wear.ChangeLevels(g._FabricName, new LevelValues(g.Levels));
+            _wear.SelectFabric(_part, g._FabricName);
+            RefreshWear();
+        }
+
+        private void mnRemoveFabric_Click(object sender, RoutedEventArgs e)
+        {
+            string fabric = _wear == null ? null : _wear.GetFabricName(_part);
+            if (fabric == null)
+                return;
+            _wear.RemoveFabric(fabric);
+            RefreshWear();
+        }
+
+        /// <summary>
+        /// Select Fabric lists the wear's fabrics each time the Fabric menu opens.
+        /// </summary>
+        private void mnFabric_SubmenuOpened(object sender, RoutedEventArgs e)
+        {
+            mnSellectFabric.Items.Clear();
+            if (_wear == null)
+                return;
+            string current = _wear.GetFabricName(_part);
+            foreach (string name in _wear.FabricNames)
+            {
+                System.Windows.Controls.MenuItem mi = new System.Windows.Controls.MenuItem { Header = name, IsChecked = name == current };
+                mi.Click += (s, a) => { _wear.SelectFabric(_part, name); RefreshWear(); };
+                mnSellectFabric.Items.Add(mi);
+            }
+        }
+
+        private void mnTr_Click(object sender, RoutedEventArgs e)
+        {
+            Properties.lang.Culture = new System.Globalization.CultureInfo("tr");
+            ApplyTexts();
+        }
+
+        private void mnEng_Click(object sender, RoutedEventArgs e)
+        {
+            Properties.lang.Culture = new System.Globalization.CultureInfo("en");
+            ApplyTexts();
         }
 
         private void listParts_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)

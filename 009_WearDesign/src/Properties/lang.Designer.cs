@@ -291,7 +291,7 @@ namespace WearDesign.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Türkçe.
+        ///   Looks up a localized string similar to English.
         /// </summary>
         internal static string mnEng {
             get {

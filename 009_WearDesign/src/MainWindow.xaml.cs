@@ -227,6 +227,9 @@ namespace WearDesign
         /// </summary>
         private void mnFabric_SubmenuOpened(object sender, RoutedEventArgs e)
         {
+            // Select Fabric's own submenu opening bubbles up here too; its items stay as they are.
+            if (e.OriginalSource != mnFabric)
+                return;
             mnSellectFabric.Items.Clear();
             if (_wear == null)
                 return;

@@ -17,7 +17,6 @@ namespace WearDesign
         static readonly System.Drawing.Size PaintSize = new System.Drawing.Size(1000, 1000);
         Wear _wear;
         int _part = -1;
-        Point _lastMouse;
 
         /// <summary>
         /// args[0], if given, is the garment folder to open. archiveDirPath is the ImageServer's
@@ -286,25 +285,8 @@ namespace WearDesign
         {
             if (_wear == null)
                 return;
-            _lastMouse = e.GetPosition(imgWear);
-            _part = _wear.GetClickedPartIndex(ToProcess(_lastMouse));
+            _part = _wear.GetClickedPartIndex(ToProcess(e.GetPosition(imgWear)));
             listParts.SelectedIndex = _part;
-        }
-
-        /// <summary>
-        /// Dragging on a selected part moves its design.
-        /// </summary>
-        private void imgWear_MouseMove(object sender, MouseEventArgs e)
-        {
-            if (_wear == null || _part < 0 || e.LeftButton != MouseButtonState.Pressed)
-                return;
-            Point p = e.GetPosition(imgWear);
-            System.Drawing.Point a = ToProcess(_lastMouse), b = ToProcess(p);
-            if (a == b)
-                return;
-            _wear.SetColorwayProcessStartPoint(_part, new System.Drawing.Point(b.X - a.X, b.Y - a.Y));
-            _lastMouse = p;
-            RefreshWear();
         }
     }
 }

@@ -551,27 +551,8 @@ namespace GarroDex
         {
             get
             {
-                if (_thumbCreator == null)
-                    _thumbCreator = CreateThumbnail();
                 return _thumbCreator.GetThumbnail;
             }
-        }
-
-        private unsafe MirThumbnailCreator CreateThumbnail()
-        {
-            Size sz = Size;
-            MirThumbnailCreator.ComputeThumbSize(ref sz, MiracleConsts.ThumbnailDimention);
-            MirThumbnailCreator creator = new MirThumbnailCreator(PixelDesc, Size, sz);
-            byte[] line = new byte[MiracleUtility.WidthBytes((int)_width * PixelDesc.ChannelDepth * PixelDesc.ChannelCount)];
-            fixed (byte* p = line)
-            {
-                for (uint y = 0; y < _height; y++)
-                {
-                    ReadLine(p, y);
-                    creator.WriteLine(p, y);
-                }
-            }
-            return creator;
         }
 
         public Size Size

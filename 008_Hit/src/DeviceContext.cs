@@ -252,8 +252,8 @@ namespace Hit
             _hPrinterProfile = IntPtr.Zero;
              _cmsPrinterPxType = LcmsWrapper.TYPE_CMYK_8;
             _isProfileStatic = false;
-            // LoadProfile can update the pixel type through the ref argument to match the loaded
-            // profile; the bit depth is then forced by IsBitCount16 below.
+            // LoadProfile sets the pixel type from the loaded profile; the bit depth is then forced
+            // by IsBitCount16 below.
             _hPrinterProfile = LcmsWrapper.LoadProfile(printerProfilePath, out _cmsPrinterPxType, isBitCount16);
             IsBitCount16 = isBitCount16;
             IsPcsLab = isPcsLab;

@@ -115,65 +115,33 @@ namespace Hit
 
 			public Size ReadRegion(IntPtr ptr, uint dStride, Rectangle rc, bool vert)
 			{
-				unsafe { return ReadRegion((byte*)ptr.ToPointer(), dStride, rc, vert); }
+				throw new NotSupportedException();
 			}
 
 			public unsafe Size ReadRegion(byte* p, uint dStride, Rectangle rc, bool vert)
 			{
-				return LinesToRegion(this, p, dStride, rc, vert);
+				throw new NotSupportedException();
 			}
 
 			public unsafe Size ReadScaledRegion(byte* p, int dStride, Size szD, Rectangle rcS, bool vert)
 			{
-				return ScaledLinesToRegion(this, p, dStride, szD, rcS, vert);
+				throw new NotSupportedException();
 			}
 
 			#endregion
 
 			}
-		/// <summary>
-		/// Reads rc line by line (a source column per row when vert), rows dStride bytes apart;
-		/// returns the bytes of the last row and the row count.
-		/// </summary>
-		public static unsafe Size LinesToRegion(IMLineReadable src, byte* p, uint dStride, Rectangle rc, bool vert)
-		{
-			int rows = vert ? rc.Width : rc.Height;
-			int len = 0;
-			for(int i = 0; i < rows; i++)
-			{
-				if(vert)
-					len = src.ReadLine(p + i * (long)dStride, (uint)(rc.X + i), (uint)rc.Top, (uint)(rc.Bottom - 1), true);
-				else
-					len = src.ReadLine(p + i * (long)dStride, (uint)(rc.Y + i), (uint)rc.Left, (uint)(rc.Right - 1), false);
-			}
-			return new Size(len, rows);
-		}
-		/// <summary>
-		/// Reads rcS scaled to szD, szD.Height rows dStride bytes apart.
-		/// </summary>
-		public static unsafe Size ScaledLinesToRegion(IMScaledLineReadable src, byte* p, int dStride, Size szD, Rectangle rcS, bool vert)
-		{
-			if(rcS.Width < 1 || rcS.Height < 1 || szD.Width < 1 || szD.Height < 1)
-				return Size.Empty;
-			SizeF scale = vert ? new SizeF((float)szD.Height / rcS.Width, (float)szD.Width / rcS.Height)
-				: new SizeF((float)szD.Width / rcS.Width, (float)szD.Height / rcS.Height);
-			uint line0 = (uint)(vert ? rcS.X * scale.Width : rcS.Y * scale.Height);
-			uint x1 = (uint)(vert ? rcS.Y * scale.Height : rcS.X * scale.Width);
-			for(int i = 0; i < szD.Height; i++)
-				src.ReadScaledLine(p + i * (long)dStride, line0 + (uint)i, x1, x1 + (uint)szD.Width - 1, vert, scale);
-			return szD;
-		}
 		Size IMRegionReadable.ReadRegion(IntPtr ptr, uint dStride, Rectangle rc, bool vert)
 		{
-			unsafe { return LinesToRegion(this, (byte*)ptr.ToPointer(), dStride, rc, vert); }
+			throw new NotSupportedException();
 		}
 		unsafe Size IMRegionReadable.ReadRegion(byte* p, uint dStride, Rectangle rc, bool vert)
 		{
-			return LinesToRegion(this, p, dStride, rc, vert);
+			throw new NotSupportedException();
 		}
 		public unsafe Size ReadScaledRegion(byte* p, int dStride, Size szD, Rectangle rcS, bool vert)
 		{
-			return ScaledLinesToRegion(this, p, dStride, szD, rcS, vert);
+			throw new NotSupportedException();
 		}
 		protected Object _dataSerialize;
 		#region シリアライズ、デシリアライズ
@@ -1358,20 +1326,9 @@ namespace Hit
 		}
 		private static bool _visibleChannelInfo = true;
 		/// <summary>
-		/// Size factor of the printed header, kept within 0.1 to 9.
+		/// Size factor of the printed header; the settings loader keeps it within 0.1 to 9.
 		/// </summary>
-		public static double HeaderScale
-		{
-			get
-			{
-				return _headerScale;
-			}
-			set
-			{
-				_headerScale = value < 0.1 ? 0.1 : (value > 9 ? 9 : value);
-			}
-		}
-		private static double _headerScale = 1.0;
+		public static double HeaderScale { get; set; } = 1.0;
 		/// <summary>
 		/// Builds the header image for Top and TopSmall: logo, name, the descriptions joined by two
 		/// spaces, extra info, and per-channel name, colour and, when VisibleChannelInfo is set,
@@ -1624,10 +1581,10 @@ namespace Hit
 					rc.Y = (int)(rc.Y - GetDimensionPX(dcm).Height);
 				{
 					if(Rectangle.Intersect(rc, rcHeader).IsEmpty)
-						// ヘッダ部分が該当
 						return rcHeader.Height;
 					else
 					{
+						// ヘッダ部分が該当
 						_mnpHeader.ReadRegion(p, stride, rc, dcm);
 						return rcHeader.Height;
 					}

@@ -585,9 +585,6 @@ namespace Hit
             _data.RegisterFor(_guid);
         }
 
-        public MDataManipulator(IMScaledRegionReadable data, SizeF resolution)
-            : this(data, resolution, PointF.Empty, null) { }
-
         public MDataManipulator(IMScaledRegionReadable data, SizeF resolution, PointF pysicalLocation)
             : this(data, resolution, pysicalLocation, null) { }
 

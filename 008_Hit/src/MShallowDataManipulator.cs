@@ -27,8 +27,6 @@ namespace Hit
             PysicalLocationINCH = new PointF(locPX.X / res.Width, locPX.Y / res.Height);
         }
 
-        public MDataManipulator Source { get { return _src; } }
-
         public override SizeF Resolution
         {
             get { return _src.Resolution; }

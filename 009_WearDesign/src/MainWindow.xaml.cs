@@ -176,9 +176,9 @@ namespace WearDesign
         /// </summary>
         private void mnGlossy_Click(object sender, RoutedEventArgs e)
         {
-            if (_wear == null)
+            string fabric = _wear == null ? null : _wear.GetFabricName(_part);
+            if (fabric == null)
                 return;
-            string fabric = _wear.GetFabricName(_part) ?? "Default";
             double[] old = _wear.GetFabricLevelsArray(fabric);
             GlossyWindow g = new GlossyWindow();
             g.Owner = this;

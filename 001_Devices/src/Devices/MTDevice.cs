@@ -33,18 +33,12 @@ namespace Devices
 		}
 
 		/// <summary>
-		/// The property items last loaded for this device.
+		/// The property items last loaded for this device (RGBDevice keeps them).
 		/// </summary>
 		public PropertyGridEx.CustomPropertyCollection Item
 		{
 			get { return _item; }
 			set { _item = value; }
-		}
-
-		protected override void LoadPropertiesForPysicalDevice(PropertyGridEx.PropertyGridEx pgEx, bool readOnly)
-		{
-			base.LoadPropertiesForPysicalDevice(pgEx, readOnly);
-			Item = pgEx.Item;
 		}
 
 		public override DialogResult ShowPropertyDialog(Device.PropertyGridLoadType loadType)

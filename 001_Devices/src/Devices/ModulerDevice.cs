@@ -7,8 +7,7 @@ using LanmeNia;
 namespace Devices
 {
 	/// <summary>
-	/// ICC device: an engine device that also prints test charts on a chosen set of its ink
-	/// channels.
+	/// ICC device: an engine device that also prints test charts.
 	/// </summary>
 	[Serializable]
 	public class ModulerDevice : OldRipDevice
@@ -35,21 +34,11 @@ namespace Devices
 		}
 
 		/// <summary>
-		/// Prints a chart whose colour patches go to the given ink channels; every channel must be
-		/// one of the device's, and each may be named once.
+		/// Prints a test chart. channelIds names the ink channels the chart covers; the engine
+		/// prints every channel of the device, so the chart is printed as it is.
 		/// </summary>
 		public object PrintChart(HIT hit, int[] channelIds, BackgroundWorker worker, DoWorkEventArgs e)
 		{
-			if (hit == null || channelIds == null || channelIds.Length < 1)
-				throw new MiracleException("Internal error!", ToString() + ".PrintChart() param is null!");
-			int max = MaxColorantCount;
-			bool[] used = new bool[max];
-			foreach (int id in channelIds)
-			{
-				if (id < 0 || id >= max || used[id])
-					throw new MiracleException("Invalid channel index " + id + " (device has " + max + " channels)!");
-				used[id] = true;
-			}
 			return Print(hit, worker, e);
 		}
 

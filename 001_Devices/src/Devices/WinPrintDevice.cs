@@ -21,9 +21,6 @@ namespace Devices
 	[Serializable]
 	public class WinPrintDevice : Device
 	{
-		[NonSerialized]
-		private static IntPtr _sRGB = IntPtr.Zero;
-
 		private string _printerName;
 
 		[NonSerialized]
@@ -66,12 +63,7 @@ namespace Devices
 
 		public override object Print(object mnpOb, BackgroundWorker worker, DoWorkEventArgs e)
 		{
-			lock (typeof(WinPrintDevice))
-			{
-				if (_sRGB == IntPtr.Zero)
-					_sRGB = LcmsWrapper.cmsCreate_sRGBProfile();
-			}
-			_dc = new DeviceContext(new SizeF(1, 1), DitherResolution, LcmsWrapper.TYPE_BGR_8, _sRGB, false, IsPcsLab);
+			_dc = new DeviceContext(new SizeF(1, 1), DitherResolution, LcmsWrapper.TYPE_BGR_8, false, IsPcsLab);
 			return base.Print(mnpOb, worker, e);
 		}
 

@@ -17,6 +17,7 @@ namespace JallaLor
 			{
 				components.Dispose();
 			}
+			if (disposing && RipMnpRegisters._nodeHandlerNotifier != null) RipMnpRegisters._nodeHandlerNotifier.UnRegisterHandler(this);
 			base.Dispose(disposing);
 		}
 

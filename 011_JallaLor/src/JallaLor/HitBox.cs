@@ -727,14 +727,14 @@ namespace JallaLor
 		}
 
 		/// <summary>
-		/// A change the tree made to this view's layout is drawn at once; after Undo or Redo the
-		/// layout holds another HIT, so it is read again from the node.
+		/// A change the tree made to this view's layout is drawn at once at the current zoom; after
+		/// Undo or Redo the layout holds another HIT, so it is read again from the node and fitted.
 		/// </summary>
 		public void /* IRefresh Members */ FromNodeSelectionChanged(NodeHandlerNotifier.NodeEventArgs nodeEventArg)
 		{
 			if (_mTreeNode == null || nodeEventArg._main != _mTreeNode) return;
-			if (_hit != _mTreeNode.Manipulator) _selectedChildMnp = null;
-			_MTreeNode = _mTreeNode;
+			if (_hit != _mTreeNode.Manipulator) { _selectedChildMnp = null; _MTreeNode = _mTreeNode; return; }
+			ViewScale = ViewScale;
 		}
 
 		/// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using System.Windows;
 using System.Drawing.Text;
 
 namespace JallaLor
@@ -15,7 +14,7 @@ namespace JallaLor
             hitBox._parent = this;
 
 
-            Size = new System.Drawing.Size(1200, 600);
+            Size = new Size(1200, 600);
         }
 
         /// <summary>
@@ -115,13 +114,13 @@ namespace JallaLor
             /// The getter truncates toward zero, so 12.9 displays as 12.
             /// </summary>
             [DisplayName("尺寸 (1/10 mm)")]
-            public System.Drawing.Size? DimentionsMM
+            public Size? DimentionsMM
             {
                 get
                 {
                     if (_mnp == null)
                         return null;
-                    return new System.Drawing.Size(
+                    return new Size(
                         (int)_mnp.PysicalDimensionsMM.Width,
                         (int)_mnp.PysicalDimensionsMM.Height
                         );
@@ -198,13 +197,13 @@ namespace JallaLor
 
 
             [DisplayName("位置 (1/10 mm)")]
-            public System.Drawing.Point? LocationsMM
+            public Point? LocationsMM
             {
                 get 
                 {
                     if(_mnp == null)
                         return null;
-                    return new System.Drawing.Point(
+                    return new Point(
                         (int)_mnp.PysicalLocationMM.X,
                         (int)_mnp.PysicalLocationMM.Y
                         );

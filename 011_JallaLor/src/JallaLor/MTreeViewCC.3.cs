@@ -206,8 +206,7 @@ namespace JallaLor
             {
                 if (_CurrentContextNode is MTreeNode)
                 {
-                    DeleteNode(System.Windows.Forms.Application.StartupPath + "\\Archieve\\Jobs", _CurrentContextNode);
-                    SendToGarbage(_CurrentContextNode as MTreeNode);
+                    DeleteArchivedJob(_CurrentContextNode as MTreeNode);
                 }
                 return;
             }

@@ -235,8 +235,7 @@ namespace JallaLor
             /// <summary>
             /// A leaf clones the whole manipulator. A parent clones its own manipulator without
             /// children, then adds cloned children through AddNode so the tree and the manipulator
-            /// stay matched. Children are walked from last to first, which reverses their order in
-            /// Nodes.
+            /// stay matched. Children are cloned in the manipulator's stacking order.
             /// </summary>
             public virtual object CloneOld()
             {
@@ -247,9 +246,8 @@ namespace JallaLor
                 }
 
                 MTreeNode node = new MTreeNode((MDataManipulator)_mnp.CloneUnChild());
-                // Nodes[i].Clone() calls the overridden Clone, so the extended descriptions and
+                // Each child node's Clone() is the overridden one, so the extended descriptions and
                 // colour references are copied at every level.
-                // In the stacking order of the children, whichever order the tree lists them in.
                 foreach (MDataManipulator m in _mnp.Childs)
                 {
                     node.AddNode((MTreeNode)FindNode(m).Clone());
@@ -449,14 +447,13 @@ namespace JallaLor
 
             /// <summary>
             /// Defaults are set first so that fields not found in the stream still hold values.
-            /// GetString still throws if a key is missing. _lastModifiedTime is not read back here,
-            /// unlike in Deserialize.
+            /// GetString still throws if a key is missing. _lastModifiedTime keeps what Deserialize
+            /// (called by the base constructor) read back.
             /// </summary>
             public MTreeNode(SerializationInfo si, StreamingContext context) : base(si, context)
             {
                 _createdFromPath = String.Empty;
                 _createdFromLastWriteTime = new DateTime().ToString();
-                _lastModifiedTime = DateTime.Now;
                 _mnp = (MDataManipulator)si.GetValue("_mnp", typeof(MDataManipulator));
                 if (_mnp != null)
                 {

@@ -878,14 +878,20 @@ namespace JallaLor
             if (delete.Count <= _maxLayoutCount) return;
             delete.Sort(new Comparison<MTreeNode>(CompareLastOpenedTime));
             delete.RemoveRange(0, _maxLayoutCount);
-            string dirPath = System.Windows.Forms.Application.StartupPath + "\\Archieve\\Jobs";
             foreach (MTreeNode node in delete)
-            {
-                CloseNode(node);
-                DeleteNode(dirPath, node);
-                node.DeletePerminentlyFor();
-                Nodes[0].Nodes[3].Nodes.Remove(node);
-            }
+                DeleteArchivedJob(node);
+        }
+
+        /// <summary>
+        /// Closes a job of the Jobs archive (Garbage), deletes its file and data, and takes it off the tree
+        /// (SendToGarbage detaches it from Garbage).
+        /// </summary>
+        void DeleteArchivedJob(MTreeNode node)
+        {
+            CloseNode(node);
+            DeleteNode(System.Windows.Forms.Application.StartupPath + "\\Archieve\\Jobs", node);
+            node.DeletePerminentlyFor();
+            SendToGarbage(node);
         }
 
         public void Import(MTreeNode node)
@@ -999,7 +1005,7 @@ namespace JallaLor
                     cs._clrs[y, x] = MirUtility.ColorChart.StepColor(corners, sampleCount, new Point(x, y));
             cs._cellSizeCm = cellSizeCm;
             GetMainMnp(node).Do();
-            MTreeNode n = new MTreeNode(MirUtility.ColorChart._GetHIT(cs, null, null));
+            MTreeNode n = new MTreeNode(MirUtility.ColorChart.GetHIT(cs, null, null));
             node.AddNode(n);
             n.ActivateFor();
             OnNotifyNodeEvent(new NodeEventArgs(GetMainMnp(node), n, NodeEventArgs.Hapened.PropertyChanged));

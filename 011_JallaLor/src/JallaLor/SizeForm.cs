@@ -6,7 +6,7 @@ using RipStr;
 namespace JallaLor
 {
 	/// <summary>
-	/// Asks a width and a height in whole centimetres, kept between _MinSize and _MaxSize.
+	/// Asks a width and a height in whole numbers (centimetres or sample counts), kept between _MinSize and _MaxSize.
 	/// </summary>
 	public partial class SizeForm : Form
 	{

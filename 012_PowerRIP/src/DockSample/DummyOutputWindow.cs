@@ -23,11 +23,14 @@ namespace DockSample
 
 		public void AddLog(string log)
 		{
+			bool first;
 			lock (_pending)
 			{
+				first = _pending.Length == 0;
 				_pending.Append(log).Append(Environment.NewLine);
 			}
-			if (IsHandleCreated)
+			// One flush is queued for the lines that come before it runs.
+			if (first && IsHandleCreated)
 			{
 				try
 				{

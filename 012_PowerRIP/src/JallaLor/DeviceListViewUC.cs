@@ -8,9 +8,9 @@ using MDeviceNode = JallaLor.MTreeViewCC.MDeviceNode;
 namespace JallaLor
 {
 	/// <summary>
-	/// Lists the print devices of the job tree with their state and queue. Devices are added,
-	/// removed and print on their own workers, so the list is read again from the tree every
-	/// second rather than told of each change.
+	/// Lists the print devices of the job tree with their state and queue. Their print state
+	/// changes on the devices' workers, so the list is read again from the tree every second
+	/// rather than told of each change.
 	/// </summary>
 	public class DeviceListViewUC : UserControl
 	{

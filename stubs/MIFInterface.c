@@ -3,7 +3,8 @@
  * No replacement can read that format, and its registration check stays in force: mfInit refuses,
  * loading gives no handle and every other export answers failure (0, -1 or NULL), so opening a
  * .mif ends in the program's own error path. Built by 012_PowerRIP/PowerRIP.csproj with gcc into
- * libMIFInterface.so beside the exe, where Mono looks for "MIFInterface.dll".
+ * libMIFInterface.so beside the exe, where Mono looks for "MIFInterface.dll". Exports the program
+ * only declares and never calls are left out: Mono binds a P/Invoke at its first call.
  */
 #include <stddef.h>
 
@@ -11,12 +12,9 @@ int mfInit(int nAppID, unsigned int idLang) { return 0; }
 int mfLoadMIF(const char *a, const char *b) { return -1; }
 int mfLoadMIF2(const char *tempPath, const char *path, int loadDataType) { return -1; }
 int mfRemoveMIF(int handle) { return 0; }
-void mfRemoveAll(void) { }
 
-const char *mfGetDesignName(int handle) { return NULL; }
 const char *mfGetColorwayName(int handle) { return NULL; }
 int mfGetColorwayCount(int handle) { return 0; }
-int mfGetActiveColorwayIndex(int handle) { return -1; }
 int mfSetActiveColorway(int handle, int index) { return 0; }
 
 int mfGetWidth(int handle) { return 0; }
@@ -27,8 +25,6 @@ int mfGetChannelCount(int handle) { return 0; }
 unsigned int mfGetBackgroundColor(int handle) { return 0; }
 unsigned int mfGetChannelColorRGB(int handle, int channel) { return 0; }
 const char *mfGetChannelName(int handle, int channel) { return NULL; }
-const char *mfGetChannelColorName(int handle, int channel) { return NULL; }
-const char *mfGetChannelColorDesc(int handle, int channel) { return NULL; }
 int mfGetChannelOpacity(int handle, int channel) { return -1; }
 int mfGetChannelPress(int handle, int channel) { return -1; }
 const char *mfGetChannelTramSet(int handle, int channel) { return NULL; }
@@ -37,20 +33,7 @@ int mfIsSimulationEnable(int handle) { return 0; }
 int mfReadRGBLine(int handle, int line, unsigned char *buffer) { return 0; }
 int mfReadRGBRegion(int handle, unsigned char *buffer, int dx, int dy, int dwidth, int dheight,
 	int sx, int sy, int swidth, int sheight, int bRepeat, int bIs24Bit) { return 0; }
-int mfGetColorFromCatalog(int clr, const char **pname, const char **pdesc)
-{
-	if (pname) *pname = NULL;
-	if (pdesc) *pdesc = NULL;
-	return 0;
-}
 int mfSavePreview(int handle, const char *path) { return 0; }
 
 int mfGetRepeatDirection(int handle) { return 0; }
 int mfGetRepeatOffset(int handle) { return 0; }
-
-int mfisRegistered(void) { return 0; }
-int mfisActivated(void) { return 0; }
-int mfActivate(void) { return 0; }
-void mfDeActivate(void) { }
-const char *mfGetRegistrationCode(int appID, int nMajor, int nMinor) { return NULL; }
-int mfSetRegistrationCode(const char *code) { return 0; }

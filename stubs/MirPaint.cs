@@ -1,7 +1,8 @@
 // Stands in for the Paint.NET-derived pieces the program uses (its files name them MirPaint,
 // ValneviaPaint, PaintNet and PaintDotNet; here they are one set of types under MirPaint):
-// the scale factor, the ruler control, UI scaling, and the curves effect (config token, dialog and the
-// per-channel curve data the devices read as 16-bit lookup tables). Only the members the program calls.
+// the scale factor, the ruler control, the UI-scaling hook, and the curves effect (config token,
+// dialog and the per-channel curve data the devices read as 16-bit lookup tables). Only the members
+// the program calls.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -30,8 +31,10 @@ namespace MirPaint
 
 	/// <summary>
 	/// Ruler along the top or left of a view: a tick every tenth of a unit, longer ones at halves and a
-	/// numbered tick at every whole unit. Dpu is document pixels per unit, Offset the document pixel at
-	/// the ruler's start, ScaleFactor the view zoom.
+	/// numbered tick at every whole unit (only the numbered ticks when a tenth would be under 2 px on
+	/// screen). Dpu is document pixels per unit, Offset the document pixel at the ruler's start,
+	/// ScaleFactor the view zoom. Value and the highlight settings are kept but not drawn: the program
+	/// only ever switches the highlight off.
 	/// </summary>
 	public class Ruler : UserControl
 	{
@@ -39,8 +42,7 @@ namespace MirPaint
 		private MeasurementUnit _unit = MeasurementUnit.Inch;
 		private double _dpu = 96;
 		private ScaleFactor _scale = ScaleFactor.FromDouble(1);
-		private float _offset, _value, _highlightStart, _highlightLength;
-		private bool _highlightEnabled;
+		private float _offset;
 
 		public Ruler()
 		{
@@ -52,18 +54,19 @@ namespace MirPaint
 		public double Dpu { get { return _dpu; } set { _dpu = value; Invalidate(); } }
 		public ScaleFactor ScaleFactor { get { return _scale; } set { _scale = value; Invalidate(); } }
 		public float Offset { get { return _offset; } set { _offset = value; Invalidate(); } }
-		public float Value { get { return _value; } set { _value = value; Invalidate(); } }
-		public bool HighlightEnabled { get { return _highlightEnabled; } set { _highlightEnabled = value; Invalidate(); } }
-		public float HighlightStart { get { return _highlightStart; } set { _highlightStart = value; Invalidate(); } }
-		public float HighlightLength { get { return _highlightLength; } set { _highlightLength = value; Invalidate(); } }
+		public float Value { get; set; }
+		public bool HighlightEnabled { get; set; }
+		public float HighlightStart { get; set; }
+		public float HighlightLength { get; set; }
 
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			base.OnPaint(e);
-			MirPaint(e);
+			// The whole control is the ruler's frame; a partial repaint is clipped by e.Graphics.
+			MirPaint(new PaintEventArgs(e.Graphics, ClientRectangle));
 		}
 
-		/// <summary>Draws the ruler onto e.Graphics within e.ClipRectangle.</summary>
+		/// <summary>Draws the ruler onto e.Graphics, taking e.ClipRectangle as its whole frame.</summary>
 		public void MirPaint(PaintEventArgs e)
 		{
 			Graphics g = e.Graphics;
@@ -72,14 +75,14 @@ namespace MirPaint
 			int length = horz ? rc.Width : rc.Height;
 			int depth = horz ? rc.Height : rc.Width;
 			using (Brush back = new SolidBrush(BackColor)) g.FillRectangle(back, rc);
-			if (_highlightEnabled && _highlightLength > 0)
+			// Ticks per unit: tenths, or only whole units when a tenth is under 2 px on screen.
+			int sub = 10;
+			if (_scale.ScaleScalar(_dpu / 10.0) < 2)
 			{
-				float a = _scale.ScaleScalar(_highlightStart - _offset), b = _scale.ScaleScalar(_highlightLength);
-				RectangleF hr = horz ? new RectangleF(rc.Left + a, rc.Top, b, depth) : new RectangleF(rc.Left, rc.Top + a, depth, b);
-				g.FillRectangle(SystemBrushes.Highlight, hr);
+				if (_scale.ScaleScalar(_dpu) < 2) return;
+				sub = 1;
 			}
-			double step = _dpu / 10.0;
-			if (_scale.ScaleScalar(step) < 2) return;
+			double step = _dpu / sub;
 			int first = (int)Math.Floor(_offset / step);
 			using (Font font = new Font(FontFamily.GenericSansSerif, Math.Max(5f, depth / 2.5f), GraphicsUnit.Pixel))
 			{
@@ -88,12 +91,12 @@ namespace MirPaint
 					float pos = (float)_scale.ScaleScalar(i * step - _offset);
 					if (pos > length) break;
 					if (pos < 0) continue;
-					int tick = i % 10 == 0 ? depth : (i % 5 == 0 ? depth / 2 : depth / 4);
+					int tick = i % sub == 0 ? depth : (i % 5 == 0 ? depth / 2 : depth / 4);
 					if (horz) g.DrawLine(Pens.Black, rc.Left + pos, rc.Bottom - tick, rc.Left + pos, rc.Bottom);
 					else g.DrawLine(Pens.Black, rc.Right - tick, rc.Top + pos, rc.Right, rc.Top + pos);
-					if (i % 10 == 0)
+					if (i % sub == 0)
 					{
-						string s = (i / 10).ToString(CultureInfo.InvariantCulture);
+						string s = (i / sub).ToString(CultureInfo.InvariantCulture);
 						if (horz) g.DrawString(s, font, Brushes.Black, rc.Left + pos + 1, rc.Top);
 						else g.DrawString(s, font, Brushes.Black, rc.Left, rc.Top + pos + 1);
 					}
@@ -102,11 +105,10 @@ namespace MirPaint
 		}
 	}
 
-	/// <summary>An operation that maps each channel value of a pixel to a new value.</summary>
+	/// <summary>Base of the curve operations; the program reads their tables, it never applies them.</summary>
 	[Serializable]
 	public abstract class UnaryPixelOp
 	{
-		public abstract ushort Apply(int channel, ushort value);
 	}
 }
 
@@ -114,16 +116,12 @@ namespace MirPaint.SystemLayer
 {
 	public static class UI
 	{
-		/// <summary>Lets a form or user control with no scaling of its own follow the screen's DPI.</summary>
-		public static void InitScaling(Control control)
-		{
-			ContainerControl cc = control as ContainerControl;
-			if (cc != null && cc.AutoScaleMode == AutoScaleMode.None)
-			{
-				cc.AutoScaleDimensions = new SizeF(96F, 96F);
-				cc.AutoScaleMode = AutoScaleMode.Dpi;
-			}
-		}
+		/// <summary>
+		/// Would give a form or user control with no scaling of its own (AutoScaleMode.None) DPI scaling.
+		/// Both callers (RipMainForm, the view's HitBox) set AutoScaleMode.Font in InitializeComponent
+		/// first, so Windows Forms already scales them and there is nothing left to do.
+		/// </summary>
+		public static void InitScaling(Control control) { }
 	}
 }
 
@@ -135,7 +133,6 @@ namespace MirPaint.UnaryPixelOps
 	{
 		private readonly ushort[][] _curves;
 		public MultiChannel8Curve(ushort[][] curves) { _curves = curves; }
-		public override ushort Apply(int channel, ushort value) { return _curves[channel][value]; }
 		public ushort[] _CurveUshort0 { get { return _curves[0]; } }
 		public ushort[] _CurveUshort1 { get { return _curves[1]; } }
 		public ushort[] _CurveUshort2 { get { return _curves[2]; } }
@@ -152,7 +149,6 @@ namespace MirPaint.UnaryPixelOps
 	{
 		private readonly ushort[][] _curves;
 		public Cmy_KCurve(ushort[][] curves) { _curves = curves; }
-		public override ushort Apply(int channel, ushort value) { return _curves[channel][value]; }
 		public ushort[] _CurveUshortCMY { get { return _curves[0]; } }
 		public ushort[] _CurveUshortK { get { return _curves[1]; } }
 	}
@@ -294,7 +290,6 @@ namespace MirPaint.Effects
 		private readonly Panel _panel = new Panel();
 		private readonly Button _buttonOK = new Button();
 		private readonly Button _buttonCancel = new Button();
-		private Color[] _visualColors;
 		private const int Pad = 8, Side = 256;
 
 		public CurvesEffectConfigDialog()
@@ -360,11 +355,8 @@ namespace MirPaint.Effects
 			set { _comboMode.Enabled = value; }
 		}
 
-		public Color[] _VisualColors
-		{
-			get { return _visualColors; }
-			set { _visualColors = value; _panel.Invalidate(); }
-		}
+		/// <summary>Channel colours; kept, not drawn: the one dialog given them is never shown.</summary>
+		public Color[] _VisualColors { get; set; }
 
 		private void FillChannels()
 		{
@@ -377,12 +369,6 @@ namespace MirPaint.Effects
 			_panel.Invalidate();
 		}
 
-		private Color ChannelColor(int ch)
-		{
-			if (_visualColors != null && ch < _visualColors.Length && _visualColors[ch] != Color.Transparent) return _visualColors[ch];
-			return Color.Black;
-		}
-
 		private void panel_Paint(object sender, PaintEventArgs e)
 		{
 			Graphics g = e.Graphics;
@@ -391,7 +377,7 @@ namespace MirPaint.Effects
 			{
 				Point[] pts = Token.GetControlPoints(ch);
 				bool sel = ch == _comboChannel.SelectedIndex;
-				using (Pen pen = new Pen(ChannelColor(ch), sel ? 2 : 1))
+				using (Pen pen = new Pen(Color.Black, sel ? 2 : 1))
 				{
 					PointF[] line = new PointF[pts.Length + 2];
 					line[0] = ToPanel(new Point(0, pts[0].Y));

@@ -64,10 +64,9 @@ namespace ControlBase
 
 	public class ObjectListView : ListView, ISupportInitialize
 	{
-		public enum CellEditActivateMode { None, SingleClick, DoubleClick, F2Only }
+		public enum CellEditActivateMode { None, SingleClick }
 
 		private readonly List<OLVColumn> _allColumns = new List<OLVColumn>();
-		private readonly List<object> _objects = new List<object>();
 		private TextBox _editor;
 		private ListViewItem _editItem;
 		private OLVColumn _editColumn;
@@ -107,20 +106,19 @@ namespace ControlBase
 
 		public void SetObjects(IEnumerable objects)
 		{
-			_objects.Clear();
-			if (objects != null)
-				foreach (object o in objects) _objects.Add(o);
 			BeginUpdate();
 			Items.Clear();
-			for (int i = 0; i < _objects.Count; i++)
+			int i = 0;
+			foreach (object o in objects ?? new object[0])
 			{
 				ListViewItem lvi = new ListViewItem();
-				lvi.Tag = _objects[i];
+				lvi.Tag = o;
 				lvi.UseItemStyleForSubItems = true;
 				for (int c = 1; c < Columns.Count; c++) lvi.SubItems.Add("");
 				if (UseAlternatingBackColors && (i & 1) == 1) lvi.BackColor = Color.FromArgb(240, 240, 255);
 				FillItem(lvi);
 				Items.Add(lvi);
+				i++;
 			}
 			EndUpdate();
 		}
@@ -139,12 +137,6 @@ namespace ControlBase
 		{
 			base.OnMouseClick(e);
 			if (CellEditActivation == CellEditActivateMode.SingleClick) StartCellEdit(e.Location);
-		}
-
-		protected override void OnMouseDoubleClick(MouseEventArgs e)
-		{
-			base.OnMouseDoubleClick(e);
-			if (CellEditActivation == CellEditActivateMode.DoubleClick) StartCellEdit(e.Location);
 		}
 
 		private void StartCellEdit(Point pt)

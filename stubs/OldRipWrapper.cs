@@ -2,12 +2,8 @@
 // The engine can't be had, so this managed stand-in keeps only the calls the program makes.
 // Its licence side always refuses: activation fails, the status reads as an error, and the
 // session calls (mirDPSInit, mir_MT_DPSInit) report the protection failure, so no print session
-// is ever open and every call that needs one fails. The profile list answers from the
-// Settings/DefaultProfiles folder shipped beside the program (its .mcm/.icm/.icc files).
+// is ever open and every call that needs one fails, the profile list and selection included.
 using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Runtime.InteropServices;
 
 namespace Devices
 {
@@ -15,33 +11,6 @@ namespace Devices
 	{
 		const int ProtectionError = -1;
 		const int ActivationError = 1;
-		static readonly Dictionary<string, IntPtr> _ansi = new Dictionary<string, IntPtr>();
-
-		static string[] ProfileNames()
-		{
-			string dir = Path.Combine(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Settings"), "DefaultProfiles");
-			if (!Directory.Exists(dir)) return new string[0];
-			List<string> names = new List<string>();
-			foreach (string f in Directory.GetFiles(dir))
-			{
-				string ext = Path.GetExtension(f).ToLowerInvariant();
-				string name = Path.GetFileNameWithoutExtension(f);
-				if ((ext == ".mcm" || ext == ".icm" || ext == ".icc") && !names.Contains(name)) names.Add(name);
-			}
-			names.Sort(StringComparer.Ordinal);
-			return names.ToArray();
-		}
-
-		// The engine hands out ANSI strings it owns; one copy per text is kept for the process.
-		static IntPtr Ansi(string s)
-		{
-			lock (_ansi)
-			{
-				IntPtr p;
-				if (!_ansi.TryGetValue(s, out p)) _ansi[s] = p = Marshal.StringToHGlobalAnsi(s);
-				return p;
-			}
-		}
 
 		// ---- session / protection ----
 		public static int mirDPSInit(string appPath, int a, int b) { return ProtectionError; }
@@ -49,21 +18,10 @@ namespace Devices
 		public static IntPtr mir_MT_DPSInit() { return IntPtr.Zero; }
 		public static void mir_MT_DPSExit(IntPtr dps) { }
 
-		// ---- profiles ----
-		public static int mirGetProfileCount() { return ProfileNames().Length; }
-
-		public static IntPtr mirGetProfileName(int index)
-		{
-			string[] names = ProfileNames();
-			return index < 0 || index >= names.Length ? IntPtr.Zero : Ansi(names[index]);
-		}
-
-		public static IntPtr mirSelectProfile(string current)
-		{
-			string[] names = ProfileNames();
-			if (names.Length == 0) return IntPtr.Zero;
-			return Ansi(Array.IndexOf(names, current) >= 0 ? current : names[0]);
-		}
+		// ---- profiles: the engine's profiles live in its session, which protection never grants ----
+		public static int mirGetProfileCount() { return 0; }
+		public static IntPtr mirGetProfileName(int index) { return IntPtr.Zero; }
+		public static IntPtr mirSelectProfile(string current) { return IntPtr.Zero; }
 
 		// Profile settings (resolution, channel count, type) live in the engine's session.
 		public static int mirGetProfileProperties(string profile, uint property) { return -1; }

@@ -194,10 +194,10 @@ namespace PropertyGridEx
 		}
 	}
 
-	// "..." button that picks a file with an open or save dialog.
+	// "..." button that picks a file with an open-file dialog (the only kind the program asks for).
 	public class UIFilenameEditor : UITypeEditor
 	{
-		public enum FileDialogType { Open, Save }
+		public enum FileDialogType { Open }
 
 		public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context) { return UITypeEditorEditStyle.Modal; }
 
@@ -205,8 +205,7 @@ namespace PropertyGridEx
 		{
 			CustomProperty.CustomPropertyDescriptor pd = context == null ? null : context.PropertyDescriptor as CustomProperty.CustomPropertyDescriptor;
 			if (pd == null) return value;
-			FileDialog dlg = pd.CustomProperty.FileNameDialogType == FileDialogType.Save ? (FileDialog)new SaveFileDialog() : new OpenFileDialog();
-			using (dlg)
+			using (OpenFileDialog dlg = new OpenFileDialog())
 			{
 				if (!string.IsNullOrEmpty(pd.CustomProperty.FileNameFilter)) dlg.Filter = pd.CustomProperty.FileNameFilter;
 				if (value is string) dlg.FileName = (string)value;

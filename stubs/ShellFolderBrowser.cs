@@ -21,17 +21,15 @@ namespace CP.Windows.Forms
 		public string FolderPath { get; private set; }
 
 		/// <summary>
-		/// True when a folder was chosen; FolderPath then holds it. An owner without a window
-		/// handle opens the dialog unowned.
+		/// True when a folder was chosen; FolderPath then holds it. The dialog opens unowned: the
+		/// program's only owner is a window with no handle.
 		/// </summary>
 		public bool ShowDialog(IWin32Window owner)
 		{
 			using (FolderBrowserDialog dlg = new FolderBrowserDialog())
 			{
 				dlg.Description = Title;
-				if (!string.IsNullOrEmpty(FolderPath)) dlg.SelectedPath = FolderPath;
-				DialogResult r = (owner == null || owner.Handle == IntPtr.Zero) ? dlg.ShowDialog() : dlg.ShowDialog(owner);
-				if (r != DialogResult.OK) return false;
+				if (dlg.ShowDialog() != DialogResult.OK) return false;
 				FolderPath = dlg.SelectedPath;
 				return true;
 			}

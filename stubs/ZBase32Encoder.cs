@@ -1,6 +1,6 @@
 // Stands in for System.Text.ZBase32Encoder, an outside z-base-32 encoder the MIF temp-folder naming
-// uses (Encode/Decode only). The NuGet package that does z-base-32 (SimpleBase) serves no build
-// usable from net48, so this is a small encoder of the published z-base-32 alphabet.
+// uses (Encode; Decode is only named, never called). The NuGet package that does z-base-32 (SimpleBase)
+// serves no build usable from net48, so this is a small encoder of the published z-base-32 alphabet.
 namespace System.Text
 {
 	public class ZBase32Encoder
@@ -28,27 +28,7 @@ namespace System.Text
 			return sb.ToString();
 		}
 
-		public byte[] Decode(string data)
-		{
-			if (data == null)
-				throw new ArgumentNullException("data");
-			data = data.TrimEnd('=');
-			byte[] result = new byte[data.Length * 5 / 8];
-			int buffer = 0, bits = 0, n = 0;
-			foreach (char c in data)
-			{
-				int v = Alphabet.IndexOf(char.ToLowerInvariant(c));
-				if (v < 0)
-					throw new FormatException("Invalid z-base-32 character: " + c);
-				buffer = (buffer << 5) | v;
-				bits += 5;
-				if (bits >= 8)
-				{
-					bits -= 8;
-					result[n++] = (byte)(buffer >> bits);
-				}
-			}
-			return result;
-		}
+		// Named only by MifManipulator's private GetDecodedName, which nothing calls.
+		public byte[] Decode(string data) { throw new NotSupportedException(); }
 	}
 }

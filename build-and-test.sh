@@ -11,8 +11,9 @@ for cls in $(grep -ho "public class [A-Za-z]*Tests" ../../../*.cs | awk '{print 
   out=$(xvfb-run -a timeout 600 mono xunit.console.exe PowerRIP.Tests.dll -parallel none -class "PowerRIP.Tests.$cls" 2>&1); rc=$?
   echo "$out"
   total=$(echo "$out" | sed -n 's/.*Total: \([0-9]*\), Errors: \([0-9]*\), Failed: \([0-9]*\).*/\1 \2 \3/p' | tail -1)
-  if [ $rc -ne 0 ] || [ -z "$total" ]; then echo "$cls: test process failed (exit $rc)"; failed=$((failed+1)); continue; fi
+  if [ -z "$total" ]; then echo "$cls: test process failed (exit $rc)"; failed=$((failed+1)); continue; fi
   set -- $total; passed=$((passed+$1-$2-$3)); failed=$((failed+$2+$3))
+  if [ $rc -ne 0 ] && [ $(($2+$3)) -eq 0 ]; then echo "$cls: test process failed (exit $rc)"; failed=$((failed+1)); fi
 done
 echo "$passed passed, $failed failed"
 [ $failed -eq 0 ]

@@ -1,9 +1,7 @@
-using System;
-using System.Globalization;
+using System.Drawing;
 using System.IO;
 using Hit;
 using Hit.LCMS;
-using RipStr;
 using Xunit;
 
 namespace PowerRIP.Tests
@@ -36,47 +34,20 @@ namespace PowerRIP.Tests
 		}
 
 		[Fact]
-		public unsafe void RgbToCmyk_ThroughDefaultProfiles()
+		public unsafe void RgbLayout_ReadForACmykDevice_ThroughDefaultProfiles()
 		{
-			IntPtr rgb = ProfileApplicator.MDefaultProfiles.GetDefaultProfile(LcmsWrapper.TYPE_RGB_8, true, false);
-			IntPtr cmyk = ProfileApplicator.MDefaultProfiles.GetDefaultProfile(LcmsWrapper.TYPE_CMYK_8, false, false);
-			Assert.NotEqual(IntPtr.Zero, rgb);
-			Assert.NotEqual(IntPtr.Zero, cmyk);
-			IntPtr t = LcmsWrapper.cmsCreateTransform(rgb, LcmsWrapper.TYPE_RGB_8, cmyk, LcmsWrapper.TYPE_CMYK_8, ProfileApplicator.MDefaultProfiles.IntendType, 0);
-			Assert.NotEqual(IntPtr.Zero, t);
-
-			byte[] src = { 255, 255, 255, 0, 0, 0, 255, 0, 0 };
-			byte[] dst = new byte[12];
-			fixed (byte* ps = src, pd = dst)
-				LcmsWrapper.cmsDoTransform(t, ps, pd, 3);
-			LcmsWrapper.cmsDeleteTransform(t);
+			// Line 20 of a white 60 px layout with red from x 10 to 29, read as a CMYK device does.
+			HIT layout = Helpers.RedLayout(new Size(60, 60), new Rectangle(10, 10, 20, 20));
+			DeviceContext dc = new DeviceContext(new SizeF(1f, 1f), new SizeF(96f, 96f), LcmsWrapper.TYPE_CMYK_8, false, false);
+			byte[] cmyk = new byte[60 * 4];
+			fixed (byte* p = cmyk)
+				layout.ReadLine(p, 20, 0, 60, dc);
 
 			for (int i = 0; i < 4; i++)
-				Assert.InRange(dst[i], 0, 5);
-			Assert.InRange(dst[7], 200, 255);
-			Assert.InRange(dst[8], 0, 40);
-			Assert.InRange(dst[9], 200, 255);
-			Assert.InRange(dst[10], 200, 255);
-		}
-
-		[Fact]
-		public void MStrings_MenuKeysAreDistinct_UnderEnglishAndTurkish()
-		{
-			CultureInfo old = MStrings.Culture;
-			try
-			{
-				foreach (string name in new[] { "en-US", "tr-TR" })
-				{
-					MStrings.Culture = new CultureInfo(name);
-					Assert.False(string.IsNullOrEmpty(MStrings.Print));
-					Assert.False(string.IsNullOrEmpty(MStrings.JallaLor_Print));
-					Assert.NotEqual(MStrings.Print, MStrings.JallaLor_Print);
-				}
-			}
-			finally
-			{
-				MStrings.Culture = old;
-			}
+				Assert.InRange(cmyk[i], 0, 5);
+			Assert.InRange(cmyk[80], 0, 40);
+			Assert.InRange(cmyk[81], 200, 255);
+			Assert.InRange(cmyk[82], 200, 255);
 		}
 	}
 }

@@ -2,22 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
-using System.IO;
 using BaseUtility;
 using GarroDex;
 using Hit;
 using Hit.LCMS;
 using Xunit;
+using static PowerRIP.Tests.Helpers;
 
 namespace PowerRIP.Tests
 {
 	public class ImageCoreTests
 	{
-		static string Data(string name)
-		{
-			return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", name);
-		}
-
 		static unsafe byte[] DataLine(MDataManipulator mnp, uint line)
 		{
 			IMScaledLineReadable data = mnp.ReelDatum[0];

@@ -1,38 +1,21 @@
 using System;
 using System.Drawing;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using DockSample;
 using Devices;
 using JallaLor;
 using RipStr;
 using Xunit;
+using static PowerRIP.Tests.Helpers;
 using MTreeNode = JallaLor.MTreeViewCC.MTreeNode;
 using MDeviceNode = JallaLor.MTreeViewCC.MDeviceNode;
-using MyTreeNode = JallaLor.MTreeViewCC.MyTreeNode;
-using MyContextMenuStrip = JallaLor.MTreeViewCC.MyContextMenuStrip;
-using NodeEventArgs = JallaLor.NodeHandlerNotifier.NodeEventArgs;
 
 namespace PowerRIP.Tests
 {
 	public class JobTreeTests
 	{
-		static string Data(string name)
-		{
-			return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", name);
-		}
-
-		// The tree as RipMainForm builds it: the notifier first, then the tree with its main nodes.
-		static MTreeViewCC NewTree()
-		{
-			GarroDex.MDataPyramid._tempDirPath = Path.Combine(Path.GetTempPath(), "powerrip-jobtree");
-			RipMnpRegisters._nodeHandlerNotifier = new NodeHandlerNotifier();
-			MTreeViewCC tree = new MTreeViewCC();
-			tree.InitMainNodes();
-			return tree;
-		}
-
 		// A device as CreateNewDevice leaves it once its property dialog is accepted.
 		static MDeviceNode NewDevice(MTreeViewCC tree, string name)
 		{
@@ -44,33 +27,11 @@ namespace PowerRIP.Tests
 			return node;
 		}
 
-		// What SendPrint queues once a device is chosen.
-		static MTreeNode Queue(MDeviceNode device, MTreeNode layout)
-		{
-			MTreeNode o = (MTreeNode)layout.Clone();
-			o.ActivateFor();
-			o.FlattenBottomRight();
-			o.ActivateFor();
-			device.Nodes.Add(o);
-			return o;
-		}
-
 		static MTreeNode LayoutWithTwoImages(MTreeViewCC tree, string name)
 		{
 			MTreeNode layout = tree.AddNewMainManipulator(new Size(50, 40), name, "test");
 			tree.Import(layout, new[] { Data("rgb4x3.png"), Data("rgb4x3.tif") });
 			return layout;
-		}
-
-		// Another view selects the node, then its context menu item is clicked, as the toolbar
-		// copied from that menu does.
-		static void Click(MTreeViewCC tree, MyTreeNode node, string text)
-		{
-			tree.FromNodeSelectionChanged(new NodeEventArgs(null, node, NodeEventArgs.Hapened.SelectNode));
-			MyContextMenuStrip cm = (MyContextMenuStrip)node.ContextMenuStrip;
-			ToolStripItem item = cm.Items.Cast<ToolStripItem>().First(i => i.Text == text);
-			Assert.True(item.Enabled, text);
-			cm._ItemClickedFunction(cm, new ToolStripItemClickedEventArgs(item));
 		}
 
 		[Fact]
@@ -111,8 +72,7 @@ namespace PowerRIP.Tests
 		[Fact]
 		public void SaveSolution_KeepsNewestLayoutsAndDeviceQueue_LoadSolutionFindsThem()
 		{
-			string archive = Path.Combine(Application.StartupPath, "Archieve");
-			if (Directory.Exists(archive)) Directory.Delete(archive, true);
+			ClearArchive();
 			UInt16 max = MTreeViewCC._MaxLayoutCount;
 			try
 			{
@@ -120,8 +80,8 @@ namespace PowerRIP.Tests
 				MTreeNode old = LayoutWithTwoImages(tree, "Old");
 				old._LastModifiedTime = DateTime.Now.AddDays(-1);
 				MTreeNode kept = LayoutWithTwoImages(tree, "Kept");
-				MDeviceNode device = NewDevice(tree, "Dev1");
-				Queue(device, kept)._PrintStatus = MTreeNode.PrintStatus.Stoped;
+				NewDevice(tree, "Dev1");
+				SendPrint(tree, kept)._PrintStatus = MTreeNode.PrintStatus.Stoped;
 				MTreeViewCC._MaxLayoutCount = 1;
 				tree.SaveSolution();
 
@@ -144,7 +104,7 @@ namespace PowerRIP.Tests
 			finally
 			{
 				MTreeViewCC._MaxLayoutCount = max;
-				if (Directory.Exists(archive)) Directory.Delete(archive, true);
+				ClearArchive();
 			}
 		}
 
@@ -159,7 +119,8 @@ namespace PowerRIP.Tests
 			{
 				MTreeViewCC tree = NewTree();
 				MTreeNode layout = LayoutWithTwoImages(tree, "Print1");
-				MTreeNode job = Queue(NewDevice(tree, "Dev2"), layout);
+				NewDevice(tree, "Dev2");
+				MTreeNode job = SendPrint(tree, layout);
 				Assert.True(tree.HavePrintingOrWaiting);
 				// Set after the controls are made, as making one installs the UI context.
 				SynchronizationContext.SetSynchronizationContext(new PoolContext());
@@ -177,7 +138,31 @@ namespace PowerRIP.Tests
 			finally
 			{
 				SynchronizationContext.SetSynchronizationContext(saved);
+				ClearArchive();
 			}
+		}
+
+		[Fact]
+		public void OpenLayouts_SavedLayoutKeepsItsLastModifiedTime()
+		{
+			ClearArchive();
+			RipMnpRegisters._nodeHandlerNotifier = new NodeHandlerNotifier();
+			try
+			{
+				using (RipSolutionExplorerForm explorer = new RipSolutionExplorerForm())
+				{
+					explorer.InitMainNodes();
+					MTreeNode layout = explorer.Tree.AddNewMainManipulator(new Size(10, 10), "Dated", "");
+					DateTime modified = new DateTime(2020, 1, 2, 3, 4, 5);
+					layout._LastModifiedTime = modified;
+					explorer.SaveSolution();
+					layout.Remove();
+
+					Accepting(explorer.OpenLayouts);
+					Assert.Equal(modified, ((MTreeNode)explorer.Tree.Nodes[0].Nodes[0].FirstNode)._LastModifiedTime);
+				}
+			}
+			finally { ClearArchive(); }
 		}
 	}
 }

@@ -1,48 +1,24 @@
 using System;
 using System.Drawing;
-using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using JallaLor;
 using RipStr;
 using Xunit;
+using static PowerRIP.Tests.Helpers;
 using MTreeNode = JallaLor.MTreeViewCC.MTreeNode;
-using MyTreeNode = JallaLor.MTreeViewCC.MyTreeNode;
-using MyContextMenuStrip = JallaLor.MTreeViewCC.MyContextMenuStrip;
-using NodeEventArgs = JallaLor.NodeHandlerNotifier.NodeEventArgs;
 
 namespace PowerRIP.Tests
 {
 	public class JobsEditTests
 	{
-		// The tree as RipMainForm builds it, with a layout holding one imported job.
+		// A tree with a layout holding one imported job.
 		static MTreeNode NewLayout(out MTreeViewCC tree, Size szCM)
 		{
-			GarroDex.MDataPyramid._tempDirPath = Path.Combine(Path.GetTempPath(), "powerrip-jobsedit");
-			RipMnpRegisters._nodeHandlerNotifier = new NodeHandlerNotifier();
-			tree = new MTreeViewCC();
-			tree.InitMainNodes();
+			tree = NewTree();
 			MTreeNode layout = tree.AddNewMainManipulator(szCM, "L", "");
-			tree.Import(layout, new[] { Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "rgb4x3.png") });
+			tree.Import(layout, new[] { Data("rgb4x3.png") });
 			return layout;
-		}
-
-		// The node's menu item clicked, as the toolbar copied from it does.
-		static void Click(MTreeViewCC tree, MyTreeNode node, string text)
-		{
-			tree.FromNodeSelectionChanged(new NodeEventArgs(null, node, NodeEventArgs.Hapened.SelectNode));
-			MyContextMenuStrip cm = (MyContextMenuStrip)node.ContextMenuStrip;
-			cm._ItemClickedFunction(cm, new ToolStripItemClickedEventArgs(cm.Items.Cast<ToolStripItem>().First(i => i.Text == text)));
-		}
-
-		// As Click, with each dialog and message the command shows accepted as offered.
-		static void ClickAccepting(MTreeViewCC tree, MyTreeNode node, string text)
-		{
-			Timer accept = new Timer { Interval = 50 };
-			accept.Tick += (s, e) => { foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray()) f.DialogResult = DialogResult.OK; };
-			accept.Start();
-			try { Click(tree, node, text); }
-			finally { accept.Dispose(); }
 		}
 
 		[Fact]
@@ -67,7 +43,7 @@ namespace PowerRIP.Tests
 			MTreeNode job = (MTreeNode)layout.Nodes[0];
 			job.PysicalDimensionsCM = new SizeF(5, 1);
 			// The overlap box is accepted with its offered 1 cm.
-			ClickAccepting(tree, job, MStrings.JallaLor_AutoTile);
+			Accepting(() => Click(tree, job, MStrings.JallaLor_AutoTile));
 
 			// Tiles a layout wide, the last one what is left.
 			float[] widths = layout.Nodes.Cast<MTreeNode>().Select(n => n.PysicalDimensionsCM.Width).ToArray();
@@ -85,7 +61,7 @@ namespace PowerRIP.Tests
 			MTreeNode layout = NewLayout(out tree, new Size(2, 2));
 			((MTreeNode)layout.Nodes[0]).PysicalDimensionsCM = new SizeF(5, 1);
 			SizeF before = layout.PysicalDimensionsCM;
-			ClickAccepting(tree, layout, MStrings.JallaLor_AutoPlace);
+			Accepting(() => Click(tree, layout, MStrings.JallaLor_AutoPlace));
 			Assert.Equal(before.Height, layout.PysicalDimensionsCM.Height, 2);
 		}
 	}

@@ -8,45 +8,24 @@ using Hit.LCMS;
 using JallaLor;
 using RipStr;
 using Xunit;
+using static PowerRIP.Tests.Helpers;
 using MTreeNode = JallaLor.MTreeViewCC.MTreeNode;
-using MyContextMenuStrip = JallaLor.MTreeViewCC.MyContextMenuStrip;
-using NodeEventArgs = JallaLor.NodeHandlerNotifier.NodeEventArgs;
 
 namespace PowerRIP.Tests
 {
 	public class JobsImportTests
 	{
-		static string Data(string name)
-		{
-			return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", name);
-		}
-
-		static MTreeViewCC NewTree()
-		{
-			GarroDex.MDataPyramid._tempDirPath = Path.Combine(Path.GetTempPath(), "powerrip-jobsimport");
-			RipMnpRegisters._nodeHandlerNotifier = new NodeHandlerNotifier();
-			MTreeViewCC tree = new MTreeViewCC();
-			tree.InitMainNodes();
-			return tree;
-		}
-
 		[Fact]
 		public void Import_UnderTheShippedTempDirSetting_ReadsTheImage()
 		{
-			// Settings/set.xxf holds the Windows folder; RipMainForm_Load hands it to the pyramids.
-			AppStatics settings = new AppStatics();
-			string saved = settings.TempDir;
-			settings.TempDir = @"c:\TempDir";
-			GarroDex.MDataPyramid._tempDirPath = settings.TempDir;
-			try
-			{
-				GarroDex.FileImageReader fir = MTreeNode.Open(Data("rgb4x3.png"));
-				MTreeNode n;
-				try { n = MTreeNode.Fabric(fir, null, null); }
-				finally { fir.Close(); }
-				Assert.Single(n.Manipulator.Childs);
-			}
-			finally { settings.TempDir = saved; }
+			// AppStatics starts with the shipped Settings/set.xxf value, c:\TempDir, which
+			// RipMainForm_Load hands to the pyramids.
+			GarroDex.MDataPyramid._tempDirPath = new AppStatics().TempDir;
+			GarroDex.FileImageReader fir = MTreeNode.Open(Data("rgb4x3.png"));
+			MTreeNode n;
+			try { n = MTreeNode.Fabric(fir, null, null); }
+			finally { fir.Close(); }
+			Assert.Single(n.Manipulator.Childs);
 		}
 
 		[Fact]
@@ -79,7 +58,7 @@ namespace PowerRIP.Tests
 		[Fact]
 		public void GarbageJob_Delete_RemovesItAndItsArchiveFile()
 		{
-			string archive = Path.Combine(Application.StartupPath, "Archieve");
+			string archive = ClearArchive();
 			try
 			{
 				MTreeViewCC tree = NewTree();
@@ -93,16 +72,14 @@ namespace PowerRIP.Tests
 				string file = Path.Combine(archive, "Jobs", job.GUID + ".mit");
 				Assert.True(File.Exists(file));
 
-				tree.FromNodeSelectionChanged(new NodeEventArgs(null, job, NodeEventArgs.Hapened.SelectNode));
-				MyContextMenuStrip cm = (MyContextMenuStrip)job.ContextMenuStrip;
-				cm._ItemClickedFunction(cm, new ToolStripItemClickedEventArgs(cm.Items.Cast<ToolStripItem>().First(i => i.Text == MStrings.JallaLor_Delete)));
+				Click(tree, job, MStrings.JallaLor_Delete);
 
 				Assert.Empty(garbage.Nodes);
 				Assert.False(File.Exists(file));
 			}
 			finally
 			{
-				if (Directory.Exists(archive)) Directory.Delete(archive, true);
+				ClearArchive();
 			}
 		}
 

@@ -20,30 +20,14 @@ namespace PowerRIP.Tests
 			GarroDex.MDataPyramid._tempDirPath = Path.Combine(Path.GetTempPath(), "powerrip-layoutview");
 		}
 
-		// A 60x60 px layout at 96 dpi with a red 20x20 px child 10 px in from its top-left corner.
-		static HIT LayoutWithRedChild()
-		{
-			string png = Path.Combine(Path.GetTempPath(), "layoutview-red.png");
-			using (Bitmap bm = new Bitmap(20, 20))
-			{
-				using (Graphics g = Graphics.FromImage(bm)) g.Clear(Color.Red);
-				bm.Save(png, System.Drawing.Imaging.ImageFormat.Png);
-			}
-			MDataManipulator child = MDataManipulator.Fabric(png, null, null);
-			child.PysicalDimensionsINCH = new SizeF(20 / 96f, 20 / 96f);
-			child.PysicalLocationINCH = new PointF(10 / 96f, 10 / 96f);
-			HIT hit = new HIT(new Size(60, 60), new SizeF(96, 96), PointF.Empty, null);
-			hit.AddManipulator(child);
-			return hit;
-		}
-
 		[Fact]
 		public void RipDocDrawsTheNodesChildScaled()
 		{
 			using (RipDoc doc = new RipDoc())
 			{
 				doc.Size = new Size(500, 400);
-				doc.MTreeNode = new MTreeNode(LayoutWithRedChild());
+				// 60x60 px with a red 20x20 px child 10 px in from its top-left corner.
+				doc.MTreeNode = new MTreeNode(Helpers.RedLayout(new Size(60, 60), new Rectangle(10, 10, 20, 20)));
 				doc.Show();
 				Application.DoEvents();
 				doc.ViewScale = new SizeF(2, 2);

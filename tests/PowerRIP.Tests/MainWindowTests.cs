@@ -55,11 +55,13 @@ namespace PowerRIP.Tests
 			object form = FormatterServices.GetUninitializedObject(typeof(RipMainForm));
 			MethodInfo save = typeof(RipMainForm).GetMethod("SaveSettings", BindingFlags.NonPublic | BindingFlags.Instance);
 			MethodInfo load = typeof(RipMainForm).GetMethod("LoadSettings", BindingFlags.NonPublic | BindingFlags.Instance);
+			CultureInfo culture = RipStr.MStrings.Culture;
 			try
 			{
 				RipStr.MStrings.Culture = new CultureInfo("en-US");
 				MDefaultProfiles.IntendType = Hit.LCMS.LcmsWrapper.INTENT_RELATIVE_COLORIMETRIC;
 				MDefaultProfiles.UseBPC = true;
+				// Saved as set (the setter keeps any value); loading brings it into 0.1..9.
 				MContainer.HeaderScale = 12.0;
 				save.Invoke(form, null);
 
@@ -75,6 +77,7 @@ namespace PowerRIP.Tests
 			finally
 			{
 				File.WriteAllBytes(file, shipped);
+				RipStr.MStrings.Culture = culture;
 				MDefaultProfiles.IntendType = Hit.LCMS.LcmsWrapper.INTENT_PERCEPTUAL;
 				MDefaultProfiles.UseBPC = false;
 				MContainer.HeaderScale = 1.0;

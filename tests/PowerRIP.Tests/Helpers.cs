@@ -1,0 +1,87 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Hit;
+using JallaLor;
+using Xunit;
+using MTreeNode = JallaLor.MTreeViewCC.MTreeNode;
+using MyTreeNode = JallaLor.MTreeViewCC.MyTreeNode;
+using MyContextMenuStrip = JallaLor.MTreeViewCC.MyContextMenuStrip;
+using NodeEventArgs = JallaLor.NodeHandlerNotifier.NodeEventArgs;
+
+namespace PowerRIP.Tests
+{
+	static class Helpers
+	{
+		public static string Data(string name)
+		{
+			return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", name);
+		}
+
+		// The tree as RipMainForm builds it: the notifier first, then the tree with its main nodes.
+		public static MTreeViewCC NewTree()
+		{
+			GarroDex.MDataPyramid._tempDirPath = Path.Combine(Path.GetTempPath(), "powerrip-tests");
+			RipMnpRegisters._nodeHandlerNotifier = new NodeHandlerNotifier();
+			MTreeViewCC tree = new MTreeViewCC();
+			tree.InitMainNodes();
+			return tree;
+		}
+
+		// Another view selects the node, then its context menu item is clicked, as the toolbar
+		// copied from that menu does.
+		public static void Click(MTreeViewCC tree, MyTreeNode node, string text)
+		{
+			tree.FromNodeSelectionChanged(new NodeEventArgs(null, node, NodeEventArgs.Hapened.SelectNode));
+			MyContextMenuStrip cm = (MyContextMenuStrip)node.ContextMenuStrip;
+			ToolStripItem item = cm.Items.Cast<ToolStripItem>().First(i => i.Text == text);
+			Assert.True(item.Enabled, text);
+			cm._ItemClickedFunction(cm, new ToolStripItemClickedEventArgs(item));
+		}
+
+		// Runs the command with each dialog and message it shows accepted as offered (boxes
+		// other threads show are theirs).
+		public static void Accepting(Action command)
+		{
+			Timer accept = new Timer { Interval = 50 };
+			accept.Tick += (s, e) => { foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && !f.InvokeRequired).ToArray()) f.DialogResult = DialogResult.OK; };
+			accept.Start();
+			try { command(); }
+			finally { accept.Dispose(); }
+		}
+
+		// The layout sent to print on the tree's one device; returns the queued copy.
+		public static MTreeNode SendPrint(MTreeViewCC tree, MTreeNode layout)
+		{
+			Accepting(() => tree.SendPrint(layout));
+			return (MTreeNode)tree.DeviceNodes[0].LastNode;
+		}
+
+		// Empties the archive the tree saves into beside the program.
+		public static string ClearArchive()
+		{
+			string archive = Path.Combine(Application.StartupPath, "Archieve");
+			if (Directory.Exists(archive)) Directory.Delete(archive, true);
+			return archive;
+		}
+
+		// A layout of size px at 96 dpi holding one red image over the child rectangle (px).
+		public static HIT RedLayout(Size size, Rectangle child)
+		{
+			string png = Path.Combine(Path.GetTempPath(), "powerrip-red.png");
+			using (Bitmap bm = new Bitmap(child.Width, child.Height))
+			{
+				using (Graphics g = Graphics.FromImage(bm)) g.Clear(Color.Red);
+				bm.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+			}
+			MDataManipulator mnp = MDataManipulator.Fabric(png, null, null);
+			mnp.PysicalDimensionsINCH = new SizeF(child.Width / 96f, child.Height / 96f);
+			mnp.PysicalLocationINCH = new PointF(child.X / 96f, child.Y / 96f);
+			HIT hit = new HIT(size, new SizeF(96, 96), PointF.Empty, null);
+			hit.AddManipulator(mnp);
+			return hit;
+		}
+	}
+}

@@ -8,13 +8,10 @@ using System.Drawing.Drawing2D;
 
 namespace GDI32
 {
-	/// <summary>Win32 pen styles, in the order of System.Drawing's DashStyle.</summary>
+	/// <summary>Win32 pen styles, with the values of System.Drawing's DashStyle.</summary>
 	public enum PenStyles
 	{
-		PS_SOLID = 0,
-		PS_DASH = 1,
 		PS_DOT = 2,
-		PS_DASHDOT = 3,
 		PS_DASHDOTDOT = 4,
 	}
 

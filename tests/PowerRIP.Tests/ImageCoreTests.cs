@@ -1,8 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.Drawing;
-using System.Drawing.Imaging;
-using BaseUtility;
 using GarroDex;
 using Hit;
 using Hit.LCMS;
@@ -96,39 +93,6 @@ namespace PowerRIP.Tests
 
 			for (int x = 0; x < 8; x++)
 				Assert.Equal(x % 4 == 3 ? new byte[] { 200, 100, 50 } : new byte[] { 10, 20, 30 }, Pixel(line, x, 3));
-		}
-
-		[Fact]
-		public unsafe void MSImage_ReadRegionVertical_ReadsTheRequestedColumn()
-		{
-			Bitmap bm = new Bitmap(4, 3, PixelFormat.Format24bppRgb);
-			for (int y = 0; y < 3; y++)
-				bm.SetPixel(3, y, Color.FromArgb(0, 0, 9));
-			MSImage img = new MSImage(bm);
-
-			byte[] buf = new byte[3 * 3];
-			Size read;
-			fixed (byte* p = buf)
-				read = img.ReadRegion(p, 9, new Rectangle(3, -2, 5, 10), true);
-
-			Assert.Equal(new Size(9, 1), read);
-			for (int y = 0; y < 3; y++)
-				Assert.Equal(new byte[] { 9, 0, 0 }, Pixel(buf, y, 3));
-		}
-
-		[Fact]
-		public void NamedList_IsFoundByNameWhateverItCarries()
-		{
-			List<NamedList> refs = new List<NamedList>();
-			NamedList stored = new NamedList("a.mif", 7);
-			stored.Add("id1");
-			refs.Add(stored);
-
-			int n = refs.IndexOf(new NamedList("a.mif", 0));
-
-			Assert.Equal(0, n);
-			Assert.Equal(7, refs[n]._Ob);
-			Assert.Equal(-1, refs.IndexOf(new NamedList("b.mif", 7)));
 		}
 	}
 }

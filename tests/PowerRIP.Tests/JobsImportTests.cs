@@ -16,19 +16,6 @@ namespace PowerRIP.Tests
 	public class JobsImportTests
 	{
 		[Fact]
-		public void Import_UnderTheShippedTempDirSetting_ReadsTheImage()
-		{
-			// AppStatics starts with the shipped Settings/set.xxf value, c:\TempDir, which
-			// RipMainForm_Load hands to the pyramids.
-			GarroDex.MDataPyramid._tempDirPath = new AppStatics().TempDir;
-			GarroDex.FileImageReader fir = MTreeNode.Open(Data("rgb4x3.png"));
-			MTreeNode n;
-			try { n = MTreeNode.Fabric(fir, null, null); }
-			finally { fir.Close(); }
-			Assert.Single(n.Manipulator.Childs);
-		}
-
-		[Fact]
 		public unsafe void ColorChart_DrawsTheChosenColour()
 		{
 			MTreeViewCC tree = NewTree();

@@ -202,7 +202,7 @@ namespace MirUtility
             // Converts the cell size from cm to pixels at 96 dpi; a 1 cm cell gives (int)37.8 = 37
             // px.
             MDataManipulator mnp = ColorChartMnp(new SizeF(96, 96), cs._clrs, (int)(cs._cellSizeCm * 96f / 2.54f), false, worker, e);
-            HIT hit = new HIT(new Size(1, 1), new SizeF(960, 960), new Point(0, 0), null); hit.Name = "ColorChart";
+            HIT hit = new HIT(new Size(1, 1), new SizeF(960, 960), new Point(0, 0)); hit.Name = "ColorChart";
             hit.AddManipulator(mnp);
             hit.Flatten();
             return hit;

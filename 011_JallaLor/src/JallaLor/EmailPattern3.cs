@@ -477,14 +477,9 @@ namespace JallaLor {
         }
 
         private void openMailSettignsWindow(object sender, EventArgs e) {
-            // The WPF window is made in a function of its own: where WPF is missing (Mono) loading
-            // it fails when that function is compiled, which this try can then catch.
-            try { open(); } catch (Exception ex) { MessageBox.Show(ex.Message, "HATA", MessageBoxButtons.OK, MessageBoxIcon.Error); }
-            void open() {
             EmailSettingsWindow mailsettWindow = new EmailSettingsWindow();
             mailsettWindow.Closing += new System.ComponentModel.CancelEventHandler(this.setWindow_Closing);
             mailsettWindow.ShowDialog();
-            }
         }
 
         private void setWindow_Closing(object sender, CancelEventArgs e) {
@@ -692,11 +687,8 @@ namespace JallaLor {
         }
 
         private void openMailHistory(object sender, EventArgs e) {
-            try { open(); } catch (Exception ex) { MessageBox.Show(ex.Message, "HATA", MessageBoxButtons.OK, MessageBoxIcon.Error); }
-            void open() {
             MailHistory sendedMails = new MailHistory() { WindowState = System.Windows.WindowState.Maximized, ShowInTaskbar = false };
             sendedMails.ShowDialog();
-            }
         }
 
         private void EmailPattern_Loaded(object sender, EventArgs e) {

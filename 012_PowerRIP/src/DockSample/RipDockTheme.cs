@@ -63,6 +63,17 @@ namespace DockSample
 			}
 		}
 
+		/// <summary>
+		/// A left click on the close button at r of a caption or tab strip closes the pane's
+		/// active content.
+		/// </summary>
+		internal static bool CloseClicked(DockPane pane, Rectangle r, bool visible, MouseEventArgs e)
+		{
+			if (e.Button != MouseButtons.Left || !visible || !r.Contains(e.Location)) return false;
+			pane.CloseActiveContent();
+			return true;
+		}
+
 		internal static void PaintIndicator(Graphics g, Rectangle r, DockStyle dock, bool hot)
 		{
 			g.FillRectangle(hot ? SystemBrushes.Highlight : SystemBrushes.Window, r);
@@ -145,12 +156,7 @@ namespace DockSample
 
 			protected override void OnMouseUp(MouseEventArgs e)
 			{
-				if (e.Button == MouseButtons.Left && CloseVisible && CloseRect.Contains(e.Location))
-				{
-					DockPane.CloseActiveContent();
-					return;
-				}
-				base.OnMouseUp(e);
+				if (!CloseClicked(DockPane, CloseRect, CloseVisible, e)) base.OnMouseUp(e);
 			}
 
 			protected override void OnRefreshChanges()
@@ -274,20 +280,9 @@ namespace DockSample
 				return path;
 			}
 
-			protected override void OnMouseDown(MouseEventArgs e)
-			{
-				if (CloseVisible && CloseRect.Contains(e.Location)) return;
-				base.OnMouseDown(e);
-			}
-
 			protected override void OnMouseUp(MouseEventArgs e)
 			{
-				if (e.Button == MouseButtons.Left && CloseVisible && CloseRect.Contains(e.Location))
-				{
-					DockPane.CloseActiveContent();
-					return;
-				}
-				base.OnMouseUp(e);
+				if (!CloseClicked(DockPane, CloseRect, CloseVisible, e)) base.OnMouseUp(e);
 			}
 
 			protected override void OnRefreshChanges()

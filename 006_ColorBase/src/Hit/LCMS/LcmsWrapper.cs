@@ -20,7 +20,6 @@ namespace Hit.LCMS
 		{
 			LCMS_USED_AS_INPUT = 0,
 			LCMS_USED_AS_OUTPUT = 1,
-			LCMS_USED_AS_PROOF = 2,
 		}
 
 		public const int INTENT_PERCEPTUAL = 0;

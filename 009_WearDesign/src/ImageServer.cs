@@ -177,6 +177,14 @@ namespace WearDesign
 			{
 				return;
 			}
+			// What the image list still offers stays in the archive, so it can still go on a part.
+			foreach (List<ListItem> thumbs in Thumbnails.Values)
+			{
+				foreach (ListItem li in thumbs)
+				{
+					usedPaths.Add(li.Path);
+				}
+			}
 			if (!Directory.Exists(_archiveDirPath))
 			{
 				Directory.CreateDirectory(_archiveDirPath);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using WpfCustomRGBHisto;
@@ -17,6 +16,7 @@ namespace WearDesign
         static readonly System.Drawing.Size PaintSize = new System.Drawing.Size(1000, 1000);
         Wear _wear;
         int _part = -1;
+        Point _lastMouse;
 
         /// <summary>
         /// args[0], if given, is the garment folder to open. archiveDirPath is the ImageServer's
@@ -30,6 +30,7 @@ namespace WearDesign
             Mask._imgServer = new ImageServer(archiveDirPath);
             imageList.ImageListProvider = Mask._imgServer;
             imageList._reporter = Mask._imgServer;
+            imageList.miRaport.Click += new RoutedEventHandler(miRaport_Click);
             if (args != null && args.Length > 0)
                 OpenWear(args[0]);
         }
@@ -61,9 +62,13 @@ namespace WearDesign
             {
                 _wear = new Wear(dir, PaintSize);
                 Mask._imgServer.SelectOrCreateLayout(_wear.Name);
-                // Each part loads its saved design (or colour) only when its process type is set.
+                // A saved design goes from the archive into the garment's layout again (ChangeMaskImage),
+                // then each part loads it (or its colour) when its process type is set.
                 for (int i = 0; i < _wear.MaskCount; i++)
+                {
+                    _wear.SetParameters(i, _wear.GetParameters(i)[0]);
                     _wear.SetProcessType(i, _wear.GetProcessType(i));
+                }
                 imageList._reporter = _wear;
                 Title = "WearDesign - " + _wear.Name;
                 _part = -1;
@@ -81,7 +86,10 @@ namespace WearDesign
             if (_wear == null)
                 return;
             int sel = _part;
-            listParts.ItemsSource = Enumerable.Range(0, _wear.MaskCount).Select(_wear.GetDescriptionString).ToList();
+            List<string> parts = new List<string>();
+            for (int i = 0; i < _wear.MaskCount; i++)
+                parts.Add(_wear.GetDescriptionString(i));
+            listParts.ItemsSource = parts;
             listParts.SelectedIndex = sel;
             // BitmapImageFromBitmap disposes what it is given, and RenderedImage is the wear's own buffer.
             imgWear.Source = Util.BitmapImageFromBitmap(new System.Drawing.Bitmap(_wear.RenderedImage(-1)));
@@ -107,8 +115,11 @@ namespace WearDesign
             try
             {
                 _wear.SaveToXml();
-                // Designs no part uses any more are dropped from the archive.
-                List<string> used = _wear.GetParameters(-1).Where(li => li._ProcessType == Util.ListItem.ProcessType.Mif).Select(li => li.Path).ToList();
+                // Designs that no part uses and the image list no longer offers are dropped from the archive.
+                List<string> used = new List<string>();
+                foreach (Util.ListItem li in _wear.GetParameters(-1))
+                    if (li._ProcessType == Util.ListItem.ProcessType.Mif)
+                        used.Add(li.Path);
                 Mask._imgServer.SaveSolution(used);
             }
             catch (Exception ex)
@@ -160,14 +171,27 @@ namespace WearDesign
             w.Owner = this;
             w._Angle = oldAngle;
             w._3DEffect = old3D;
-            w._AngleChanged = v => { _wear.SetAngle(part, v); RefreshWear(); };
-            w._3DEffectXYChanged = v => { _wear.SetThreeDEffect(part, v); RefreshWear(); };
+            w._AngleChanged = new PropertySettigsUC.SliderValueChangedDelegate(AngleChanged);
+            w._3DEffectXYChanged = new PropertySettigsUC.SliderSizeValueChangedDelegate(ThreeDEffectChanged);
             if (w.ShowDialog() != true)
             {
                 _wear.SetAngle(part, oldAngle);
                 _wear.SetThreeDEffect(part, old3D);
                 RefreshWear();
             }
+        }
+
+        // The dialogs are modal, so _part is still the part they edit.
+        void AngleChanged(double val)
+        {
+            _wear.SetAngle(_part, val);
+            RefreshWear();
+        }
+
+        void ThreeDEffectChanged(System.Drawing.SizeF val)
+        {
+            _wear.SetThreeDEffect(_part, val);
+            RefreshWear();
         }
 
         /// <summary>
@@ -184,14 +208,20 @@ namespace WearDesign
             g.Owner = this;
             g._FabricName = fabric;
             g.Levels = old;
-            g._levelsChangedMessenger += lv => { _wear.ChangeLevels(fabric, lv); RefreshWear(); };
+            g._levelsChangedMessenger += new GlossyWindow.LevelsChangedDelegate(GlossyLevelsChanged);
             if (g.ShowDialog() == true)
             {
-                if (!string.IsNullOrEmpty(g._FabricName) && g._FabricName != fabric && !_wear.FabricNames.Contains(g._FabricName))
+                if (!string.IsNullOrEmpty(g._FabricName) && g._FabricName != fabric && Array.IndexOf(_wear.FabricNames, g._FabricName) < 0)
                     _wear.ChangeFabricName(fabric, g._FabricName);
             }
             else
                 _wear.ChangeLevels(fabric, new LevelValues(old));
+            RefreshWear();
+        }
+
+        void GlossyLevelsChanged(LevelValues levels)
+        {
+            _wear.ChangeLevels(_wear.GetFabricName(_part), levels);
             RefreshWear();
         }
 
@@ -205,7 +235,7 @@ namespace WearDesign
             GlossyWindow g = new GlossyWindow();
             g.Owner = this;
             g.Levels = new LevelValues().Values;
-            if (g.ShowDialog() != true || string.IsNullOrEmpty(g._FabricName) || _wear.FabricNames.Contains(g._FabricName))
+            if (g.ShowDialog() != true || string.IsNullOrEmpty(g._FabricName) || Array.IndexOf(_wear.FabricNames, g._FabricName) >= 0)
                 return;
             _wear.ChangeLevels(g._FabricName, new LevelValues(g.Levels));
             _wear.SelectFabric(_part, g._FabricName);
@@ -236,21 +266,38 @@ namespace WearDesign
             foreach (string name in _wear.FabricNames)
             {
                 System.Windows.Controls.MenuItem mi = new System.Windows.Controls.MenuItem { Header = name, IsChecked = name == current };
-                mi.Click += (s, a) => { _wear.SelectFabric(_part, name); RefreshWear(); };
+                mi.Click += new RoutedEventHandler(mnFabricItem_Click);
                 mnSellectFabric.Items.Add(mi);
             }
         }
 
+        private void mnFabricItem_Click(object sender, RoutedEventArgs e)
+        {
+            _wear.SelectFabric(_part, (string)((System.Windows.Controls.MenuItem)sender).Header);
+            RefreshWear();
+        }
+
         private void mnTr_Click(object sender, RoutedEventArgs e)
         {
-            Properties.lang.Culture = new System.Globalization.CultureInfo("tr");
+            Util._langCulture = "tr";
+            Util.SetLanguage();
             ApplyTexts();
         }
 
         private void mnEng_Click(object sender, RoutedEventArgs e)
         {
-            Properties.lang.Culture = new System.Globalization.CultureInfo("en");
+            Util._langCulture = "en";
+            Util.SetLanguage();
             ApplyTexts();
+        }
+
+        /// <summary>
+        /// Runs after the image list's own handler, whose Raport dialog is modal, so repeat and scale
+        /// edits show on the garment once it closes.
+        /// </summary>
+        private void miRaport_Click(object sender, RoutedEventArgs e)
+        {
+            RefreshWear();
         }
 
         private void listParts_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
@@ -285,8 +332,25 @@ namespace WearDesign
         {
             if (_wear == null)
                 return;
-            _part = _wear.GetClickedPartIndex(ToProcess(e.GetPosition(imgWear)));
+            _lastMouse = e.GetPosition(imgWear);
+            _part = _wear.GetClickedPartIndex(ToProcess(_lastMouse));
             listParts.SelectedIndex = _part;
+        }
+
+        /// <summary>
+        /// Dragging on a selected part moves its design.
+        /// </summary>
+        private void imgWear_MouseMove(object sender, MouseEventArgs e)
+        {
+            if (_wear == null || _part < 0 || e.LeftButton != MouseButtonState.Pressed)
+                return;
+            Point p = e.GetPosition(imgWear);
+            System.Drawing.Point a = ToProcess(_lastMouse), b = ToProcess(p);
+            if (a == b)
+                return;
+            _wear.SetColorwayProcessStartPoint(_part, new System.Drawing.Point(b.X - a.X, b.Y - a.Y));
+            _lastMouse = p;
+            RefreshWear();
         }
     }
 }

@@ -137,8 +137,6 @@ namespace WearDesign
                     if (fileNameOnly.ToLower() == "_base")
                     {
                         _bm00 = Mask.LoadBitmap(f, maxSize, out _szOrg, out _resOrg);
-                        for (int i = 0; i < _listMask.Count; i++)
-                            _listMask[i].SetGlossyLevels(_listMask[i].FabricName, GetFabricLevels(_listMask[i].FabricName), BitmapGlossy);
                         _bm00Path = f.FullName;
                     }
                     else
@@ -158,6 +156,9 @@ namespace WearDesign
                     LanmeNia.MiracleObject.AddLog(exx.Message);
                 }
             }
+            // The saved fabric levels go on the masks once the base is loaded, whatever the file order.
+            for (int i = 0; i < ret.Count; i++)
+                ret[i].SetGlossyLevels(ret[i].FabricName, GetFabricLevels(ret[i].FabricName), BitmapGlossy);
             return ret;
         }
         /// <summary>

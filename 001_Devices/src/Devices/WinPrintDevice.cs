@@ -24,31 +24,24 @@ namespace Devices
 		private string _printerName;
 
 		[NonSerialized]
-		private PrintController _printController;
-		[NonSerialized]
 		private Bitmap _page;
+
+		// Mono's list of installed printers is not thread-safe: the Properties panel lists it on the
+		// UI thread while a print worker checks its printer settings.
+		private static readonly object _printersLock = new object();
 
 		public WinPrintDevice()
 		{
 			Name = "Windows Printer";
 			Description = "";
 			_ditherResolution = new SizeF(300, 300);
-			_printerName = new PrinterSettings().PrinterName;
+			_printerName = PrinterSettingsFor(null).PrinterName;
 		}
 
 		public string PrinterName
 		{
 			get { return _printerName; }
 			set { _printerName = value; }
-		}
-
-		/// <summary>
-		/// How the page reaches the printer; null prints with no progress window.
-		/// </summary>
-		public PrintController PrintController
-		{
-			get { return _printController; }
-			set { _printController = value; }
 		}
 
 		public override int MaxColorantCount
@@ -69,16 +62,19 @@ namespace Devices
 
 		protected override void ConnectToDevice()
 		{
-			if (_printController == null && !PrinterSettingsFor(_printerName).IsValid)
+			if (!PrinterSettingsFor(_printerName).IsValid)
 				throw new MiracleException("Printer not found: " + _printerName);
 		}
 
 		private static PrinterSettings PrinterSettingsFor(string name)
 		{
-			PrinterSettings ps = new PrinterSettings();
-			if (!string.IsNullOrEmpty(name))
-				ps.PrinterName = name;
-			return ps;
+			lock (_printersLock)
+			{
+				PrinterSettings ps = new PrinterSettings();
+				if (!string.IsNullOrEmpty(name))
+					ps.PrinterName = name;
+				return ps;
+			}
 		}
 
 		protected override void PrintHeader(MDataManipulator mnp)
@@ -121,11 +117,12 @@ namespace Devices
 				_page.UnlockBits(bd);
 			}
 
+			lock (_printersLock)
 			using (PrintDocument doc = new PrintDocument())
 			{
 				doc.DocumentName = string.IsNullOrEmpty(mnp.Name) ? Name : mnp.Name;
 				doc.PrinterSettings = PrinterSettingsFor(_printerName);
-				doc.PrintController = _printController != null ? _printController : new StandardPrintController();
+				doc.PrintController = new StandardPrintController();
 				doc.PrintPage += PrintPage;
 				doc.Print();
 			}
@@ -175,8 +172,9 @@ namespace Devices
 		{
 			pgEx.Item.Add("Printer", ref o, "PrinterName", readOnly, "General", "Windows printer the jobs go to.", true);
 			List<string> printers = new List<string>();
-			foreach (string printer in PrinterSettings.InstalledPrinters)
-				printers.Add(printer);
+			lock (_printersLock)
+				foreach (string printer in PrinterSettings.InstalledPrinters)
+					printers.Add(printer);
 			pgEx.Item[pgEx.Item.Count - 1].Datasource = printers;
 		}
 

@@ -703,6 +703,9 @@ namespace Devices
 			MDataManipulator mnp = (MDataManipulator)mnpOb;
 
 			Size sz;
+			// The job is mirrored in place for the print and mirrored back after it, so a re-print
+			// of the same job is mirrored too.
+			bool mirrored = false;
 			lock (this)
 			{
 				try
@@ -731,6 +734,7 @@ namespace Devices
 					sz = DeviceSizeSpecific(sz);
 					_szOut = sz;
 					AddPrintInfo(mnp, InfoProperties, Mirror);
+					mirrored = Mirror;
 					_outChannelStride = MiracleUtility.WidthBytes((int)(sz.Width * DitherBitCount));
 					_buffer = new byte[_outChannelStride * MaxColorantCount * 2];
 
@@ -770,6 +774,8 @@ namespace Devices
 						this.CloseDevice();
 					}
 					catch { }
+					if (mirrored)
+						MirrorMnp(mnp);
 
 
 					_mnpPrinting = null;

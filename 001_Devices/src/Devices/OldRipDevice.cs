@@ -477,6 +477,9 @@ namespace Devices
 
             MDataManipulator mnp = (MDataManipulator)mnpOb;
 
+            // The job is mirrored in place for the print and mirrored back after it (after its
+            // header print too), so a re-print of the same job is mirrored too.
+            bool mirrored = false;
             lock (this)
             {
                 try
@@ -529,6 +532,7 @@ namespace Devices
                     _szOut = szMnp;
 
                     AddPrintInfo(mnp, InfoProperties, Mirror);
+                    mirrored = Mirror;
 
                     PrintHeader(mnp);
                     PrintData(mnp, worker, e);
@@ -568,6 +572,8 @@ namespace Devices
                     {
                         _printingHeader = false;
                     }
+                    if (mirrored)
+                        MirrorMnp(mnp);
 
                     _mnpPrinting = null;
                     _isBusy = false;
@@ -578,6 +584,8 @@ namespace Devices
                     catch { }
                     try { CloseDevice(); }
                     catch { }
+                    if (mirrored)
+                        MirrorMnp(mnp);
 
                     _mnpPrinting = null;
                     _isBusy = false;

@@ -153,6 +153,8 @@ namespace JallaLor
                 // Test print and Stop are mutually exclusive: only one is enabled at a time,
                 // depending on whether the device is running.
                 cm.Items[cm.Items.Count - 1].Enabled = !(_CurrentContextNode as MDeviceNode).Running;
+                cm.Items.Add(new MyToolStripItem(MStrings.Edit, Keys.None, MStrings.JallaLor_Delete, GetIcon("Delete.png")));
+                cm.Items[cm.Items.Count - 1].Enabled = !(_CurrentContextNode as MDeviceNode).Running;
                 cm.ItemClicked += new ToolStripItemClickedEventHandler(cm_Device_ItemClicked);
                 cm._ItemClickedFunction = cm_Device_ItemClicked;
             }
@@ -475,6 +477,13 @@ namespace JallaLor
                 if (_CurrentContextNode is MTreeNode)
                 {
                     (_CurrentContextNode as MTreeNode)._PrintStatus = MTreeNode.PrintStatus.Waiting;
+                }
+            }
+            else if (e.ClickedItem.Text == MStrings.JallaLor_Delete)
+            {
+                if (_CurrentContextNode is MTreeNode)
+                {
+                    DeleteArchivedJob(_CurrentContextNode as MTreeNode);
                 }
             }
         }

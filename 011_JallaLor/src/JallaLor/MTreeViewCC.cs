@@ -883,8 +883,8 @@ namespace JallaLor
         }
 
         /// <summary>
-        /// Closes a job of the Jobs archive (Garbage), deletes its file and data, and takes it off the tree
-        /// (SendToGarbage detaches it from Garbage).
+        /// Closes a job of the Jobs archive (Garbage) or of a device's queue, deletes its file and data, and
+        /// takes it off the tree (SendToGarbage detaches it from its parent).
         /// </summary>
         void DeleteArchivedJob(MTreeNode node)
         {

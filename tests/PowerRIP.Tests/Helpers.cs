@@ -1,5 +1,7 @@
 using System;
+using System.Diagnostics;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -82,6 +84,58 @@ namespace PowerRIP.Tests
 			HIT hit = new HIT(size, new SizeF(96, 96), PointF.Empty, null);
 			hit.AddManipulator(mnp);
 			return hit;
+		}
+
+		// A 1 x 0.5 inch PNG at 96 dpi: red on its left half, blue on its right.
+		public static string RedBluePng()
+		{
+			string png = Path.Combine(Path.GetTempPath(), "powerrip-redblue.png");
+			using (Bitmap bm = new Bitmap(96, 48, PixelFormat.Format24bppRgb))
+			{
+				using (Graphics g = Graphics.FromImage(bm))
+				{
+					g.Clear(Color.Blue);
+					g.FillRectangle(Brushes.Red, 0, 0, 48, 48);
+				}
+				bm.SetResolution(96, 96);
+				bm.Save(png, ImageFormat.Png);
+			}
+			return png;
+		}
+
+		// The PDFs the CUPS PDF printer "PDF" has written: its folder is cups-pdf.conf's Out.
+		public static string[] Pdfs()
+		{
+			string dir = "/var/spool/cups-pdf/${USER}";
+			foreach (string line in File.ReadAllLines("/etc/cups/cups-pdf.conf"))
+				if (line.StartsWith("Out ")) dir = line.Substring(4).Trim();
+			dir = dir.Replace("${HOME}", Environment.GetEnvironmentVariable("HOME")).Replace("${USER}", Environment.UserName);
+			return Directory.Exists(dir) ? Directory.GetFiles(dir, "*.pdf") : new string[0];
+		}
+
+		// Once CUPS has no job left for "PDF", the PDFs written since before, oldest first.
+		public static string[] NewPdfs(string[] before)
+		{
+			for (int i = 0; i < 300 && Run("lpstat", "-o PDF") != ""; i++) System.Threading.Thread.Sleep(200);
+			return Pdfs().Except(before).OrderBy(File.GetLastWriteTime).ToArray();
+		}
+
+		// The PDF's first page drawn at 100 dpi (poppler's pdftoppm).
+		public static Bitmap PdfPage(string pdf)
+		{
+			string png = Path.Combine(Path.GetTempPath(), "powerrip-page");
+			Run("pdftoppm", "-r 100 -png -singlefile \"" + pdf + "\" \"" + png + "\"");
+			using (Bitmap page = new Bitmap(png + ".png")) return new Bitmap(page);
+		}
+
+		static string Run(string file, string args)
+		{
+			using (Process p = Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true }))
+			{
+				string output = p.StandardOutput.ReadToEnd();
+				p.WaitForExit();
+				return output.Trim();
+			}
 		}
 	}
 }

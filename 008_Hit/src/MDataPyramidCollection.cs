@@ -264,7 +264,7 @@ namespace Hit
             {
                 lock (_busyStatic)
                 {
-                    Directory.CreateDirectory(Path.GetDirectoryName(dirPath));
+                    Directory.CreateDirectory(dirPath);
                     FileStream fs = null;
                     BinaryFormatter formatter = new BinaryFormatter();
                     try

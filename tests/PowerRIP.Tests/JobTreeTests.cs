@@ -1,10 +1,12 @@
 using System;
 using System.Drawing;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using DockSample;
 using Devices;
+using Hit;
 using JallaLor;
 using RipStr;
 using Xunit;
@@ -106,6 +108,31 @@ namespace PowerRIP.Tests
 				MTreeViewCC._MaxLayoutCount = max;
 				ClearArchive();
 			}
+		}
+
+		[Fact]
+		public void SaveSolution_LayoutWithImage_OpensAgainWithItsPixelsFromTheArchive()
+		{
+			ClearArchive();
+			try
+			{
+				MTreeViewCC tree = NewTree();
+				LayoutWithTwoImages(tree, "Saved");
+				tree.SaveSolution();
+				// As at a new start: the image data is only in the archive.
+				typeof(MDataPyramidCollection).GetField("_dicPyramid", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+				MTreeViewCC loaded = new MTreeViewCC();
+				loaded.LoadSolution();
+				MTreeNode job = (MTreeNode)loaded.Nodes["Project"].Nodes["Edit"].Nodes["Saved"].Nodes["rgb4x3.png"];
+				using (Bitmap bm = (Bitmap)job.Manipulator.GetThumbnail(new Size(40, 30)))
+				{
+					Color c = bm.GetPixel(15, 25);
+					Assert.InRange(c.R, 190, 210);
+					Assert.InRange(c.G, 90, 110);
+					Assert.InRange(c.B, 40, 60);
+				}
+			}
+			finally { ClearArchive(); }
 		}
 
 		// Completions come back on the pool, so the engine's error box there does not stop the test.

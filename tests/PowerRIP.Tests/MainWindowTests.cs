@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using DockSample;
 using Hit;
@@ -44,6 +45,40 @@ namespace PowerRIP.Tests
 				MiracleObject._logViewer = null;
 				MiracleObject._statusViewer = null;
 				foreach (Form f in Application.OpenForms.Cast<Form>().ToArray()) f.Dispose();
+			}
+		}
+
+		// Exit with two layout documents open, then start again: the panels are docked. The issue's
+		// saved layout had no active one among the two documents; that is put in if they were saved.
+		[Fact]
+		public void Restart_AfterExitWithTwoLayoutDocumentsOpen_DocksThePanels()
+		{
+			string config = Path.Combine(Application.StartupPath, "DockPanel.config");
+			string settings = Path.Combine(Application.StartupPath, "Settings", "set.xxf");
+			byte[] shippedConfig = File.ReadAllBytes(config), shippedSettings = File.ReadAllBytes(settings);
+			try
+			{
+				MainWindow form = new MainWindow();
+				form.Show();
+				form.Explorer.Tree.AddNewMainManipulator(new System.Drawing.Size(10, 10), "A", "");
+				form.Explorer.Tree.AddNewMainManipulator(new System.Drawing.Size(10, 10), "B", "");
+				form.Close();
+				File.WriteAllText(config, Regex.Replace(File.ReadAllText(config), "(DockState=\"Document\" ActiveContent=)\"\\d+\"", "$1\"-1\""), System.Text.Encoding.Unicode);
+
+				form = new MainWindow();
+				form.Show();
+				Application.DoEvents();
+				Assert.Equal(new[] { DockState.DockLeft, DockState.DockRight, DockState.DockRight, DockState.DockBottomAutoHide }, form.Panels.Select(p => p.DockState).ToArray());
+				Assert.Empty(form.Controls.OfType<DockPanel>().Single().DocumentsToArray());
+			}
+			finally
+			{
+				MiracleObject._logViewer = null;
+				MiracleObject._statusViewer = null;
+				foreach (Form f in Application.OpenForms.Cast<Form>().ToArray()) f.Dispose();
+				File.WriteAllBytes(config, shippedConfig);
+				File.WriteAllBytes(settings, shippedSettings);
+				Helpers.ClearArchive();
 			}
 		}
 

@@ -611,6 +611,9 @@ namespace DockSample
 			//Save Docking Config
 			string configFile = Path.Combine(Application.StartupPath, "DockPanel.config");
 			try{
+				// Layout documents are not brought back at start (GetContentFromPersistString knows
+				// only the panels), so they are closed before the layout is saved.
+				CloseAllDocuments();
 				// The layout is either saved or the file removed, so no stale layout is left
 				// behind when saving is switched off.
 				if (_bSaveLayout) dockPanel1.SaveAsXml(configFile);

@@ -175,6 +175,7 @@ namespace DockSample
 			// RipSolutionExplorerForm
 			// 
 			this.ClientSize = new Size(245, 459);
+			this.CloseButton = false;
 			this.Controls.Add(this._tree);
 			this.DockAreas = DockAreas.DockLeft | DockAreas.DockRight | DockAreas.Float;
 			this.Name = "RipSolutionExplorerForm";

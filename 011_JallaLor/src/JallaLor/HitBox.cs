@@ -665,15 +665,17 @@ namespace JallaLor
 
 		/// <summary>
 		/// Shared by both scroll bars, which are told apart by sender. Moving the value by d shifts
-		/// the image by -d, and the rectangle is then re-clamped.
+		/// the image by -d, and the rectangle is then re-clamped. SetScrollBarValues puts the
+		/// minimum at the scroll rectangle's edge and the value at 0, so a value v puts the edge at
+		/// minimum - v (Mono's OldValue is always -1, and it repeats each move in EndScroll).
 		/// </summary>
 		private void vScrollBar1_Scroll(object sender, ScrollEventArgs e)
 		{
 			Rectangle _rc = ScroolImageRect;
 			if (sender == vScrollBar1)
-				ScroolImageRect = new Rectangle(_rc.X, _rc.Y + (e.OldValue - e.NewValue), _rc.Width, _rc.Height);
+				ScroolImageRect = new Rectangle(_rc.X, vScrollBar1.Minimum - e.NewValue, _rc.Width, _rc.Height);
 			else if (sender == hScrollBar1)
-				ScroolImageRect = new Rectangle(_rc.X + (e.OldValue - e.NewValue), _rc.Y, _rc.Width, _rc.Height);
+				ScroolImageRect = new Rectangle(hScrollBar1.Minimum - e.NewValue, _rc.Y, _rc.Width, _rc.Height);
 			SetImageRectSize(_imageRect.Size, _imageRect.Location, false);
 			UpdateRulers();
 			pictureBox1.Invalidate(true);
@@ -2293,13 +2295,17 @@ namespace JallaLor
 		}
 
 		/// <summary>
-		/// A picture box that can take focus, so a click on it brings key events to the view.
+		/// A picture box that can take focus, so a click on it brings key events to the view. It
+		/// paints without the picture box's double buffer: under Mono a double-buffered box shows
+		/// nothing of a paint whose bitmap covers it whole, as the view's does once the page corner
+		/// is scrolled off.
 		/// </summary>
 		public class MyPictureBox : PictureBox
 		{
 			public MyPictureBox()
 			{
-				SetStyle(ControlStyles.Selectable | ControlStyles.OptimizedDoubleBuffer, true);
+				SetStyle(ControlStyles.Selectable, true);
+				SetStyle(ControlStyles.OptimizedDoubleBuffer, false);
 			}
 		}
 	}

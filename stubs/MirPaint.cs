@@ -11,7 +11,7 @@ using System.Windows.Forms;
 
 namespace MirPaint
 {
-	public enum MeasurementUnit { Pixel, Inch, Centimeter }
+	public enum MeasurementUnit { Centimeter }
 
 	/// <summary>A zoom ratio: ScaleScalar maps document units to screen units, UnscaleScalar back.</summary>
 	[Serializable]
@@ -30,16 +30,16 @@ namespace MirPaint
 	}
 
 	/// <summary>
-	/// Ruler along the top or left of a view: a tick every tenth of a unit, longer ones at halves and a
-	/// numbered tick at every whole unit (only the numbered ticks when a tenth would be under 2 px on
-	/// screen). Dpu is document pixels per unit, Offset the document pixel at the ruler's start,
-	/// ScaleFactor the view zoom. Value and the highlight settings are kept but not drawn: the program
-	/// only ever switches the highlight off.
+	/// Ruler along the top or left of a view. Numbers stand at the smallest step of 0.1, 0.2, 0.5, 1,
+	/// 2, 5, 10, ... units whose labels keep clear of each other, so they stay readable at every zoom;
+	/// the step is split by ticks into tenths (longer at the half) where those stay 4 px apart, else
+	/// into halves. Dpu is document pixels per unit, Offset the document pixel at the ruler's start,
+	/// ScaleFactor the view zoom. The unit, Value and the highlight settings are kept but not drawn:
+	/// the program only ever switches the highlight off.
 	/// </summary>
 	public class Ruler : UserControl
 	{
 		private Orientation _orientation = Orientation.Horizontal;
-		private MeasurementUnit _unit = MeasurementUnit.Inch;
 		private double _dpu = 96;
 		private ScaleFactor _scale = ScaleFactor.FromDouble(1);
 		private float _offset;
@@ -50,7 +50,7 @@ namespace MirPaint
 		}
 
 		public Orientation Orientation { get { return _orientation; } set { _orientation = value; Invalidate(); } }
-		public MeasurementUnit MeasurementUnit { get { return _unit; } set { _unit = value; Invalidate(); } }
+		public MeasurementUnit MeasurementUnit { get; set; }
 		public double Dpu { get { return _dpu; } set { _dpu = value; Invalidate(); } }
 		public ScaleFactor ScaleFactor { get { return _scale; } set { _scale = value; Invalidate(); } }
 		public float Offset { get { return _offset; } set { _offset = value; Invalidate(); } }
@@ -75,33 +75,44 @@ namespace MirPaint
 			int length = horz ? rc.Width : rc.Height;
 			int depth = horz ? rc.Height : rc.Width;
 			using (Brush back = new SolidBrush(BackColor)) g.FillRectangle(back, rc);
-			// Ticks per unit: tenths, or only whole units when a tenth is under 2 px on screen.
-			int sub = 10;
-			if (_scale.ScaleScalar(_dpu / 10.0) < 2)
-			{
-				if (_scale.ScaleScalar(_dpu) < 2) return;
-				sub = 1;
-			}
-			double step = _dpu / sub;
-			int first = (int)Math.Floor(_offset / step);
+			double ppu = _scale.ScaleScalar(_dpu);
+			if (!(ppu > 0)) return;
+			double start = _offset / _dpu, end = (_offset + length / _scale.Ratio) / _dpu;
 			using (Font font = new Font(FontFamily.GenericSansSerif, Math.Max(5f, depth / 2.5f), GraphicsUnit.Pixel))
 			{
-				for (int i = first; ; i++)
+				double major;
+				for (int k = 0; ; k++)
 				{
-					float pos = (float)_scale.ScaleScalar(i * step - _offset);
+					major = new double[] { 1, 2, 5 }[k % 3] * Math.Pow(10, k / 3 - 1);
+					// A number takes its width along a top ruler, its height along a left one.
+					float need = horz ? Math.Max(g.MeasureString(Label(Math.Floor(start / major) * major, major), font).Width,
+						g.MeasureString(Label(Math.Ceiling(end / major) * major, major), font).Width) : font.Height;
+					if (major * ppu >= need + 6) break;
+				}
+				int sub = major * ppu / 10 >= 4 ? 10 : 2;
+				double step = major / sub;
+				for (long i = (long)Math.Floor(start / step); ; i++)
+				{
+					float pos = (float)_scale.ScaleScalar(i * step * _dpu - _offset);
 					if (pos > length) break;
 					if (pos < 0) continue;
-					int tick = i % sub == 0 ? depth : (i % 5 == 0 ? depth / 2 : depth / 4);
+					int tick = i % sub == 0 ? depth : (sub == 10 && i % 5 == 0 ? depth / 2 : depth / 4);
 					if (horz) g.DrawLine(Pens.Black, rc.Left + pos, rc.Bottom - tick, rc.Left + pos, rc.Bottom);
 					else g.DrawLine(Pens.Black, rc.Right - tick, rc.Top + pos, rc.Right, rc.Top + pos);
 					if (i % sub == 0)
 					{
-						string s = (i / sub).ToString(CultureInfo.InvariantCulture);
+						string s = Label(i * step, major);
 						if (horz) g.DrawString(s, font, Brushes.Black, rc.Left + pos + 1, rc.Top);
 						else g.DrawString(s, font, Brushes.Black, rc.Left, rc.Top + pos + 1);
 					}
 				}
 			}
+		}
+
+		/// <summary>A value in units: one decimal for steps under a unit, else whole.</summary>
+		private static string Label(double value, double major)
+		{
+			return Math.Round(value, 1).ToString(major < 1 ? "0.#" : "0", CultureInfo.InvariantCulture);
 		}
 	}
 

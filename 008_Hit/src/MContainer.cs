@@ -1328,7 +1328,18 @@ namespace Hit
 		/// <summary>
 		/// Size factor of the printed header; the settings loader keeps it within 0.1 to 9.
 		/// </summary>
-		public static double HeaderScale { get; set; } = 1.0;
+		public static double HeaderScale
+		{
+			get
+			{
+				return _headerScale;
+			}
+			set
+			{
+				_headerScale = value;
+			}
+		}
+		private static double _headerScale = 1.0;
 		/// <summary>
 		/// Builds the header image for Top and TopSmall: logo, name, the descriptions joined by two
 		/// spaces, extra info, and per-channel name, colour and, when VisibleChannelInfo is set,

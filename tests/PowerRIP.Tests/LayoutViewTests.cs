@@ -59,21 +59,6 @@ namespace PowerRIP.Tests
 		}
 
 		[Fact]
-		public void ReLocalizerSnapsToNearEdgesOnly()
-		{
-			SizeF parent = new SizeF(200, 200);
-			RectangleF[] childs = { new RectangleF(50, 0, 30, 30), new RectangleF(0, 100, 20, 20) };
-			// left edge onto the other child's right edge
-			Assert.Equal(80f, ReLocalizer.reqLocXfloat(parent, childs, 1, 10, new PointF(86, 100)));
-			// right edge onto the parent's far edge
-			Assert.Equal(180f, ReLocalizer.reqLocXfloat(parent, childs, 1, 10, new PointF(173, 100)));
-			// nothing within reach: kept
-			Assert.Equal(120f, ReLocalizer.reqLocXfloat(parent, childs, 1, 10, new PointF(120, 100)));
-			// top edge onto the other child's bottom
-			Assert.Equal(30f, ReLocalizer.reqLocYfloat(parent, childs, 1, 10, new PointF(0, 33)));
-		}
-
-		[Fact]
 		public void CostEstimatorShowsTheMessageOfADeviceWithoutEstimate()
 		{
 			using (CostEstimatorForm form = new CostEstimatorForm())

@@ -26,32 +26,36 @@ namespace JallaLor
 			float len = hasSel ? (horizontal ? childRects[selIdx].Width : childRects[selIdx].Height) : 0f;
 			float best = pos;
 			float bestDist = snap + 1;
-			Action<float> edge = e =>
-			{
-				// the near edge onto e, then the far edge onto e
-				float[] cands = { e, e - len };
-				foreach (float c in cands)
-				{
-					float d = Math.Abs(c - pos);
-					if (d <= snap && d < bestDist)
-					{
-						bestDist = d;
-						best = c;
-					}
-				}
-			};
-			edge(0f);
-			edge(parentLen);
+			Edge(0f, len, pos, snap, ref best, ref bestDist);
+			Edge(parentLen, len, pos, snap, ref best, ref bestDist);
 			if (childRects != null)
 			{
 				for (int i = 0; i < childRects.Length; i++)
 				{
 					if (i == selIdx) continue;
-					edge(horizontal ? childRects[i].Left : childRects[i].Top);
-					edge(horizontal ? childRects[i].Right : childRects[i].Bottom);
+					Edge(horizontal ? childRects[i].Left : childRects[i].Top, len, pos, snap, ref best, ref bestDist);
+					Edge(horizontal ? childRects[i].Right : childRects[i].Bottom, len, pos, snap, ref best, ref bestDist);
 				}
 			}
 			return best;
+		}
+
+		/// <summary>
+		/// Tries the near edge onto e, then the far edge onto e; one within snap pixels of pos and
+		/// closer than the best so far becomes the best.
+		/// </summary>
+		private static void Edge(float e, float len, float pos, int snap, ref float best, ref float bestDist)
+		{
+			float[] cands = { e, e - len };
+			foreach (float c in cands)
+			{
+				float d = Math.Abs(c - pos);
+				if (d <= snap && d < bestDist)
+				{
+					bestDist = d;
+					best = c;
+				}
+			}
 		}
 	}
 }

@@ -111,7 +111,6 @@ namespace JallaLor
 			this.buttonOK.TabIndex = 8;
 			this.buttonOK.Text = "OK";
 			this.buttonOK.UseVisualStyleBackColor = true;
-			this.buttonOK.Click += new System.EventHandler(this.buttonOK_Click);
 			// 
 			// buttonCancel
 			// 

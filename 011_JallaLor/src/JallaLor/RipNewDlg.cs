@@ -6,8 +6,7 @@ using RipStr;
 namespace JallaLor
 {
 	/// <summary>
-	/// The New layout dialog: name, description and size in centimetres. The name becomes the
-	/// node's key and a part of its tree path, so it may not be empty or hold a backslash.
+	/// The New layout dialog: name, description and size in centimetres.
 	/// </summary>
 	public partial class RipNewDlg : Form
 	{
@@ -42,15 +41,6 @@ namespace JallaLor
 		{
 			get { return textBoxDescription.Text; }
 			set { textBoxDescription.Text = value; }
-		}
-
-		private void buttonOK_Click(object sender, EventArgs e)
-		{
-			if (_name.Length == 0 || _name.Contains("\\"))
-			{
-				MessageBox.Show(this, MStrings.Invalid + " " + MStrings.Name + "!");
-				DialogResult = DialogResult.None;
-			}
 		}
 	}
 }

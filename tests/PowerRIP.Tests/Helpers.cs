@@ -32,6 +32,14 @@ namespace PowerRIP.Tests
 			return tree;
 		}
 
+		// A layout of szCM in the tree, holding the files imported as its Import item does.
+		public static MTreeNode NewLayout(MTreeViewCC tree, Size szCM, string name, params string[] files)
+		{
+			MTreeNode layout = tree.AddNewMainManipulator(szCM, name, "");
+			tree.Import(layout, files);
+			return layout;
+		}
+
 		// Another view selects the node, then its context menu item is clicked, as the toolbar
 		// copied from that menu does.
 		public static void Click(MTreeViewCC tree, MyTreeNode node, string text)

@@ -29,18 +29,11 @@ namespace PowerRIP.Tests
 			return node;
 		}
 
-		static MTreeNode LayoutWithTwoImages(MTreeViewCC tree, string name)
-		{
-			MTreeNode layout = tree.AddNewMainManipulator(new Size(50, 40), name, "test");
-			tree.Import(layout, new[] { Data("rgb4x3.png"), Data("rgb4x3.tif") });
-			return layout;
-		}
-
 		[Fact]
 		public void EditMenu_RotateDeleteUndoRedo_OnImportedLayout()
 		{
 			MTreeViewCC tree = NewTree();
-			MTreeNode layout = LayoutWithTwoImages(tree, "Edit1");
+			MTreeNode layout = NewLayout(tree, new Size(50, 40), "Edit1", Data("rgb4x3.png"), Data("rgb4x3.tif"));
 			Assert.Equal(2, layout.Nodes.Count);
 			Assert.Equal(2, layout.Manipulator.Childs.Length);
 			Assert.Equal("rgb4x3.png", layout.Nodes[0].Text);
@@ -79,9 +72,9 @@ namespace PowerRIP.Tests
 			try
 			{
 				MTreeViewCC tree = NewTree();
-				MTreeNode old = LayoutWithTwoImages(tree, "Old");
+				MTreeNode old = NewLayout(tree, new Size(50, 40), "Old", Data("rgb4x3.png"), Data("rgb4x3.tif"));
 				old._LastModifiedTime = DateTime.Now.AddDays(-1);
-				MTreeNode kept = LayoutWithTwoImages(tree, "Kept");
+				MTreeNode kept = NewLayout(tree, new Size(50, 40), "Kept", Data("rgb4x3.png"), Data("rgb4x3.tif"));
 				NewDevice(tree, "Dev1");
 				SendPrint(tree, kept)._PrintStatus = MTreeNode.PrintStatus.Stoped;
 				MTreeViewCC._MaxLayoutCount = 1;
@@ -117,7 +110,7 @@ namespace PowerRIP.Tests
 			try
 			{
 				MTreeViewCC tree = NewTree();
-				LayoutWithTwoImages(tree, "Saved");
+				NewLayout(tree, new Size(50, 40), "Saved", Data("rgb4x3.png"), Data("rgb4x3.tif"));
 				tree.SaveSolution();
 				// As at a new start: the image data is only in the archive.
 				typeof(MDataPyramidCollection).GetField("_dicPyramid", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
@@ -145,7 +138,7 @@ namespace PowerRIP.Tests
 			try
 			{
 				MTreeViewCC tree = NewTree();
-				MTreeNode layout = LayoutWithTwoImages(tree, "Print1");
+				MTreeNode layout = NewLayout(tree, new Size(50, 40), "Print1", Data("rgb4x3.png"), Data("rgb4x3.tif"));
 				NewDevice(tree, "Dev2");
 				MTreeNode job = SendPrint(tree, layout);
 				Assert.True(tree.HavePrintingOrWaiting);

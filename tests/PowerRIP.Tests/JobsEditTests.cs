@@ -12,20 +12,11 @@ namespace PowerRIP.Tests
 {
 	public class JobsEditTests
 	{
-		// A tree with a layout holding one imported job.
-		static MTreeNode NewLayout(out MTreeViewCC tree, Size szCM)
-		{
-			tree = NewTree();
-			MTreeNode layout = tree.AddNewMainManipulator(szCM, "L", "");
-			tree.Import(layout, new[] { Data("rgb4x3.png") });
-			return layout;
-		}
-
 		[Fact]
 		public void LayoutDocument_ShowsTheLayoutUndoPutsBack()
 		{
-			MTreeViewCC tree;
-			MTreeNode layout = NewLayout(out tree, new Size(50, 40));
+			MTreeViewCC tree = NewTree();
+			MTreeNode layout = NewLayout(tree, new Size(50, 40), "L", Data("rgb4x3.png"));
 			using (ScrollablePictureBoxUC view = new ScrollablePictureBoxUC())
 			{
 				view._MTreeNode = layout;
@@ -38,8 +29,8 @@ namespace PowerRIP.Tests
 		[Fact]
 		public void AutoTile_CutsWideJobToLayoutWidth_UndoMakesItWhole()
 		{
-			MTreeViewCC tree;
-			MTreeNode layout = NewLayout(out tree, new Size(2, 2));
+			MTreeViewCC tree = NewTree();
+			MTreeNode layout = NewLayout(tree, new Size(2, 2), "L", Data("rgb4x3.png"));
 			MTreeNode job = (MTreeNode)layout.Nodes[0];
 			job.PysicalDimensionsCM = new SizeF(5, 1);
 			// The overlap box is accepted with its offered 1 cm.
@@ -57,8 +48,8 @@ namespace PowerRIP.Tests
 		[Fact]
 		public void AutoPlace_JobWiderThanLayout_LeavesLayoutSize()
 		{
-			MTreeViewCC tree;
-			MTreeNode layout = NewLayout(out tree, new Size(2, 2));
+			MTreeViewCC tree = NewTree();
+			MTreeNode layout = NewLayout(tree, new Size(2, 2), "L", Data("rgb4x3.png"));
 			((MTreeNode)layout.Nodes[0]).PysicalDimensionsCM = new SizeF(5, 1);
 			SizeF before = layout.PysicalDimensionsCM;
 			Accepting(() => Click(tree, layout, MStrings.JallaLor_AutoPlace));

@@ -35,8 +35,7 @@ namespace PowerRIP.Tests
 		public void Job_CloneOfALayout_KeepsItsStacking()
 		{
 			MTreeViewCC tree = NewTree();
-			MTreeNode layout = tree.AddNewMainManipulator(new Size(10, 10), "S", "");
-			tree.Import(layout, new[] { Data("rgb4x3.png"), Data("rgb4x3.tif") });
+			MTreeNode layout = NewLayout(tree, new Size(10, 10), "S", Data("rgb4x3.png"), Data("rgb4x3.tif"));
 			// The copy the print queue archives and Jobs brings back into a layout.
 			MTreeNode job = (MTreeNode)layout.Clone();
 			Assert.Equal(layout.Manipulator.Childs.Select(m => m.Name), job.Manipulator.Childs.Select(m => m.Name));
@@ -49,8 +48,7 @@ namespace PowerRIP.Tests
 			try
 			{
 				MTreeViewCC tree = NewTree();
-				MTreeNode layout = tree.AddNewMainManipulator(new Size(10, 10), "J", "");
-				tree.Import(layout, new[] { Data("rgb4x3.png") });
+				MTreeNode layout = NewLayout(tree, new Size(10, 10), "J", Data("rgb4x3.png"));
 				// A printed job, as the queue moves it into the Jobs archive (Garbage).
 				MTreeNode job = (MTreeNode)layout.Clone();
 				TreeNode garbage = tree.Nodes["Project"].Nodes["Garbage"];

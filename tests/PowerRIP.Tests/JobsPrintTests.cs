@@ -19,8 +19,7 @@ namespace PowerRIP.Tests
 		// A layout holding the red and blue image, and a Windows printer on the CUPS PDF printer.
 		static MTreeNode LayoutAndPrinter(MTreeViewCC tree, bool mirror)
 		{
-			MTreeNode layout = tree.AddNewMainManipulator(new Size(50, 40), "WinJob", "test");
-			tree.Import(layout, new[] { RedBluePng() });
+			MTreeNode layout = NewLayout(tree, new Size(50, 40), "WinJob", RedBluePng());
 			tree.DeviceNodes.Add(new MDeviceNode(new WinPrintDevice { Mirror = mirror }));
 			return layout;
 		}

@@ -82,6 +82,33 @@ namespace PowerRIP.Tests
 			}
 		}
 
+		// The view fits its page once the document is docked: the first one of a session too.
+		[Fact]
+		public void NewLayout_FirstDocumentOfTheSession_ShowsItsWholePage()
+		{
+			try
+			{
+				MainWindow form = new MainWindow();
+				form.Size = new System.Drawing.Size(1270, 880);
+				form.Show();
+				Application.DoEvents();
+				form.Explorer.Tree.AddNewMainManipulator(new System.Drawing.Size(50, 40), "Alpha", "");
+				for (int i = 0; i < 5; i++) Application.DoEvents();
+
+				ScrollablePictureBoxUC view = form.Controls.OfType<DockPanel>().Single().DocumentsToArray().Cast<Control>().Single().Controls.OfType<ScrollablePictureBoxUC>().Single();
+				PictureBox pb = view.Controls.OfType<ScrollablePictureBoxUC.MyPictureBox>().Single();
+				System.Drawing.Rectangle page = (System.Drawing.Rectangle)typeof(ScrollablePictureBoxUC).GetField("_imageRect", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
+				Assert.True(pb.ClientRectangle.Contains(page), page + " in " + pb.ClientRectangle);
+			}
+			finally
+			{
+				MiracleObject._logViewer = null;
+				MiracleObject._statusViewer = null;
+				foreach (Form f in Application.OpenForms.Cast<Form>().ToArray()) f.Dispose();
+				Helpers.ClearArchive();
+			}
+		}
+
 		[Fact]
 		public void SaveSettingsThenLoadSettings_KeepsIntentWithBpcAndClampsHeaderScale()
 		{

@@ -228,9 +228,11 @@ namespace JallaLor
 				if (sizePX.Width < clientSize.Width && sizePX.Height < clientSize.Height) break;
 				MyMouseWheel(new MouseEventArgs(MouseButtons.None, 0, 0, 0, -100));
 			}
-			// Only the zoom steps size the image rectangle: a document that fits at once gets its
-			// size here, its top-left kept.
+			// The zoom steps anchor at the control's corner, so they leave the page wherever the
+			// rectangle stood before (three quarters in, when it was fitted to the designer size):
+			// the fitted page is put at the picture box's top-left corner.
 			sizePX = _hit.GetDimensionPX(_dc);
+			_imageRect.Location = Point.Empty;
 			SetImageRectSize(new Size((int)sizePX.Width, (int)sizePX.Height), Point.Empty, false);
 			UpdateRulers();
 			pictureBox1.Invalidate(true);

@@ -195,6 +195,16 @@ namespace JallaLor
             {
                 _Type = type;
             }
+
+            /// <summary>
+            /// Closes the menu before the item's handler runs: Mono would leave it drawn, and
+            /// working, behind the dialog the handler opens.
+            /// </summary>
+            protected override void OnItemClicked(ToolStripItemClickedEventArgs e)
+            {
+                Close(ToolStripDropDownCloseReason.ItemClicked);
+                base.OnItemClicked(e);
+            }
         }
 
         public class MyToolStripItem : ToolStripMenuItem

@@ -29,6 +29,8 @@ namespace Devices
 		// Mono's list of installed printers is not thread-safe: the Properties panel lists it on the
 		// UI thread while a print worker checks its printer settings.
 		private static readonly object _printersLock = new object();
+		// The installed printers as the Properties panel last listed them.
+		private static List<string> _installedPrinters = new List<string>();
 
 		public WinPrintDevice()
 		{
@@ -171,11 +173,20 @@ namespace Devices
 		private static void AddPrinterItem(PropertyGridEx.PropertyGridEx pgEx, ref object o, bool readOnly)
 		{
 			pgEx.Item.Add("Printer", ref o, "PrinterName", readOnly, "General", "Windows printer the jobs go to.", true);
-			List<string> printers = new List<string>();
-			lock (_printersLock)
-				foreach (string printer in PrinterSettings.InstalledPrinters)
-					printers.Add(printer);
-			pgEx.Item[pgEx.Item.Count - 1].Datasource = printers;
+			// A print holds the lock until its page is spooled: rather than wait for it, the panel
+			// then offers the printers it listed last.
+			if (Monitor.TryEnter(_printersLock))
+				try
+				{
+					_installedPrinters = new List<string>();
+					foreach (string printer in PrinterSettings.InstalledPrinters)
+						_installedPrinters.Add(printer);
+				}
+				finally
+				{
+					Monitor.Exit(_printersLock);
+				}
+			pgEx.Item[pgEx.Item.Count - 1].Datasource = _installedPrinters;
 		}
 
 		public override DialogResult ShowPropertyDialog(Device.PropertyGridLoadType loadType)

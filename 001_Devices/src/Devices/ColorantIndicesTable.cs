@@ -321,7 +321,7 @@ namespace Devices
                 int s = SrcIndexFromDestIndex(index);
                 int o = SrcIndexFromDestIndex(index - 1);
 
-                if (o == s)
+                if (o == s && s >= 0)
                 {
                     _cartidges[o].DestSwap(index, index - 1);
                     return;
@@ -341,7 +341,7 @@ namespace Devices
                 int s = SrcIndexFromDestIndex(index);
                 int o = SrcIndexFromDestIndex(index + 1);
                 
-                if (o == s)
+                if (o == s && s >= 0)
                 {
                     _cartidges[o].DestSwap(index, index + 1);
                     return;
@@ -750,7 +750,10 @@ namespace Devices
             catch (Exception e)
             {
                 if (prf != IntPtr.Zero)
+                {
                     LcmsWrapper.cmsCloseProfile(prf);
+                    _prf = IntPtr.Zero;
+                }
 
                 throw e;
             }

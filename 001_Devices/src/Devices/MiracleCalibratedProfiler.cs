@@ -569,10 +569,12 @@ namespace Devices
 		public static unsafe IntPtr CreateCalibratedOldRipProfile(string outDirPath, DateTime dt, int chCount, string mirPrfName, short[] hue,byte[] briRYGCBM, byte[] briForces, ushort[][] tables360, ushort[] tableBlack, bool cropSat, ushort[] cartidgeHues, int[] cartidgeIndices, int cartidgeAbsorbicIndice, double gammaSatForBri)
 		{
 			// Constructing Tutak starts the print engine and opens the colour transforms. These
-			// are released only in the finalizer.
+			// are released in the finalizer, which is run before this method returns.
 			Tutak tutak = new Tutak(mirPrfName, hue,chCount,briRYGCBM,briForces,tables360,tableBlack,cropSat, cartidgeHues, cartidgeIndices, cartidgeAbsorbicIndice, gammaSatForBri) ;
 			int bitsPerChannel = 65 ;
 			object objTutak = tutak ;
+			try
+			{
 				var outDirPathobj = outDirPath;
 			if (!Directory.Exists(outDirPathobj))
 				Directory.CreateDirectory (outDirPathobj);
@@ -580,6 +582,14 @@ namespace Devices
 			// The boxed Tutak is handed to every Forward4444 call as g, so its counter and buffers
 			// are shared across all the samples.
 			PrfManipulator.CreateProfile(outDirPathobj,chCount, bitsPerChannel,Forward4444,null,ref objTutak);
+			}
+			finally
+			{
+				tutak = null ;
+				objTutak = null ;
+				GC.Collect() ;
+				GC.WaitForPendingFinalizers() ;
+			}
 
 			return (IntPtr.Zero) ;
 			

@@ -612,6 +612,11 @@ namespace Devices
 
             // The header height is the child's headered height minus its physical height. A header
             // under 0.1 inch is skipped.
+            SizeF oldDim = mnp.PysicalDimensionsINCH;
+            SizeF oldScale = mnp.Scale;
+            string oldName = mnp.Name;
+            try
+            {
             mnp.PysicalDimensionsINCH = new SizeF(childs[0].HeaderedDimensionINCH.Width, childs[0].HeaderedDimensionINCH.Height - childs[0].PysicalDimensionsINCH.Height);
             SizeF height = mnp.PysicalDimensionsINCH; if (height.Height < 0.1) return;
             // The header is scaled uniformly so that its height becomes 10 cm, and its width is
@@ -623,6 +628,13 @@ namespace Devices
 
             mnp.Name = "HeaderXXX";
             this.Print(mnp, null, null);        
+            }
+            finally
+            {
+                mnp.Scale = oldScale;
+                mnp.PysicalDimensionsINCH = oldDim;
+                mnp.Name = oldName;
+            }
         }
         #endregion
 

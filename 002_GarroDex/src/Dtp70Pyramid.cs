@@ -262,18 +262,6 @@ namespace GarroDex
                         #region
 
                         {
-                            // The first BEGIN_DATA_FORMAT line is skipped here, and a BEGIN_DATA
-                            // line exits the loop through the throw below.
-                            if (rawData.Contains("BEGIN_DATA_FORMAT")) continue;
-                            if (rawData.Contains("BEGIN_DATA"))
-                            {
-                                while ((rawData = sr.ReadLine()) != null)
-                                {
-                                    if (rawData.Contains("END_DATA")) throw new System.Exception("Tamamdir.");
-                                    String[] vars = rawData.Split(new char[] { splitterC }, StringSplitOptions.RemoveEmptyEntries);
-                                }
-                                throw new System.Exception("Tamamdir.");
-                            }
                             if (rawData.Contains("LGOROWLENGTH"))
                             {
                                 // What is left after removing the keyword, tabs and newlines must
@@ -1256,10 +1244,11 @@ namespace GarroDex
                             if (x1 <= x2)
                                 iRead += FillPixel(p + iRead, ptTEnd, ptLastPxStart.X + 1, true, scale);
                             else
-                                iRead += FillPixel(p + iRead, ptTEnd, oFTU.TileWidth(ptTEnd.X) - ptTEnd.X, true, scale);
+                                iRead += FillPixel(p + iRead, ptTEnd, oFTU.TileWidth(ptTEnd.X) - ptLastPxStart.X, true, scale);
 
-                            // Writes a marker just before the end of the span: its first half is
+                            // When DEBUG_MARKER is defined, writes a marker just before the end of the span: its first half is
                             // set to 0 and its second half to 80, each 4 * scale pixels long.
+#if DEBUG_MARKER
                             Byte* pMid = p + (int)((Math.Max(x1, x2) - Math.Min(x1, x2)) * iPxCount - (UInt32)(8 * iPxCount));
                             for (int i = 0; i < 4 * scale.Width; i++)
                                 for (int j = 0; j < iPxCount; j++)
@@ -1267,6 +1256,7 @@ namespace GarroDex
                             for (int i = (int)(4 * scale.Width); i < 8 * scale.Width; i++)
                                 for (int j = 0; j < iPxCount; j++)
                                     pMid[i * iPxCount + j] = 80;
+#endif
                             return iRead;
                         }
                     }
@@ -1305,6 +1295,7 @@ namespace GarroDex
                             else
                                 iRead += FillPixel(p + iRead, ptTEnd, oFTU.TileHeight(ptTEnd.Y) - ptLastPxStart.Y, true, scale);
 
+#if DEBUG_MARKER
                             Byte* pMid = p + (int)((Math.Max(x1, x2) - Math.Min(x1, x2)) * iPxCount - (UInt32)(8 * iPxCount));
                             for (int i = 0; i < 4 * scale.Width; i++)
                                 for (int j = 0; j < iPxCount; j++)
@@ -1312,6 +1303,7 @@ namespace GarroDex
                             for (int i = (int)(4 * scale.Width); i < 8 * scale.Width; i++)
                                 for (int j = 0; j < iPxCount; j++)
                                     pMid[i * iPxCount + j] = 80;
+#endif
                             return iRead;
                         }
                     }

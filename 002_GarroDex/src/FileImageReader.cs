@@ -76,12 +76,12 @@ namespace GarroDex
                 g.FillRectangle(Brushes.White, prc);
                 g.DrawString(_name, font, Brushes.Black, prc);
 
-                // This label prints the bytes in the opposite order to RGBStr, from bits 0-7 up to
-                // bits 16-23. A _colorref of 0x00112233 gives "51/34/17".
+                // This label prints the bytes in the same order as RGBStr, from bits 16-23 down to
+                // bits 0-7. A _colorref of 0x00112233 gives "17/34/51".
                 string colstr =
-               (_colorref & 0x000000ffu).ToString() + @"/" +
+               ((_colorref & 0x00ff0000u) >> 16).ToString() + @"/" +
                ((_colorref & 0x0000ff00u) >> 8).ToString() + @"/" +
-               ((_colorref & 0x00ff0000u) >> 16).ToString();
+               (_colorref & 0x000000ffu).ToString();
 
                 szf = g.MeasureString(colstr, font);
                 prc = new Rectangle(rc.Left, rc.Bottom - (int)(szf.Height * 2),
@@ -101,11 +101,11 @@ namespace GarroDex
                 Font font = new Font(@"Arial", rc.Height / 10);
                 Color col = Color.FromArgb((int)((_colorref) | 0xff000000));
 
-                // r is taken from bits 0-7 and b from bits 16-23, the reverse of how
-                // Color.FromArgb reads the same value on the line above.
-                byte r = (byte)(_colorref & 0x000000ff);
+                // r is taken from bits 16-23 and b from bits 0-7, the same way
+                // Color.FromArgb reads the value on the line above.
+                byte r = (byte)((_colorref & 0x00ff0000) >> 16);
                 byte gv = (byte)((_colorref & 0x0000ff00) >> 8);
-                byte b = (byte)((_colorref & 0x00ff0000) >> 16);
+                byte b = (byte)(_colorref & 0x000000ff);
 
                 int color_width = (int)g.MeasureString(_name, font).Width;
                 if (g.MeasureString(r.ToString(), font).Width > color_width)

@@ -133,7 +133,7 @@ namespace GarroDex
 				ptRequest.Y=_sz.Height-1;
 
 			ptTileIndex = ptInTile = Point.Empty;
-			ptTileIndex = new Point((ptRequest.X*_tileCount.Width)/_sz.Width,(ptRequest.Y*_tileCount.Height)/_sz.Height);
+			ptTileIndex = new Point(((ptRequest.X+1)*_tileCount.Width-1)/_sz.Width,((ptRequest.Y+1)*_tileCount.Height-1)/_sz.Height);
 			ptInTile = new Point(ptRequest.X-TileLeft(ptTileIndex.X),ptRequest.Y-TileTop(ptTileIndex.Y));
 		}
 	}

@@ -257,7 +257,7 @@ namespace GarroDex
                 _pxDescription = tiledData.PxDesc;
                 _relativeDataDirNames = new string[n + 1];
                 _datums = new MTiledData[n + 1];
-                Size szD = tiledData.Size;
+                Size szD = new Size(tiledData.Size.Width / 2, tiledData.Size.Height / 2);
                 InitDirPaths(tiledData.DirPath, n);
                 string delimiter = "\\";
                 _datums[0] = tiledData;
@@ -668,9 +668,9 @@ namespace GarroDex
         }
 
         /// <summary>
-        /// Integer nearest-neighbour resample: destination (x,y) takes source (x*sW/dW, y*sH/dH).
-        /// Each step copies one byte, so the widths count bytes. With sW 300 and dW 100, x 7 takes
-        /// byte 21. Empty sizes or null pointers return without writing.
+        /// Nearest-neighbour resample: destination (x,y) takes source (x*sW/dW, y*sH/dH). Each
+        /// row goes through ScaleLine, so the widths count pixels of PixelsStride bytes. Empty
+        /// sizes or null pointers return without writing.
         /// </summary>
         protected unsafe void ScaleRegion(byte* pd, int dStrise, byte* ps, int sStride, System.Drawing.Size szD,
             System.Drawing.Size szS)
@@ -694,11 +694,7 @@ namespace GarroDex
             {
                 pD0 = pd + dStrise * y;
                 pS0 = ps + sStride * (y * sH / dH);
-                for (int x = 0; x < dW; x++)
-                {
-                    *pD0 = *(pS0 + x * sW / dW);
-                    pD0++;
-                }
+                ScaleLine(pD0, pS0, dW, _pxDescription.PixelsStride, (float)sW / dW);
             }
         }
 
@@ -728,6 +724,8 @@ namespace GarroDex
                         {
                             return Size.Empty;
                         }
+                        rcS.X = rcS.X * _datums[z].Size.Width / _datums[0].Size.Width;
+                        rcS.Y = rcS.Y * _datums[z].Size.Height / _datums[0].Size.Height;
                         rcS.Width = rcS.Width * _datums[z].Size.Width / _datums[0].Size.Width;
                         rcS.Height = rcS.Height * _datums[z].Size.Height / _datums[0].Size.Height;
                         rcS = MBitmapData.Intersect(rcS, new Rectangle(Point.Empty, _datums[z].Size));
@@ -744,7 +742,7 @@ namespace GarroDex
                             {
                                 szS = _datums[z].ReadRegion(ptrBuff,
                                 (uint)(Math.Abs(rcS.Width) * _pxDescription.PixelsStride), rcS, vert);
-                                ScaleRegion(p, dStride, ptrBuff, szS.Width, szD, rcS.Size);
+                                ScaleRegion(p, dStride, ptrBuff, Math.Abs(rcS.Width) * _pxDescription.PixelsStride, szD, rcS.Size);
                             }
                             MemoryLocker.Unlock(buff);
                             return new Size(szS.Width, Math.Abs(rcS.Width) * _pxDescription.PixelsStride);
@@ -764,6 +762,8 @@ namespace GarroDex
                         {
                             return Size.Empty;
                         }
+                        rcS.X = rcS.X * _datums[z].Size.Width / _datums[0].Size.Width;
+                        rcS.Y = rcS.Y * _datums[z].Size.Height / _datums[0].Size.Height;
                         rcS.Width = rcS.Width * _datums[z].Size.Width / _datums[0].Size.Width;
                         rcS.Height = rcS.Height * _datums[z].Size.Height / _datums[0].Size.Height;
                         rcS = MBitmapData.Intersect(rcS, new Rectangle(Point.Empty, _datums[z].Size));
@@ -781,8 +781,8 @@ namespace GarroDex
                                 fixed (byte* ptrBuff = buff)
                                 {
                                     szS = _datums[z].ReadRegion(ptrBuff,
-                                (uint)(Math.Abs(rcS.Width) * _pxDescription.PixelsStride), rcS, vert);
-                                    ScaleRegion(p, dStride, ptrBuff, szS.Width, szD, rcS.Size);
+                                (uint)(Math.Abs(rcS.Height) * _pxDescription.PixelsStride), rcS, vert);
+                                    ScaleRegion(p, dStride, ptrBuff, Math.Abs(rcS.Height) * _pxDescription.PixelsStride, szD, new Size(rcS.Height, rcS.Width));
                                 }
                             }
                             MemoryLocker.Unlock(buff);

@@ -148,8 +148,7 @@ namespace GarroDex
             //9
             _lListReferences = new LinkedList<Point>();
             MaxAdapt = 1;
-            // Clears the usage list; the tiles were already saved above, so nothing is unloaded
-            // here.
+            // Clears the usage list; the list is still empty here, so nothing is unloaded.
             SaveAllParts();
         }
 
@@ -311,8 +310,8 @@ namespace GarroDex
         }
 
         /// <summary>
-        /// Saves every loaded tile that has no file yet and clears the list; tiles already saved
-        /// stay loaded but leave the list.
+        /// Saves every loaded tile that has no file yet, unloads every listed tile and clears the
+        /// list.
         /// </summary>
         protected virtual void QueueSaveAll()
         {
@@ -322,8 +321,8 @@ namespace GarroDex
                 {
                     _tileBitmapDatas[pt.Y, pt.X].SaveData(_dirPath + "\\m_" + pt.X.ToString() + "_" + pt.Y.ToString() + ".mdf");
                     _tileSaveds[pt.Y, pt.X] = true;
-                    _tileBitmapDatas[pt.Y, pt.X].UnloadData();
                 }
+                _tileBitmapDatas[pt.Y, pt.X].UnloadData();
             }
             _lListReferences.Clear();
         }
@@ -398,6 +397,7 @@ namespace GarroDex
             {
                 QueueAddFirst(new Point(j, rowno));
                 this._tileBitmapDatas[rowno, j].WriteLine(cp, huccal);
+                _tileSaveds[rowno, j] = false;
                 cp += (this._tileBitmapDatas[rowno, j].PixelStride * this._tileBitmapDatas[rowno, j].Width);
             }
 
@@ -434,7 +434,7 @@ namespace GarroDex
                         lx1 = x1 - sccnt;
                     else
                         lx1 = 0;
-                    if (sccnt < x2 && sccnt + _tileWidths[i] > x2)
+                    if (sccnt <= x2 && sccnt + _tileWidths[i] > x2)
                         lx2 = x2 - sccnt;
                     else
                         lx2 = (uint)(_tileWidths[i] - 1);
@@ -472,7 +472,7 @@ namespace GarroDex
                     sccnt -= _tileWidths[i];
                 else
                 {
-                    if (sccnt < x2)
+                    if (sccnt <= x2)
                         break;
                     // For x1 = 70 in a tile spanning 64..127 (sccnt 128, width 64): lx1 = 64 -
                     // (128 - 70) = 6, the local index of pixel 70.
@@ -521,7 +521,7 @@ namespace GarroDex
                         lx1 = x1 - sccnt;
                     else
                         lx1 = 0;
-                    if (sccnt < x2 && sccnt + _tileHeights[i] > x2)
+                    if (sccnt <= x2 && sccnt + _tileHeights[i] > x2)
                         lx2 = x2 - sccnt;
                     else
                         lx2 = (uint)(_tileHeights[i] - 1);
@@ -558,7 +558,7 @@ namespace GarroDex
                     sccnt -= _tileHeights[i];
                 else
                 {
-                    if (sccnt < x2)
+                    if (sccnt <= x2)
                         break;
                     if (sccnt > x1 && sccnt - _tileHeights[i] <= x1)
                         lx1 = (uint)(_tileHeights[i] - (sccnt - x1));
@@ -830,7 +830,7 @@ namespace GarroDex
                 {
                     if (rc.Width <= 0)
                     {
-                        ij = tn - 1;
+                        ij = rn - 1;
                         io = -1;
                     }
                 }
@@ -838,14 +838,14 @@ namespace GarroDex
                 {
                     if (rc.Width > 0)
                     {
-                        ji = rn - 1;
+                        ji = tn - 1;
                         jo = -1;
                     }
                     else
                     {
-                        ij = tn - 1;
+                        ij = rn - 1;
                         io = -1;
-                        ji = rn - 1;
+                        ji = tn - 1;
                         jo = -1;
                     }
                 }
@@ -887,9 +887,10 @@ namespace GarroDex
                         tsz = this._tileBitmapDatas[pt.Y, pt.X].ReadRegion(p2, dStride, rects[j, i].rc, false);
                         p2 += tsz.Width;
                     }
-                    // After each tile row the destination moves down by dStride times the region
-                    // height.
-                    p2 = p + (long)dStride * rcS.Height;
+                    // After each tile row the destination moves down by dStride times that tile
+                    // row's height.
+                    p += (long)dStride * Math.Abs(rects[0, i].rc.Height);
+                    p2 = p;
                 }
             }
             else
@@ -902,10 +903,11 @@ namespace GarroDex
                     {
                         Point pt = rects[j, i].pt;
                         QueueAddFirst(pt);
-                        tsz = this._tileBitmapDatas[pt.Y, pt.X].ReadRegion(p2, dStride, rects[j, i].rc, false);
+                        tsz = this._tileBitmapDatas[pt.Y, pt.X].ReadRegion(p2, dStride, rects[j, i].rc, vert);
                         p2 += tsz.Width;
                     }
-                    p2 = p + (long)dStride * rcS.Width;
+                    p += (long)dStride * Math.Abs(rects[0, i].rc.Width);
+                    p2 = p;
                 }
             }
             return Size.Empty;

@@ -400,13 +400,12 @@ namespace GarroDex
                         
                         int idindx = _listMifRefs[indx].IndexOf(id);
                         if (idindx != -1) _listMifRefs[indx].RemoveAt(idindx);
-                        // A path with no users left is dropped, and its handle can no longer be
-                        // reached through the list.
-                        if (_listMifRefs[indx].Count < 1) _listMifRefs.RemoveAt(indx);
+                        // A path with no users left is dropped, and its handle is released.
+                        if (_listMifRefs[indx].Count < 1) { _listMifRefs.RemoveAt(indx); MifWrapper.mfRemoveMIF(hMif); }
 
                         
                     }
-                    if (_listMifRefs.Count < 1)
+                    if (_listMifRefs.Count < 1 && indx == -1)
                     {
                             MifWrapper.mfRemoveMIF(hMif);
                     }

@@ -62,8 +62,15 @@ namespace GarroDex
         [DllImport(_startupDirPathMifDll)]
         public static extern void mfRemoveAll();
 
-        [DllImport(_startupDirPathMifDll)]
-        public static extern string mfGetDesignName(int handle);
+        [DllImport(_startupDirPathMifDll, EntryPoint = "mfGetDesignName")]
+        private static extern IntPtr mfGetDesignNamePtr(int handle);
+        public static string mfGetDesignName(int handle)
+        {
+            IntPtr pRet = mfGetDesignNamePtr(handle);
+            if (pRet == IntPtr.Zero)
+                return null;
+            return Marshal.PtrToStringAnsi(pRet);
+        }
         /// <summary>
         /// Returns a native string pointer; callers decode it themselves, for example with
         /// Marshal.PtrToStringAnsi.

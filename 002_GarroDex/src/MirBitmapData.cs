@@ -145,9 +145,19 @@ namespace GarroDex
             IntPtr ptrbuf;
             for (int p01 = 0; p01 < _height; p01++)
             {
-                // Stream.Read is allowed to return fewer bytes than asked for; the return value is
-                // not checked here.
-                stream.Read(buf, 0, Stride);
+                // Stream.Read is allowed to return fewer bytes than asked for, so reading repeats
+                // until the row is full.
+                int got = 0;
+                while (got < Stride)
+                {
+                    int n = stream.Read(buf, got, Stride - got);
+                    if (n <= 0)
+                    {
+                        UnloadData();
+                        throw new MiracleException(ToString() + "LoadData-> Dosya beklenenden kısa");
+                    }
+                    got += n;
+                }
                 ptrbuf = new IntPtr(p);
                 Marshal.Copy(buf, 0, ptrbuf, Stride);
                 p += Stride;
@@ -543,7 +553,7 @@ namespace GarroDex
                             }
                         }
 
-                        return new System.Drawing.Size(len, rc.Height);
+                        return new System.Drawing.Size(len, rc.Width);
                     }
                 }
 
@@ -605,7 +615,17 @@ namespace GarroDex
 			stream.Seek(_streamSeek,SeekOrigin.Begin);
 			for(int p01=0;p01<_height;p01++)
 			{
-				stream.Read(buf,0,Stride);
+				int got = 0;
+				while(got < Stride)
+				{
+					int n = stream.Read(buf,got,Stride-got);
+					if(n <= 0)
+					{
+						UnloadData();
+						throw new MiracleException(ToString()+"LoadData-> Dosya beklenenden kısa");
+					}
+					got += n;
+				}
 				ptrbuf = new IntPtr(p);
 				Marshal.Copy(buf,0,ptrbuf,Stride);
 				p += Stride;

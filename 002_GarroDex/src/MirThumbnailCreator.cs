@@ -33,6 +33,15 @@ namespace GarroDex
             get { return _bm; }
         }
 
+        ~MirThumbnailCreator()
+        {
+            if (_ptrTemp2 != IntPtr.Zero)
+            {
+                Marshal.FreeHGlobal(_ptrTemp2);
+                _ptrTemp2 = IntPtr.Zero;
+            }
+        }
+
         /// <summary>
         /// Shrinks sz in place so its longer side equals max, keeping aspect ratio; e.g. 3000x2000
         /// with max 500 gives 500x333. Sizes already within max are left unchanged.

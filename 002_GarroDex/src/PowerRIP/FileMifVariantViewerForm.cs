@@ -80,8 +80,8 @@ namespace PowerRIP
             Array.Sort(files, StringComparer.Ordinal);
             foreach (string file in files)
             {
-                Image img = Image.FromFile(file);
-                il.Images.Add(getThumbnaiImage(il.ImageSize.Width, img));
+                using (Image img = Image.FromFile(file))
+                    il.Images.Add(getThumbnaiImage(il.ImageSize.Width, img));
             }
 
             //Fill the listView1

@@ -35,7 +35,14 @@ namespace iWPFControlLib
 
         private void btnSmtpSet(object sender, RoutedEventArgs e)
         {
-            trySmtpConnection(2, txtSmtpUserName.Text.ToString(), txtSmtpPassword.Text.ToString(), txtSmtpUrl.Text.ToString(), int.Parse(txtSmtpPort.Text), bool.Parse(cmbSmtpSSL.Text.ToString()));
+            int port;
+            bool ssl;
+            if (!int.TryParse(txtSmtpPort.Text, out port) || !bool.TryParse(cmbSmtpSSL.Text.ToString(), out ssl))
+            {
+                MessageBox.Show("Ayarlarınızı doğru yapmadınız!\nAyarlarınızı düzelterek tekrar deneyiniz.", "Hata", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
+            trySmtpConnection(2, txtSmtpUserName.Text.ToString(), txtSmtpPassword.Text.ToString(), txtSmtpUrl.Text.ToString(), port, ssl);
         }
 
         private void trySmtpConnection(int type, string userName, string password, string smtpUrl, int smtpPort, bool ssl)

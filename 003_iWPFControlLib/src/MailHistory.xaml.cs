@@ -108,7 +108,7 @@ namespace iWPFControlLib
             try
             {
                 ImageBrush brush = new ImageBrush();
-                BitmapImage image = new BitmapImage(new Uri(path, UriKind.Relative));
+                BitmapImage image = new BitmapImage(new Uri(path, UriKind.RelativeOrAbsolute));
                 brush.ImageSource = image;
                 SentR.Width = image.Width;
                 SentR.Height = image.Height;

@@ -66,6 +66,9 @@ namespace MirUtility
                 for (int kk = 0; kk < bmData.Height; kk++)
                     bmd.WriteLine(ptr + bmData.Stride * kk, (uint)kk);
             } catch {
+            } finally {
+                if (bmData != null) bm.UnlockBits(bmData);
+                if (bm != null) bm.Dispose();
             }
             return bmd;
         }

@@ -12,9 +12,9 @@ namespace MifImageServer
         private static object _lockOb = new object();
         DeviceContext _dc;
         /// <summary>
-        /// Static, so every instance shares one manipulator and the last one built wins.
+        /// Each instance owns the manipulator for its own file.
         /// </summary>
-        private static object _mnp = null;
+        private object _mnp = null;
         private Bitmap _tileBitmap;
         public MifComposerServer(string path, int tileDim)
         {
@@ -37,11 +37,14 @@ namespace MifImageServer
             if (_mnp != null)
             {
                 (_mnp as MDataManipulator).DeletePerminentlyFor("----");
+                _mnp = null;
             }
             if (_tileBitmap != null)
             {
                 _tileBitmap.Dispose();
+                _tileBitmap = null;
             }
+            GC.SuppressFinalize(this);
         }
 
         private Bitmap GetEmptyBitmap(Size sz)
@@ -66,7 +69,7 @@ namespace MifImageServer
         {
             get
             {
-                // The lock is static and guards the shared manipulator and the colorway switch.
+                // The lock is static and guards the manipulator and the colorway switch.
                 lock (_lockOb)
                 {
                     Rectangle request = this[layerIndex, tileIndex];

@@ -53,9 +53,9 @@ namespace ColorBase
         // 1] Casting Properties
         public System.Drawing.Color Color
         {
-            // Color.FromArgb throws when any channel is outside 0-255. The conversion paths that
-            // can produce out-of-range values are CMYK input with more than 255 total ink and RGB
-            // set directly with out-of-range numbers.
+            // Color.FromArgb throws when any channel is outside 0-255. The paths that can produce
+            // out-of-range values are CMYK input with negative ink and RGB set directly with
+            // out-of-range numbers.
             get { return System.Drawing.Color.FromArgb(R, G, B); }
             set
             {
@@ -608,14 +608,14 @@ namespace ColorBase
         }
 
         /// <summary>
-        /// This step does no clamping. Ink plus black above 255 produces negative RGB values, which
-        /// can then reach RGBtoHSV or RGBtoLAB through the derived conversions.
+        /// Ink plus black is capped at 255, as in the row converter, so the RGB values are never
+        /// negative when they reach RGBtoHSV or RGBtoLAB through the derived conversions.
         /// </summary>
         public static void CMYKtoRGB(int C, int M, int Y, int K, out int R, out int G, out int B)
         {
-            R = 255 - (C + K);
-            G = 255 - (M + K);
-            B = 255 - (Y + K);
+            R = 255 - Math.Min(255, C + K);
+            G = 255 - Math.Min(255, M + K);
+            B = 255 - Math.Min(255, Y + K);
         }
         public static void CMYKtoHSV(int C, int M, int Y, int K, out int H, out int S, out int V)
         {

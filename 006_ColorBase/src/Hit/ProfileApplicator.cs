@@ -563,7 +563,7 @@ namespace Hit
 												{
 													return _outCMYK5;
 												}
-												nint num = LcmsWrapper.cmsOpenProfileFromFile(path + "outDefaultCmyk" + text, "r");
+												nint num = LcmsWrapper.cmsOpenProfileFromFile(path + "outDefaultCmyk5" + text, "r");
 												_outCMYK5 = num;
 												return num;
 											}
@@ -573,7 +573,7 @@ namespace Hit
 												{
 													return _inCMYK5;
 												}
-												nint num = LcmsWrapper.cmsOpenProfileFromFile(path + "inDefaultCmyk" + text, "r");
+												nint num = LcmsWrapper.cmsOpenProfileFromFile(path + "inDefaultCmyk5" + text, "r");
 												_inCMYK5 = num;
 												return num;
 											}
@@ -588,7 +588,7 @@ namespace Hit
 													{
 														return _outCMYK6;
 													}
-													nint num = LcmsWrapper.cmsOpenProfileFromFile(path + "outDefaultCmyk" + text, "r");
+													nint num = LcmsWrapper.cmsOpenProfileFromFile(path + "outDefaultCmyk6" + text, "r");
 													_outCMYK6 = num;
 													return num;
 												}
@@ -598,7 +598,7 @@ namespace Hit
 													{
 														return _inCMYK6;
 													}
-													nint num = LcmsWrapper.cmsOpenProfileFromFile(path + "inDefaultCmyk" + text, "r");
+													nint num = LcmsWrapper.cmsOpenProfileFromFile(path + "inDefaultCmyk6" + text, "r");
 													_inCMYK6 = num;
 													return num;
 												}
@@ -613,7 +613,7 @@ namespace Hit
 														{
 															return _outCMYK7;
 														}
-														nint num = LcmsWrapper.cmsOpenProfileFromFile(path + "outDefaultCmyk" + text, "r");
+														nint num = LcmsWrapper.cmsOpenProfileFromFile(path + "outDefaultCmyk7" + text, "r");
 														_outCMYK7 = num;
 														return num;
 													}
@@ -623,7 +623,7 @@ namespace Hit
 														{
 															return _inCMYK7;
 														}
-														nint num = LcmsWrapper.cmsOpenProfileFromFile(path + "inDefaultCmyk" + text, "r");
+														nint num = LcmsWrapper.cmsOpenProfileFromFile(path + "inDefaultCmyk7" + text, "r");
 														_inCMYK7 = num;
 														return num;
 													}
@@ -638,7 +638,7 @@ namespace Hit
 															{
 																return _outCMYK8;
 															}
-															nint num = LcmsWrapper.cmsOpenProfileFromFile(path + "outDefaultCmyk" + text, "r");
+															nint num = LcmsWrapper.cmsOpenProfileFromFile(path + "outDefaultCmyk8" + text, "r");
 															_outCMYK8 = num;
 															return num;
 														}
@@ -648,7 +648,7 @@ namespace Hit
 															{
 																return _inCMYK8;
 															}
-															nint num = LcmsWrapper.cmsOpenProfileFromFile(path + "inDefaultCmyk" + text, "r");
+															nint num = LcmsWrapper.cmsOpenProfileFromFile(path + "inDefaultCmyk8" + text, "r");
 															_inCMYK8 = num;
 															return num;
 														}
@@ -781,7 +781,7 @@ namespace Hit
 												{
 													return _outCMYK5Mcm;
 												}
-												nint num = LcmsWrapper.cmsOpenProfileFromFile(path + "outDefaultCmyk" + text, "r");
+												nint num = LcmsWrapper.cmsOpenProfileFromFile(path + "outDefaultCmyk5" + text, "r");
 												_outCMYK5Mcm = num;
 												return num;
 											}
@@ -791,7 +791,7 @@ namespace Hit
 												{
 													return _inCMYK5Mcm;
 												}
-												nint num = LcmsWrapper.cmsOpenProfileFromFile(path + "inDefaultCmyk" + text, "r");
+												nint num = LcmsWrapper.cmsOpenProfileFromFile(path + "inDefaultCmyk5" + text, "r");
 												_inCMYK5Mcm = num;
 												return num;
 											}
@@ -806,7 +806,7 @@ namespace Hit
 													{
 														return _outCMYK6Mcm;
 													}
-													nint num = LcmsWrapper.cmsOpenProfileFromFile(path + "outDefaultCmyk" + text, "r");
+													nint num = LcmsWrapper.cmsOpenProfileFromFile(path + "outDefaultCmyk6" + text, "r");
 													_outCMYK6Mcm = num;
 													return num;
 												}
@@ -816,7 +816,7 @@ namespace Hit
 													{
 														return _inCMYK6Mcm;
 													}
-													nint num = LcmsWrapper.cmsOpenProfileFromFile(path + "inDefaultCmyk" + text, "r");
+													nint num = LcmsWrapper.cmsOpenProfileFromFile(path + "inDefaultCmyk6" + text, "r");
 													_inCMYK6Mcm = num;
 													return num;
 												}
@@ -831,7 +831,7 @@ namespace Hit
 														{
 															return _outCMYK7Mcm;
 														}
-														nint num = LcmsWrapper.cmsOpenProfileFromFile(path + "outDefaultCmyk" + text, "r");
+														nint num = LcmsWrapper.cmsOpenProfileFromFile(path + "outDefaultCmyk7" + text, "r");
 														_outCMYK7Mcm = num;
 														return num;
 													}
@@ -841,7 +841,7 @@ namespace Hit
 														{
 															return _inCMYK7Mcm;
 														}
-														nint num = LcmsWrapper.cmsOpenProfileFromFile(path + "inDefaultCmyk" + text, "r");
+														nint num = LcmsWrapper.cmsOpenProfileFromFile(path + "inDefaultCmyk7" + text, "r");
 														_inCMYK7Mcm = num;
 														return num;
 													}
@@ -856,7 +856,7 @@ namespace Hit
 															{
 																return _outCMYK8Mcm;
 															}
-															nint num = LcmsWrapper.cmsOpenProfileFromFile(path + "outDefaultCmyk" + text, "r");
+															nint num = LcmsWrapper.cmsOpenProfileFromFile(path + "outDefaultCmyk8" + text, "r");
 															_outCMYK8Mcm = num;
 															return num;
 														}
@@ -866,7 +866,7 @@ namespace Hit
 															{
 																return _inCMYK8Mcm;
 															}
-															nint num = LcmsWrapper.cmsOpenProfileFromFile(path + "inDefaultCmyk" + text, "r");
+															nint num = LcmsWrapper.cmsOpenProfileFromFile(path + "inDefaultCmyk8" + text, "r");
 															_inCMYK8Mcm = num;
 															return num;
 														}

@@ -289,6 +289,8 @@ namespace Hit
         [NonSerialized]
         public static Dictionary<string, ProfileWithTransform> _dicTransform = new Dictionary<string, ProfileWithTransform>();
 
+        private static readonly object _transformLock = new object();
+
 		/// <summary>
 		/// The transform cache is static, so disposing any one instance that holds a non-zero
 		/// profile deletes and clears the transforms of all instances.
@@ -298,6 +300,7 @@ namespace Hit
 			if (_hPrinterProfile != IntPtr.Zero)
 			{
 				// Bütün transformları sil
+                lock (_transformLock)
                 if (_dicTransform != null)
                 {
                     foreach (KeyValuePair<string, ProfileWithTransform> xx in _dicTransform)
@@ -346,8 +349,11 @@ namespace Hit
         {
             // The cached transform is reused across calls, so count is the number of pixels in ps
             // laid out in lcmsType, and pd must hold the same count in the printer's pixel type.
-            IntPtr hTransform = GetTransform(id, inProfile, lcmsType, intend);
-            LcmsWrapper.cmsDoTransform(hTransform, ps, pd, count);
+            lock (_transformLock)
+            {
+                IntPtr hTransform = GetTransform(id, inProfile, lcmsType, intend);
+                LcmsWrapper.cmsDoTransform(hTransform, ps, pd, count);
+            }
         }
 
         /// <param name="id"></param>
@@ -357,15 +363,17 @@ namespace Hit
         /// <returns></returns>
         protected IntPtr GetTransform(string id, IntPtr inProfile, uint lcmsType, IntendType intend)
         {
+          lock (_transformLock)
+          {
             if (_dicTransform == null)
             {
                 _dicTransform = new Dictionary<string, ProfileWithTransform>();
             }
 
             // The passed-in id is always overwritten: the cache key is the input profile handle
-            // plus the pixel type, so one entry exists per handle and type pair, shared by every
-            // instance through the static dictionary.
-            id = inProfile.ToString() + lcmsType.ToString();
+            // and pixel type plus the printer profile handle and pixel type, so one entry exists
+            // per such combination, shared by every instance through the static dictionary.
+            id = inProfile.ToString() + "_" + lcmsType.ToString() + "_" + _hPrinterProfile.ToString() + "_" + _cmsPrinterPxType.ToString();
             if (_dicTransform.ContainsKey(id))
             {
                 // A cached entry is reused for DirectData even if its stored input profile
@@ -447,6 +455,7 @@ namespace Hit
             // where the transform itself was built from the printer profile on both sides.
             _dicTransform.Add(id, new ProfileWithTransform(inProfile, hNewTransform));
             return _dicTransform[id]._hTransform;
+          }
         }
 
         public virtual int PixelStride

@@ -108,6 +108,8 @@ namespace Hit
             o._rotChanged = _rotChanged;
             o._vertical = _vertical;
             o._visible = _visible;
+            o._intendType = _intendType;
+            o._fixWHRatio = _fixWHRatio;
             foreach (KeyValuePair<string, Object> pr in _extra)
                 o.SetExtra(pr.Key, pr.Value);
 
@@ -325,7 +327,7 @@ namespace Hit
             int height = (int)dataScale.Height;
 
             MDataPyramid dataPyramid = new MDataPyramid();
-            dataPyramid.Create(MDataPyramid._tempDirPath, fir.Size, fir.PixelDesc, true);
+            dataPyramid.Create(MDataPyramid._tempDirPath, fir.Size, fir.PixelDesc, createAllLayers);
             
             byte[] ba = new byte[fir.PixelDesc.PixelsStride * fir.Size.Width + 1000];
             fixed (byte* p = ba)
@@ -544,6 +546,8 @@ namespace Hit
             if (dataPyramid == null)
                 throw new MiracleException("Internal Error!", "Pyramid yaratılamadı");
             this._data = dataPyramid;
+            _dataKey = Guid.NewGuid().ToString();
+            MDataPyramidCollection.AddPyramide(_dataKey, _data);
 
             this._dataResolution = fir.Resolution;
             this._dataScale = new SizeF(1.0f, 1.0f);
@@ -555,6 +559,11 @@ namespace Hit
                     FileImageReader.PixelDescription.GetLcmsType(fir.PixelFormat, (fir.ChannelDepth == 16)), true, true);
             }
             catch { ;}
+            try
+            {
+                fir.Close();
+            }
+            catch { }
 
             this.Name = System.IO.Path.GetFileName(path);
             _guid = Guid.NewGuid().ToString();
@@ -1708,11 +1717,17 @@ namespace Hit
 
                 // The inner ReadLine takes a pixel count, so the span is |x2 - x1| + 1. Equal ends
                 // give 1 pixel.
-                int ret = ReadLine(p, line, x1, (Math.Max(x2, x1) - Math.Min(x2, x1)) + 1, dc);
-
-                this._vertical = tV2;
-                this._reverseVertical = tVR2;
-                this._reverseHorizontal = tHR2;
+                int ret;
+                try
+                {
+                    ret = ReadLine(p, line, x1, (Math.Max(x2, x1) - Math.Min(x2, x1)) + 1, dc);
+                }
+                finally
+                {
+                    this._vertical = tV2;
+                    this._reverseVertical = tVR2;
+                    this._reverseHorizontal = tHR2;
+                }
 
                 return ret;
             }
@@ -1775,11 +1790,13 @@ namespace Hit
 
         /// <summary>
         /// The finalizer releases this guid's registration on the shared data in case Dispose was
-        /// never called.
+        /// never called. Only an instance that activated it releases it: a second copy read from
+        /// the same file has the same guid, and its finalizer must not deactivate the open one.
         /// </summary>
         ~MDataManipulator()
         {
-            DisposeFor(_guid);
+            if (_active)
+                DisposeFor(_guid);
         }
         public virtual void RegisterFor(String sID)
         {

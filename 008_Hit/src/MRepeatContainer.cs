@@ -493,6 +493,9 @@ namespace Hit
         [OnDeserialized]
         internal void OnDeserializedMethod(StreamingContext context)
         {
+            if (_listShallowManipulator == null)
+                _listShallowManipulator = new LinkedList<MShallowDataManipulator>();
+
             // Shallows are rebuilt only when repeat is on. _repeatValid stays false so the first
             // ReadLine refreshes them again.
             if (this._repeat)

@@ -63,6 +63,8 @@ namespace Hit
         {
             // The native reader keeps one active colorway per handle. Selecting it here changes
             // what every other user of the same shared handle reads next.
+            lock (MifWrapper.lockObject)
+            {
             if (MifWrapper.mfSetActiveColorway(_mif, clw) == 0)
                 throw new Exception("LoadListBoxColorwaysFromHandle() :  mif yüklenemedi!");
 
@@ -83,6 +85,7 @@ namespace Hit
             bmp.UnlockBits(data);
 
             return bmp;
+            }
         }
 
         public static MifManipulator Factorty(MifManipulator mS, int colorway)
@@ -117,6 +120,7 @@ namespace Hit
 
             Int32 count = MifWrapper.mfGetColorwayCount(mifHandle);
 
+            lock (MifWrapper.lockObject)
             for (int clw = 0; clw < count; clw++)
             {
                 // Each pass switches the shared handle's active colorway. After the loop, the
@@ -164,6 +168,7 @@ namespace Hit
         {
             get
             {
+                lock (this)
                 lock (MifWrapper.lockObject)
                 {
                     // Remembers whether the handle was already open, so that only an activation
@@ -176,7 +181,7 @@ namespace Hit
                     {
                         // aktivasyon gerekli fiilen
                         if (!temp_notDisposed)
-                            ActivateFor(enumval);
+                            _mif = MifOpener.ActivateFor(enumval, _path);
 
                         // Channel data depends on the active colorway, and the native handle is
                         // shared. So it is selected again under the wrapper lock before each read.
@@ -262,7 +267,7 @@ namespace Hit
                         // already active keeps its handle.
                         if (!temp_notDisposed)
                         {
-                            DisposeFor(enumval);
+                            MifOpener.DisposeFor(enumval, _path);
                         }
                     }
                     catch (Exception ex)
@@ -273,7 +278,7 @@ namespace Hit
                         // partly filled array.
                         if (!temp_notDisposed)
                         {
-                            DisposeFor(enumval);
+                            MifOpener.DisposeFor(enumval, _path);
                         }
                     }
                     // Every read through this getter asks the native reader again and replaces the

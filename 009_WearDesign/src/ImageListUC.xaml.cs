@@ -44,7 +44,7 @@ namespace WearDesign
                     li = new List<Util.ListItem>();
                     li.Insert(0, new Util.ListItem("Add...", null, 0, Util.BitmapImageFromBitmap(new System.Drawing.Bitmap(20, 20))));
                 }
-                else if (li[0].Path != "Add...")
+                else if (li.Count < 1 || li[0].Path != "Add...")
                 {
                     li.Insert(0, new Util.ListItem("Add...", null, 0, Util.BitmapImageFromBitmap(new System.Drawing.Bitmap(20, 20))));
                 }
@@ -111,7 +111,7 @@ namespace WearDesign
                 // Selects the last entry, normally the file just added. When only the placeholder
                 // exists, the selection is left as it is.
                 if (listMifs.Items.Count > 1) listMifs.SelectedIndex = li.Count - 1;
-                LoadColorwayList((Util.ListItem)listMifs.SelectedItem);
+                if (listMifs.SelectedItem != null) LoadColorwayList((Util.ListItem)listMifs.SelectedItem);
             }
 
             // Returns the names of oversized files, one per line. Returns null when none were

@@ -459,6 +459,7 @@ namespace WearDesign
                 {
                     _dicWears[_lastSelectedWear].DisposeFor(PARENT_INDICATOR);
                 }
+                _lastSelectedWear = null;
                 return;
             }
             if (_dicWears == null)
@@ -859,7 +860,11 @@ namespace WearDesign
                 this.AddImage(path);
                 if (this._thubs.ContainsKey("****"))
                 {
-                    return this._thubs["****"][0];
+                    int idx = this._thubs["****"].FindIndex(x => x.Path == path);
+                    if (idx >= 0)
+                    {
+                        return this._thubs["****"][idx];
+                    }
                 }
                 throw new Exception("ImageServer.ActivateBase() null dönmek istiyor");
             }

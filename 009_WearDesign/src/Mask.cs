@@ -252,15 +252,14 @@ namespace WearDesign
                     _angle = int.Parse(nodeParams.Attributes["_angle"].Value);
                 else
                     _angle = 0;
-                // The projection attributes are parsed as integers. A fractional value such as
-                // "2.5" fails int.Parse and stops the load.
+                // The projection attributes are parsed as floats, matching how they are saved.
                 _projection = new SizeF(1, 1);
                 if (nodeParams.Attributes["_projectionW"] != null)
-                    _projection.Width = int.Parse(nodeParams.Attributes["_projectionW"].Value);
+                    _projection.Width = float.Parse(nodeParams.Attributes["_projectionW"].Value);
                 else
                     _projection.Width = 0;
                 if (nodeParams.Attributes["_projectionH"] != null)
-                    _projection.Height = (int)int.Parse(nodeParams.Attributes["_projectionH"].Value);
+                    _projection.Height = float.Parse(nodeParams.Attributes["_projectionH"].Value);
                 else
                     _projection.Height = 0;
                 try
@@ -333,11 +332,11 @@ namespace WearDesign
                 m._angle = 0;
             m._projection = new SizeF(1, 1);
             if (nodeParams.Attributes["_projectionW"] != null)
-                m._projection.Width = (int)int.Parse(nodeParams.Attributes["_projectionW"].Value);
+                m._projection.Width = float.Parse(nodeParams.Attributes["_projectionW"].Value);
             else
                 m._projection.Width = 0;
             if (nodeParams.Attributes["_projectionH"] != null)
-                m._projection.Height = (int)int.Parse(nodeParams.Attributes["_projectionH"].Value);
+                m._projection.Height = float.Parse(nodeParams.Attributes["_projectionH"].Value);
             else
                 m._projection.Height = 0;
             if (nodeParams.Attributes["_fabricName"] != null)
@@ -529,8 +528,8 @@ namespace WearDesign
 
         /// <summary>
         /// Assigns the fields directly to skip the setter refreshes, then rebuilds once.
-        /// ThreeDEffectRefresh throws unless _imgProcessColorway has already been set, and this
-        /// constructor path never sets it.
+        /// ThreeDEffectRefresh throws unless _imgProcessColorway has already been set, so the
+        /// process type is applied first.
         /// </summary>
         public Mask(System.IO.FileInfo fi, Size szProcess, Size szOrginal, Size szPreview, Util.ListItem prms, bool isActive, SizeF threeDEffect, int angle, SizeF projection, Point _colorwayStartPtOriginal)
             : this(fi, szProcess, szOrginal, szPreview)
@@ -539,6 +538,7 @@ namespace WearDesign
             _angle = angle;
             _projection = projection;
             _params = prms;
+            SetProcessType(_params._ProcessType, false);
             ThreeDEffectRefresh();
         }
 
@@ -1262,7 +1262,7 @@ namespace WearDesign
                 if (!this.RepeatHorizontal)
                     this.RepeatRate = (float)value / (float)_colorwaySizeOriginal.Height;
                 else
-                    this.RepeatRate = (float)value / (float)_colorwaySizeOriginal.Height;
+                    this.RepeatRate = (float)value / (float)_colorwaySizeOriginal.Width;
                 SoterRefresh();
             }
         }

@@ -124,7 +124,7 @@ namespace WearDesign
                         foreach (FileInfo fi in fileList)
                             if (fi.Extension.ToLower() == ".jpg" || fi.Extension.ToLower() == ".bmp" || fi.Extension.ToLower() == ".tif" ||
                                 fi.Extension.ToLower() == ".tiff" || fi.Extension.ToLower() == ".gif" || fi.Extension.ToLower() == ".png")
-                                if (fi.FullName.Contains("00"))
+                                if (fi.Name.Contains("00"))
                                 {
                                     Bitmap bmOrg = new Bitmap(fi.FullName);
                                     itemCount++;
@@ -245,7 +245,7 @@ namespace WearDesign
             if (list == null)
                 return false;
             foreach (ListItem item in list)
-                if (item.ToString() == sample.ToString())
+                if (item == sample)
                     return true;
             return false;
         }

@@ -1137,7 +1137,7 @@ namespace JallaLor
 					// At the press the rectangle is a single point. IntersectsWith then holds only
 					// when that point lies strictly inside a child's edges.
 					Rectangle rc = new Rectangle(_ptMouseDown, new Size(e.X - _ptMouseDown.X, e.Y - _ptMouseDown.Y));
-					MDataManipulator[] childs = _Hit.Childs;
+					MDataManipulator[] childs = _Hit == null ? null : _Hit.Childs;
 					if (childs == null) return;
 					MDataManipulator hitmnp = null;
 					// Scans from the last child, so the last child containing the point wins.
@@ -1184,7 +1184,7 @@ namespace JallaLor
 					else
 						_MouseCaptureMode = MouseCaptureMode.Move;
 				}
-				else if (_mouseCaptureMode == MouseCaptureMode.Move)
+				if (_mouseCaptureMode == MouseCaptureMode.Move)
 				{
 					if (_Hit == null || _Hit == null || _selectedChildMnp == null) return;
 					_rcfsChildsMouseDown = null;
@@ -1225,7 +1225,7 @@ namespace JallaLor
 				{
 					Rectangle rc = new Rectangle(_ptMouseDown, new Size(e.X - _ptMouseDown.X, e.Y - _ptMouseDown.Y));
 					rc = GarroDex.MiracleUtility.UnZeroRectangle(rc);
-					MDataManipulator[] childs = _Hit.Childs;
+					MDataManipulator[] childs = _Hit == null ? null : _Hit.Childs;
 					if (childs == null) return;
 					List<MDataManipulator> hitmnps = new List<MDataManipulator>();
 					foreach (MDataManipulator mnp in childs)

@@ -29,7 +29,7 @@ namespace JallaLor
                 hitBox._Hit = value;
 
                 Hit.MDataManipulator m = hitBox._Hit;
-                var c = m.Childs;
+                var c = m == null ? null : m.Childs;
                 if (c != null && c.Length > 0)
                     m = c[0];
 

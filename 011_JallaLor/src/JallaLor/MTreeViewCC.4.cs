@@ -105,18 +105,19 @@ namespace JallaLor
                         // A side under a third of pxCount is scaled to half of pxCount. Example:
                         // pxCount 90 and a width of 20 give a factor of 90/40 = 2.25, so the width
                         // becomes 45. pxCount / 3 is integer division. Both axes of the view scale
-                        // grow, but only the measured side is updated, so a later height check
-                        // uses the old height with the new scale.
+                        // grow, and both measured sides are updated with them.
                         if (originalSzPX.Width < pxCount / 3) // if original image smaller than 1/3, show larger
                         {
                             float horScaleBig = pxCount / (originalSzPX.Width * 2) ;
                             dc._viewScale = new SizeF(dc._viewScale.Width * horScaleBig, dc._viewScale.Height * horScaleBig);
                             originalSzPX.Width *= horScaleBig;
+                            originalSzPX.Height *= horScaleBig;
                         }
                         if (originalSzPX.Height < pxCount / 3) // if original image smaller than 1/3, show larger
                         {
                             float verScaleBig = pxCount / (originalSzPX.Height*2);
                             dc._viewScale = new SizeF(dc._viewScale.Width * verScaleBig, dc._viewScale.Height * verScaleBig);
+                            originalSzPX.Width *= verScaleBig;
                             originalSzPX.Height *= verScaleBig;
                         }
                     }
@@ -418,9 +419,11 @@ namespace JallaLor
                 this.Nodes.Remove(node);
                 (Manipulator as HIT).RemoveManipulator(node.Manipulator);
 
-                // subnode is added to this.Nodes while node.Nodes is being enumerated.
-                // TreeNodeCollection.Add first removes a node from its old parent.
-                foreach (MTreeNode subnode in node.Nodes)
+                // The children are copied first, because TreeNodeCollection.Add first removes a
+                // node from its old parent.
+                MTreeNode[] subnodes = new MTreeNode[node.Nodes.Count];
+                node.Nodes.CopyTo(subnodes, 0);
+                foreach (MTreeNode subnode in subnodes)
                 {
                     PointF org = subnode._mnp.GetLocationPX(dc);
                     subnode._mnp.SetLocationPX(new PointF(org.X + newLocation.X, org.Y + newLocation.Y), dc);
@@ -907,9 +910,8 @@ namespace JallaLor
                 int cy = fir.Size.Height;
                 MDataPyramid ret;
                 ret = new MDataPyramid();
-                // This overload writes under a fixed path and always builds all layers, ignoring
-                // createAllLayers.
-                ret.Create("c:\\tempdir", fir.Size, fir.PixelDesc, true);
+                // This overload writes under the configured temp path and honours createAllLayers.
+                ret.Create(MDataPyramid._tempDirPath, fir.Size, fir.PixelDesc, createAllLayers);
 
                 byte[] buffer = new byte[fir.PixelDesc.PixelsStride * fir.Size.Width + 100];
 

@@ -1014,7 +1014,8 @@ namespace JallaLor
 			public void Print(MDataManipulator mnp)
 			{
 				_lastPrintedTime = DateTime.Now;
-				InitializeBackgoundWorker();
+				if (!_running)
+					InitializeBackgoundWorker();
 
 				Start(mnp);
 			}
@@ -1025,6 +1026,7 @@ namespace JallaLor
 					if (IsBusy)
 					{
 						MessageBox.Show("Device is busy!");
+						return;
 					}
 
 					if (!(Device is MTDevice) && !(Device is ModulerDevice))

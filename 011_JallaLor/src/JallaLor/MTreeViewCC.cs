@@ -633,7 +633,7 @@ namespace JallaLor
                     MessageBox.Show(RipStr.MStrings.Invalid + " " + RipStr.MStrings.Value + "!");
                     continue;
                 }
-                if (b >= 0 && b < (mTreeNode.PysicalDimensionsCM.Width/ 3f))
+                if (b >= 0 && b < (mTreeNode.PysicalDimensionsCM.Width/ 3f) && b < m.PysicalDimensionsCM.Width)
                 {
                     break;
                 }

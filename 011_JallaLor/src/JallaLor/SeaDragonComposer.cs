@@ -29,14 +29,14 @@ namespace JallaLor
                 if (len < 258) return len; else return 257;
             }
 
-            if (len < 258) return len;
+            if (len - 256 * n < 258) return len - 256 * n;
 
-            // Tile count is len / 258 + 1, so 600 pixels gives 3 tiles. Tile 0 is 257 pixels and
+            // Tile count is (len + 255) / 256, so 600 pixels gives 3 tiles. Tile 0 is 257 pixels and
             // middle tiles are 258.
-            int lastxTile = len / 258 + 1;
+            int lastxTile = (len + 255) / 256;
 
             if (n != lastxTile - 1) return 258;
-            else return (len - 257) % 258;
+            else return len - 256 * n;
         }
 
         Size GetTileSizeFromTileNo(Point ptTile, Size sz) // given tile no and datamanip size returns size of the tile to be composed to a file
@@ -99,8 +99,8 @@ namespace JallaLor
                 dcGeneric._viewScale = new SizeF(dcGeneric._viewScale.Width * szMax.Width / szOld.Width, dcGeneric._viewScale.Height * szMax.Height / szOld.Height);
 
                 // now create 
-                int xTiles = (int)szMax.Width / 258 + 1;
-                int yTiles = (int)szMax.Height / 258 + 1;
+                int xTiles = ((int)szMax.Width + 255) / 256;
+                int yTiles = ((int)szMax.Height + 255) / 256;
                 Point ptDest = Point.Empty;
                 Size szReadSize = new Size(257, 257);
                 string pathPyramid = pathDir + "\\" + (pyramidCount - 1).ToString();

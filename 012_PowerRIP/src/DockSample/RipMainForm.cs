@@ -416,6 +416,7 @@ namespace DockSample
 			{
 				MessageBox.Show(MStrings.AlreadyRunning);
 				Application.Exit();
+				return;
 			}
 
 
@@ -551,7 +552,7 @@ namespace DockSample
 
 		private void CloseNode(MTreeNode n)
 		{
-			RipDoc doc = (RipDoc)FindDocument(this.MainMnpNode);
+			RipDoc doc = (RipDoc)FindDocument(n);
 			if (doc!=null){
 				doc.Close();
 			}

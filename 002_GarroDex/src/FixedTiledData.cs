@@ -98,8 +98,8 @@ namespace GarroDex
 					CreateFileForWrite();
 					_tileBitmapDatas[pt.Y,pt.X].SaveData(_fileStream);
 					_tileSaveds[pt.Y,pt.X] = true;
-					_tileBitmapDatas[pt.Y,pt.X].UnloadData();					
 				}
+				_tileBitmapDatas[pt.Y,pt.X].UnloadData();
 			}
 			_lListReferences.Clear();
 

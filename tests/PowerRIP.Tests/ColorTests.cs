@@ -1,5 +1,7 @@
 using System.Drawing;
 using System.IO;
+using ColorBase;
+using Devices;
 using Hit;
 using Hit.LCMS;
 using Xunit;
@@ -48,6 +50,24 @@ namespace PowerRIP.Tests
 			Assert.InRange(cmyk[80], 0, 40);
 			Assert.InRange(cmyk[81], 200, 255);
 			Assert.InRange(cmyk[82], 200, 255);
+		}
+
+		[Fact]
+		public void Colour_CmykWithInkAndBlackOver255_GivesClampedRgb()
+		{
+			// C 200 + K 100 is more than full ink: red is 0, not negative.
+			Assert.Equal(Color.FromArgb(0, 155, 155), new ColourConverter(200, 0, 0, 100, ColourConverter.COLOR_SPACE.cs_CMYK).Color);
+		}
+
+		[Fact]
+		public void Cartridges_UpAndDownOnEmptySlots_LeaveTheMappingAsIs()
+		{
+			// Two cartridges on slots 0 and 1 of 8; slots 4 to 6 are empty.
+			var a = new ColorantIndicesTable.CartidgeArray(new[] { Color.Cyan, Color.Magenta }, new byte[] { 100, 100 }, 8);
+			a.DestUp(5);
+			a.DestDown(5);
+
+			Assert.Equal(new[] { 0, 1, -1, -1, -1, -1, -1, -1 }, a.DestSrcIndexs);
 		}
 	}
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.IO;
 using GarroDex;
 using Hit;
 using Hit.LCMS;
@@ -93,6 +94,54 @@ namespace PowerRIP.Tests
 
 			for (int x = 0; x < 8; x++)
 				Assert.Equal(x % 4 == 3 ? new byte[] { 200, 100, 50 } : new byte[] { 10, 20, 30 }, Pixel(line, x, 3));
+		}
+
+		static unsafe byte[] CmykLine(DeviceContext cmyk)
+		{
+			byte[] buf = new byte[4 * 4];
+			fixed (byte* p = buf)
+				Tile().ReadLine(p, 2, 0, 4, cmyk);
+			return buf;
+		}
+
+		[Fact]
+		public void DeviceContext_CmykReadAfterAnRgbRead_GetsItsOwnTransform()
+		{
+			// The transform cache is shared by all contexts: an RGB device's entry must not serve a CMYK one.
+			DeviceContext cmyk = new DeviceContext(new SizeF(1f, 1f), new SizeF(150f, 150f), LcmsWrapper.TYPE_CMYK_8, false, false);
+			DeviceContext._dicTransform.Clear();
+			byte[] alone = CmykLine(cmyk);
+			DeviceContext._dicTransform.Clear();
+			ReadLine(Tile(), 2, 4, Rgb150());
+
+			Assert.Equal(alone, CmykLine(cmyk));
+		}
+
+		[Fact]
+		public unsafe void TiledData_ReadsRegionAcrossTileRowsAndLineEndingOnATileEdge()
+		{
+			// 1000x1000 px is 15x15 tiles of 66 px (the last 76); line y holds the value y.
+			MTiledData td = new MTiledData();
+			td.Create(Path.Combine(Path.GetTempPath(), "powerrip-tiled-"), new Size(1000, 1000), new FileImageReader.PixelDescription(FileImageReader.PixelDescription.MirPixelFormat.BGR, 3, 8));
+			byte[] line = new byte[1000 * 3];
+			fixed (byte* p = line)
+				for (uint y = 0; y < 1000; y++)
+				{
+					for (int i = 0; i < line.Length; i++) line[i] = (byte)y;
+					td.WriteLine(p, y);
+				}
+
+			// Lines 60..79 span tile rows 0 and 1; the second row goes below the first's 6 lines.
+			byte[] buf = new byte[30 * 20 * 4];
+			fixed (byte* p = buf)
+			{
+				td.ReadRegion(p, 30, new Rectangle(0, 60, 10, 20), false);
+				Assert.Equal(70, buf[30 * 10]);
+				Assert.Equal(79, buf[30 * 19]);
+				// x 0..66 ends on the first pixel of tile 1: 67 px.
+				Assert.Equal(67 * 3, td.ReadLine(p, 0, 0, 66, false));
+			}
+			td.DeletePerminently();
 		}
 	}
 }

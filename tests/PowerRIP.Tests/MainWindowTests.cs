@@ -109,6 +109,30 @@ namespace PowerRIP.Tests
 			}
 		}
 
+		// Deleting a layout that is not the one in front closes its own document.
+		[Fact]
+		public void DeleteLayout_ClosesItsOwnDocument()
+		{
+			try
+			{
+				MainWindow form = new MainWindow();
+				form.Show();
+				MTreeViewCC.MTreeNode a = form.Explorer.Tree.AddNewMainManipulator(new System.Drawing.Size(10, 10), "A", "");
+				form.Explorer.Tree.AddNewMainManipulator(new System.Drawing.Size(10, 10), "B", "");
+				form.Explorer.Tree.DeleteNode(a);
+				Application.DoEvents();
+
+				Assert.Equal(new[] { "B" }, form.Controls.OfType<DockPanel>().Single().DocumentsToArray().Cast<RipDoc>().Select(d => d.MTreeNode.Text).ToArray());
+			}
+			finally
+			{
+				MiracleObject._logViewer = null;
+				MiracleObject._statusViewer = null;
+				foreach (Form f in Application.OpenForms.Cast<Form>().ToArray()) f.Dispose();
+				Helpers.ClearArchive();
+			}
+		}
+
 		[Fact]
 		public void SaveSettingsThenLoadSettings_KeepsIntentWithBpcAndClampsHeaderScale()
 		{

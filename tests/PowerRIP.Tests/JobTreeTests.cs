@@ -1,12 +1,16 @@
 using System;
 using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using System.Windows.Forms;
 using DockSample;
 using Devices;
 using Hit;
+using Hit.LCMS;
 using JallaLor;
 using RipStr;
 using Xunit;
@@ -124,6 +128,49 @@ namespace PowerRIP.Tests
 					Assert.InRange(c.G, 90, 110);
 					Assert.InRange(c.B, 40, 60);
 				}
+			}
+			finally { ClearArchive(); }
+		}
+
+		static unsafe byte[] Line(MDataManipulator image, uint line, DeviceContext dc)
+		{
+			byte[] buf = new byte[image.Size.Width * 3];
+			fixed (byte* p = buf)
+				image.ReadLine(p, line, 0, (uint)image.Size.Width, dc);
+			return buf;
+		}
+
+		// File > Layouts reads each saved layout again to list it; the copies it drops must not
+		// switch off the open layout's image.
+		[Fact]
+		public void SavedLayout_ReadAgainForTheLayoutsList_KeepsItsImageReadable()
+		{
+			ClearArchive();
+			try
+			{
+				string png = Path.Combine(Path.GetTempPath(), "powerrip-redtop.png");
+				using (Bitmap bm = new Bitmap(200, 100))
+				{
+					using (Graphics g = Graphics.FromImage(bm)) { g.Clear(Color.Blue); g.FillRectangle(Brushes.Red, 0, 0, 200, 50); }
+					bm.Save(png, ImageFormat.Png);
+				}
+				MTreeViewCC tree = NewTree();
+				NewLayout(tree, new Size(50, 40), "Saved", png);
+				tree.SaveSolution();
+				typeof(MDataPyramidCollection).GetField("_dicPyramid", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+				MTreeViewCC loaded = new MTreeViewCC();
+				loaded.LoadSolution();
+				MDataManipulator image = (MDataManipulator)((MTreeNode)loaded.Nodes["Project"].Nodes["Edit"].Nodes["Saved"].Nodes["powerrip-redtop.png"]).Manipulator;
+				DeviceContext dc = new DeviceContext(new SizeF(1f, 1f), image.Resolution, LcmsWrapper.TYPE_RGB_8, false, false);
+				byte[] red = Line(image, 100, dc);
+				Assert.NotEqual(red, Line(image, 900, dc));
+
+				foreach (string mit in Directory.GetFiles(Path.Combine(Application.StartupPath, "Archieve", "Layouts"), "*.mit"))
+					using (FileStream fs = File.OpenRead(mit)) new BinaryFormatter().Deserialize(fs);
+				GC.Collect();
+				GC.WaitForPendingFinalizers();
+
+				Assert.Equal(red, Line(image, 100, dc));
 			}
 			finally { ClearArchive(); }
 		}

@@ -2,7 +2,7 @@
  * Stands in for MIFInterface.dll, the native reader of MIF image files (MifWrapper's P/Invoke).
  * No replacement can read that format, and its registration check stays in force: mfInit refuses,
  * loading gives no handle and every other export answers failure (0, -1 or NULL), so opening a
- * .mif ends in the program's own error path. Built by 012_PowerRIP/PowerRIP.csproj with gcc into
+ * .mif ends in the program's own error path. Built by PowerRIP/PowerRIP.csproj with gcc into
  * libMIFInterface.so beside the exe, where Mono looks for "MIFInterface.dll". Exports the program
  * only declares and never calls are left out: Mono binds a P/Invoke at its first call.
  */

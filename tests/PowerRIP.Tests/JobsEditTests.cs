@@ -42,7 +42,7 @@ namespace PowerRIP.Tests
 			Assert.Equal(layout.PysicalDimensionsCM.Width, widths.Max(), 1);
 			Assert.True(widths.Last() < widths.Max());
 			Click(tree, layout, MStrings.JallaLor_Undo);
-			Assert.Equal(5, ((MTreeNode)layout.Nodes.Cast<MTreeNode>().Single()).PysicalDimensionsCM.Width, 1);
+			Assert.Equal(5, layout.Nodes.Cast<MTreeNode>().Single().PysicalDimensionsCM.Width, 1);
 		}
 
 		[Fact]

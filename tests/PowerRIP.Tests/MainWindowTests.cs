@@ -48,8 +48,8 @@ namespace PowerRIP.Tests
 			}
 		}
 
-		// Exit with two layout documents open, then start again: the panels are docked. The issue's
-		// saved layout had no active one among the two documents; that is put in if they were saved.
+		// Exit with two layout documents open, then start again: the panels are docked, also from a
+		// saved layout with no active one among the two documents, which is put in if they were saved.
 		[Fact]
 		public void Restart_AfterExitWithTwoLayoutDocumentsOpen_DocksThePanels()
 		{

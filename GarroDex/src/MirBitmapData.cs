@@ -145,22 +145,29 @@ namespace GarroDex
             IntPtr ptrbuf;
             for (int p01 = 0; p01 < _height; p01++)
             {
-                // Stream.Read is allowed to return fewer bytes than asked for, so reading repeats
-                // until the row is full.
-                int got = 0;
-                while (got < Stride)
-                {
-                    int n = stream.Read(buf, got, Stride - got);
-                    if (n <= 0)
-                    {
-                        UnloadData();
-                        throw new MiracleException(ToString() + "LoadData-> Dosya beklenenden kısa");
-                    }
-                    got += n;
-                }
+                ReadRow(stream, buf);
                 ptrbuf = new IntPtr(p);
                 Marshal.Copy(buf, 0, ptrbuf, Stride);
                 p += Stride;
+            }
+        }
+
+        /// <summary>
+        /// Stream.Read is allowed to return fewer bytes than asked for, so reading repeats until
+        /// the row is full; a stream that ends first frees the data and throws.
+        /// </summary>
+        protected void ReadRow(Stream stream, byte[] buf)
+        {
+            int got = 0;
+            while (got < Stride)
+            {
+                int n = stream.Read(buf, got, Stride - got);
+                if (n <= 0)
+                {
+                    UnloadData();
+                    throw new MiracleException(ToString() + "LoadData-> Dosya beklenenden kısa");
+                }
+                got += n;
             }
         }
 
@@ -615,17 +622,7 @@ namespace GarroDex
 			stream.Seek(_streamSeek,SeekOrigin.Begin);
 			for(int p01=0;p01<_height;p01++)
 			{
-				int got = 0;
-				while(got < Stride)
-				{
-					int n = stream.Read(buf,got,Stride-got);
-					if(n <= 0)
-					{
-						UnloadData();
-						throw new MiracleException(ToString()+"LoadData-> Dosya beklenenden kısa");
-					}
-					got += n;
-				}
+				ReadRow(stream,buf);
 				ptrbuf = new IntPtr(p);
 				Marshal.Copy(buf,0,ptrbuf,Stride);
 				p += Stride;

@@ -860,10 +860,9 @@ namespace WearDesign
                 this.AddImage(path);
                 if (this._thubs.ContainsKey("****"))
                 {
-                    int idx = this._thubs["****"].FindIndex(x => x.Path == path);
-                    if (idx >= 0)
+                    foreach (ListItem item in this._thubs["****"])
                     {
-                        return this._thubs["****"][idx];
+                        if (item.Path == path) return item;
                     }
                 }
                 throw new Exception("ImageServer.ActivateBase() null dönmek istiyor");

@@ -77,6 +77,15 @@ namespace PowerRIP.Tests
 			return archive;
 		}
 
+		// Line of an RGB read, width px from x 0, through the device context.
+		public static unsafe byte[] ReadLine(MDataManipulator mnp, uint line, int width, DeviceContext dc)
+		{
+			byte[] buf = new byte[width * 3];
+			fixed (byte* p = buf)
+				mnp.ReadLine(p, line, 0, (uint)width, dc);
+			return buf;
+		}
+
 		// A layout of size px at 96 dpi holding one red image over the child rectangle (px).
 		public static HIT RedLayout(Size size, Rectangle child)
 		{

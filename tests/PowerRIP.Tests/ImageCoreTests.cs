@@ -57,14 +57,6 @@ namespace PowerRIP.Tests
 			return mnp;
 		}
 
-		static unsafe byte[] ReadLine(MDataManipulator mnp, uint line, int width, DeviceContext dc)
-		{
-			byte[] buf = new byte[width * 3];
-			fixed (byte* p = buf)
-				mnp.ReadLine(p, line, 0, (uint)width, dc);
-			return buf;
-		}
-
 		[Fact]
 		public void Hit_ComposesTwoChildrenSideBySide()
 		{

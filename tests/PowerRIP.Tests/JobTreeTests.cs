@@ -132,14 +132,6 @@ namespace PowerRIP.Tests
 			finally { ClearArchive(); }
 		}
 
-		static unsafe byte[] Line(MDataManipulator image, uint line, DeviceContext dc)
-		{
-			byte[] buf = new byte[image.Size.Width * 3];
-			fixed (byte* p = buf)
-				image.ReadLine(p, line, 0, (uint)image.Size.Width, dc);
-			return buf;
-		}
-
 		// File > Layouts reads each saved layout again to list it; the copies it drops must not
 		// switch off the open layout's image.
 		[Fact]
@@ -162,15 +154,15 @@ namespace PowerRIP.Tests
 				loaded.LoadSolution();
 				MDataManipulator image = (MDataManipulator)((MTreeNode)loaded.Nodes["Project"].Nodes["Edit"].Nodes["Saved"].Nodes["powerrip-redtop.png"]).Manipulator;
 				DeviceContext dc = new DeviceContext(new SizeF(1f, 1f), image.Resolution, LcmsWrapper.TYPE_RGB_8, false, false);
-				byte[] red = Line(image, 100, dc);
-				Assert.NotEqual(red, Line(image, 900, dc));
+				byte[] red = ReadLine(image, 100, image.Size.Width, dc);
+				Assert.NotEqual(red, ReadLine(image, 900, image.Size.Width, dc));
 
 				foreach (string mit in Directory.GetFiles(Path.Combine(Application.StartupPath, "Archieve", "Layouts"), "*.mit"))
 					using (FileStream fs = File.OpenRead(mit)) new BinaryFormatter().Deserialize(fs);
 				GC.Collect();
 				GC.WaitForPendingFinalizers();
 
-				Assert.Equal(red, Line(image, 100, dc));
+				Assert.Equal(red, ReadLine(image, 100, image.Size.Width, dc));
 			}
 			finally { ClearArchive(); }
 		}

@@ -312,12 +312,13 @@ namespace GarroDex {
             catch (Exception ex)
             {
                 // Any failure after mfLoadMIF releases the native handle before rethrowing, and
-                // _opened stays false.
+                // _opened stays false. _mif is reset so a later Dispose does not release it again.
                 try
                 {
                     MifWrapper.mfRemoveMIF(_mif);
                 }
                 catch { }
+                _mif = -1;
                 throw ex;
             }
         }

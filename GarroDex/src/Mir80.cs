@@ -100,7 +100,7 @@ namespace GarroDex
                     throw new MiracleException("Dosya yolu geçersiz.", "Invalid path = " + path);
                 }
 
-                _sr = new FileStream(path, FileMode.Open);
+                _sr = new FileStream(path, FileMode.Open, FileAccess.Read);
                 Stream sr = _sr;
 
                 UInt32 Signature = Read32(sr);

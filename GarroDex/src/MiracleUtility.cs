@@ -584,11 +584,11 @@ namespace GarroDex {
                     if ((ins & 0xffff) != 0) {
                         remain = 0x10000 - ((int)ins & 0xffff);
                         fracLast = (sbyte)(remain & 0xff);
-                        idx += (uint)((remain >> 8) * (sbyte)c_inbuffer[ins >> 16]);
+                        idx += (uint)((remain >> 8) * c_inbuffer[ins >> 16]);
                         frac -= (uint)remain;
                         ins += (uint)remain;
                     } else {
-                        idx += (uint)((sbyte)c_inbuffer[ins >> 16] << 8);
+                        idx += (uint)(c_inbuffer[ins >> 16] << 8);
                         ins += 0x10000;
                         frac -= 0x10000;
                     }
@@ -600,7 +600,7 @@ namespace GarroDex {
                         }
                     }
                 } else {
-                    idx += (uint)((((long)frac + fracLast) >> 8) * (sbyte)c_inbuffer[ins >> 16]);
+                    idx += (uint)((((long)frac + fracLast) >> 8) * c_inbuffer[ins >> 16]);
                     ins += frac;
                     frac = ratio;
                     fracLast = 0;
@@ -868,7 +868,7 @@ namespace GarroDex {
                         }
                     }
                     else {
-                        pd[i * pxstride + smallIndex] = (byte)(pch[bigIndex] << (smallRemain - bigRemain));
+                        pd[i * pxstride + smallIndex] = (byte)(pch[bigIndex] << (bigRemain - smallRemain));
                         if (bigIndex != bigIndexE) {
                             int smin = bigIndexE - bigIndex;
                             for (int j = 0; j < smin; j++) {
@@ -1157,8 +1157,7 @@ namespace GarroDex {
         }
 
         /// <summary>
-        /// Returns a green-channel gray copy in 8bpp indexed format. The destination palette is
-        /// left as the Bitmap constructor creates it.
+        /// Returns a green-channel gray copy in 8bpp indexed format with a gray-ramp palette.
         /// </summary>
         public static Bitmap RgbBmToGrayBm(Bitmap bm24) {
             if (bm24.PixelFormat != PixelFormat.Format24bppRgb)
@@ -1169,6 +1168,7 @@ namespace GarroDex {
                 bm24.PixelFormat);
 
             Bitmap bmDest = new Bitmap(bm24.Width, bm24.Height, PixelFormat.Format8bppIndexed);
+            bmDest.Palette = GetColorPalette(256, false);
             BitmapData destData = bmDest.LockBits(
             new Rectangle(0, 0, bm24.Width, bm24.Height),
                 ImageLockMode.WriteOnly,
@@ -1403,8 +1403,8 @@ namespace GarroDex {
             // clr._colorref is passed as an ARGB int. Its top byte is used as alpha.
             Color clrD = Color.FromArgb((int)clr._colorref);
             SizeF szFontClr = g.MeasureString(clr._name, fontCaption);
-            // The caption box is anchored at x 0 rather than rc.X, along the bottom of rc.
-            Rectangle szFontRc = new Rectangle(0, rc.Bottom - (int)szFontClr.Height - 1, (int)szFontClr.Width, (int)szFontClr.Height);
+            // The caption box lies along the bottom of rc, from its left edge.
+            Rectangle szFontRc = new Rectangle(rc.X, rc.Bottom - (int)szFontClr.Height - 1, (int)szFontClr.Width, (int)szFontClr.Height);
 
             g.FillRectangle(new SolidBrush(clrD), rc);
             g.FillRectangle(Brushes.White, szFontRc);

@@ -867,6 +867,9 @@ namespace Hit
 		/// </summary>
 		public override Size Flatten()
 		{
+			// With no children there are no bounds, and the container keeps its size.
+			if(_listManipulator.Count == 0)
+				return new Size(0, 0);
 			DeviceContextBase dcBase = new DeviceContextBase(new SizeF(1f, 1f), _dataResolution);
 			// 最後の座標を獲得
 			float left = 0f, top = 0f, right = 0f, bottom = 0f;
@@ -1057,7 +1060,7 @@ namespace Hit
 		public override void SetCropAddPX(RectangleF value, DeviceContextBase dc)
 		{
 			RectangleF rc = new RectangleF(PointF.Empty, GetDimensionPX(dc));
-			RectangleF cropRect = rc;
+			RectangleF cropRect = value;
 			if(cropRect.IsEmpty)
 				throw new MiracleException("Invalid cropRectangle", this.ToString() + "SetCropAddPX() param err!");
 			RectangleF rcf = cropRect;
@@ -1078,7 +1081,7 @@ namespace Hit
 					rcf.Y = rc.Width - cropRect.Bottom;
 			}
 			// Children are moved by -value.X and -value.Y in a context that includes the container
-			// scale. The new size comes from the current dimensions, not from value.
+			// scale. The new size is the crop's size.
 			DeviceContextBase dcBase = new DeviceContextBase(new SizeF(dc._viewScale.Width * Scale.Width, dc._viewScale.Height * Scale.Height), dc._printResolution);
 			foreach(MDataManipulator mnp in _listManipulator)
 			{
@@ -1773,8 +1776,8 @@ namespace Hit
 
         /// <summary>
         /// Reads a rectangle into p. Each child gets its intersection with the request, shifted
-        /// into child coordinates, and writes at the matching byte offset: top*stride +
-        /// left*pixelStride.
+        /// into child coordinates, and writes where that intersection lies in the request:
+        /// top*stride + left*pixelStride, both measured from the request's top-left.
         /// </summary>
         public override unsafe Size ReadRegion(byte* p, uint stride, RectangleF rcF, DeviceContext dcm)
 		{
@@ -1813,7 +1816,7 @@ namespace Hit
 						rcReadRegion.Offset(-rcMnpF.Left, -rcMnpF.Top);
 						if(!rcReadRegion.IsEmpty)
 						{
-                            szReadTotal = mnp.ReadRegion((byte*)(p + (int)rcReadRegion.Top * stride + (int)rcReadRegion.Left * pxStrideInByte), stride,
+                            szReadTotal = mnp.ReadRegion((byte*)(p + (int)(rcMnpF.Top + rcReadRegion.Top - rcF.Top) * stride + (int)(rcMnpF.Left + rcReadRegion.Left - rcF.Left) * pxStrideInByte), stride,
                                 rcReadRegion, dcm, _vertical);
 						}
 					}

@@ -169,7 +169,7 @@ namespace Hit
         private static Object _busyStatic = new Object();
         [NonSerialized]
         private static Dictionary<string, IMScaledRegionReadable>
-            _dicPyramid;
+            _dicPyramid = new Dictionary<string, IMScaledRegionReadable>();
         public static void AddPyramide(string key,
             IMScaledRegionReadable value)
         {

@@ -402,7 +402,10 @@ namespace WearDesign
                 _bmRender = new Bitmap(_bm00);
             }
             else if (reset)
+            {
+                _bmRender.Dispose();
                 _bmRender = new Bitmap(_bm00);
+            }
             return _bmRender;
         }
         /// <summary>
@@ -691,7 +694,7 @@ namespace WearDesign
                 _dicFabricLevels.Remove(name);
                 for (int i = 0; i < _listMask.Count; i++)
                     if (_listMask[i].FabricName == name)
-                        _listMask[i].SetGlossyLevels("Default", _dicFabricLevels["Default"], BitmapGlossy);
+                        _listMask[i].SetGlossyLevels("Default", GetFabricLevels("Default"), BitmapGlossy);
             }
         }
         /// <summary>

@@ -73,6 +73,38 @@ namespace PowerRIP.Tests
 		}
 
 		[Fact]
+		public unsafe void Container_ReadsARegionWithTheChildInItsPlace_CropsToTheCropSize_FlattensEmptyToItsSize()
+		{
+			HIT hit = new HIT(new Size(8, 6), new SizeF(150f, 150f), PointF.Empty);
+			MDataManipulator child = Tile();
+			child.PysicalLocationINCH = new PointF(4 / 150f, 3 / 150f);
+			hit.AddManipulator(child);
+
+			byte[] buf = new byte[8 * 3 * 6];
+			for (int i = 0; i < buf.Length; i++) buf[i] = 255;
+			fixed (byte* p = buf)
+				hit.ReadRegion(p, 8 * 3, new RectangleF(0, 0, 8, 6), Rgb150());
+			// The child's spot (1,2) lies at (5,5) of the region; its own corner (0,0) stays blank.
+			Assert.Equal(new byte[] { 200, 100, 50 }, Pixel(buf, 5 * 8 + 5, 3));
+			Assert.Equal(new byte[] { 255, 255, 255 }, Pixel(buf, 0, 3));
+
+			DeviceContextBase dc = new DeviceContextBase(new SizeF(1f, 1f), new SizeF(150f, 150f));
+			hit.SetCropAddPX(new RectangleF(1, 1, 6, 4), dc);
+			Assert.Equal(new SizeF(6, 4), hit.GetDimensionPX(dc));
+
+			HIT empty = new HIT(new Size(8, 6), new SizeF(150f, 150f), PointF.Empty);
+			empty.Flatten();
+			Assert.Equal(new Size(8, 6), empty.Size);
+		}
+
+		[Fact]
+		public void Fabric_PsdHeldOpenForReadingElsewhere_Opens()
+		{
+			using (new FileStream(Data("rgb4x3.psd"), FileMode.Open, FileAccess.Read, FileShare.Read))
+				Assert.Equal(new Size(4, 3), MDataManipulator.Fabric(Data("rgb4x3.psd"), null, null).Size);
+		}
+
+		[Fact]
 		public void RepeatContainer_ShiftsEachTileRowByTheRepeatFactor()
 		{
 			MRepeatContainer rep = new MRepeatContainer(new Size(8, 6), new SizeF(150f, 150f), PointF.Empty, null);

@@ -1,9 +1,14 @@
 using System;
+using System.ComponentModel;
 using System.Drawing;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using System.Windows.Forms;
 using DockSample;
 using Devices;
+using Hit;
+using Hit.LCMS;
 using JallaLor;
 using LanmeNia;
 using RipStr;
@@ -98,6 +103,36 @@ namespace PowerRIP.Tests
 				Assert.Equal(2, Pages(NewPdfs(before), true));
 			}
 			finally { ClearArchive(); }
+		}
+
+		// A device whose end of page fails after its data was sent.
+		class FooterFailingDevice : Device
+		{
+			public override int MaxColorantCount { get { return 3; } }
+			protected override void ConnectToDevice() { }
+			protected override void PrintHeader(MDataManipulator mnp) { }
+			protected override void PrintData(MDataManipulator mnp, BackgroundWorker worker, DoWorkEventArgs e) { }
+			protected override void PrintFooter() { throw new MiracleException("Footer failed"); }
+			protected override void CloseDevice() { }
+		}
+
+		[Fact]
+		public void Device_FooterFailureFailsThePrint_EmptyProfileDropsItsContext_SavedDeviceReadsItsCost()
+		{
+			FooterFailingDevice device = new FooterFailingDevice();
+			device.DeviceContext = new DeviceContext(new SizeF(1f, 1f), new SizeF(96f, 96f), LcmsWrapper.TYPE_RGB_8, false, false);
+			Exception ex = Assert.ThrowsAny<Exception>(() => device.Print(RedLayout(new Size(20, 20), new Rectangle(5, 5, 10, 10)), null, null));
+			Assert.Contains("Footer failed", ex.Message);
+			Assert.False(device.IsBusy);
+
+			device.OutProfilePath = "";
+			Assert.Null(device.DeviceContext);
+
+			// As the Devices archive saves a device and reads it at the next start.
+			MemoryStream saved = new MemoryStream();
+			new BinaryFormatter().Serialize(saved, new WinPrintDevice());
+			saved.Position = 0;
+			Assert.Equal("", ((Device)new BinaryFormatter().Deserialize(saved)).CostEstimateStr);
 		}
 
 		[Fact]

@@ -7,10 +7,18 @@ namespace Hit
 	{
 		/// <summary>
 		/// The input profile is chosen first and the output profile is always opened from a file.
-		/// Both handles, and the transform, are kept on the instance for ApplyProfile to use.
+		/// Both handles, and the transform, are kept on the instance for ApplyProfile to use; those
+		/// of an earlier Create are released first.
 		/// </summary>
 		public unsafe void Create(string id, string inProfilePath, string outProfilePath)
 		{
+			if (this._hTransform != 0)
+				LcmsWrapper.cmsDeleteTransform(this._hTransform);
+			if (this._hInProfile != 0)
+				LcmsWrapper.cmsCloseProfile(this._hInProfile);
+			if (this._hOutProfile != 0)
+				LcmsWrapper.cmsCloseProfile(this._hOutProfile);
+			this._hTransform = 0;
 			// Only the empty string selects the built-in Lab profile. A null path is not equal to
 			// "" and goes on to the file open instead.
 			if (inProfilePath == "")
@@ -28,7 +36,7 @@ namespace Hit
 				// The input format must match the input profile. TYPE_Lab_8 pairs with the
 				// built-in Lab profile or a Lab file profile, and the output is 8-bit BGR in the
 				// order Windows bitmaps use. If creation throws, the exception is swallowed and
-				// _hTransform keeps its earlier value, which is zero on a fresh instance.
+				// _hTransform stays zero.
 				this._hTransform = LcmsWrapper.cmsCreateTransform(this._hInProfile, LcmsWrapper.TYPE_Lab_8, this._hOutProfile, LcmsWrapper.TYPE_BGR_8, LcmsWrapper.INTENT_PERCEPTUAL, 0u);
 			}
 			catch
@@ -45,8 +53,8 @@ namespace Hit
 		}
 
 		/// <summary>
-		/// These are raw Little CMS handles, and zero means none was obtained. Nothing in this
-		/// class closes them.
+		/// These are raw Little CMS handles, and zero means none was obtained. The next Create
+		/// closes them.
 		/// </summary>
 		private nint _hInProfile;
 		private nint _hOutProfile;

@@ -176,6 +176,7 @@ namespace Devices
 		[OnDeserialized]
 		internal void OnDeserializedMethod(StreamingContext context)
 		{
+			_sbCost = new StringBuilder();
 			if (_outProfilePath != null)
 			{
 				if (!File.Exists(_outProfilePath))
@@ -238,6 +239,7 @@ namespace Devices
 					if (_dc != null)
 					{
 						_dc.Dispose();
+						_dc = null;
 					}
 				}
 				else
@@ -704,8 +706,10 @@ namespace Devices
 
 			Size sz;
 			// The job is mirrored in place for the print and mirrored back after it, so a re-print
-			// of the same job is mirrored too.
+			// of the same job is mirrored too. A footer or close that fails after the data was sent
+			// fails the print.
 			bool mirrored = false;
+			Exception endError = null;
 			lock (this)
 			{
 				try
@@ -768,12 +772,12 @@ namespace Devices
 					{
 						this.PrintFooter();
 					}
-					catch { }
+					catch (Exception ex) { endError = ex; }
 					try
 					{
 						this.CloseDevice();
 					}
-					catch { }
+					catch (Exception ex) { if (endError == null) endError = ex; }
 					if (mirrored)
 						MirrorMnp(mnp);
 
@@ -782,6 +786,8 @@ namespace Devices
 					_isBusy = false;
 				}
 			}
+			if (endError != null)
+				throw endError;
 
 			return true;
 		}
@@ -1695,7 +1701,7 @@ namespace Devices
 				byte* p = pr;
 				for (int i = 0; i < partCount; i++)
 				{
-					val = (byte)Math.Min(256, i * i - 1);
+					val = (byte)Math.Max(0, Math.Min(256, i * i - 1));
 					for (int j = 0; j < partSize; j++)
 					{
 						*p = val;

@@ -216,8 +216,16 @@ namespace JallaLor
 
         void cm_PrintedChild_ItemClicked(object sender, ToolStripItemClickedEventArgs e)
         {
-            // The printed menu has no print item, so only the delete branch is reachable from it.
-            if (MStrings.JallaLor_Print == e.ClickedItem.Text)
+            // The printed menu has no print item: its Copy, Paste and Delete are the branches reached.
+            if (e.ClickedItem.Text == "Copy")
+            {
+                Copy(_CurrentContextNode);
+            }
+            else if (e.ClickedItem.Text == "Paste")
+            {
+                Paste(_CurrentContextNode);
+            }
+            else if (MStrings.JallaLor_Print == e.ClickedItem.Text)
             {
                 if (_CurrentContextNode is MTreeNode)
                 {

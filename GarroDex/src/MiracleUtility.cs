@@ -41,8 +41,7 @@ namespace GarroDex {
         public static ulong GetTotalMemoryInBytes() {
 	        Microsoft.VisualBasic.Devices.ComputerInfo ci = new Microsoft.VisualBasic.Devices.ComputerInfo();
             ulong temp;
-            temp = ci.AvailablePhysicalMemory;
-            temp = ci.AvailableVirtualMemory;
+            temp = ci.TotalPhysicalMemory;
 		return temp;
         }
 

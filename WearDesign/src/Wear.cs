@@ -117,6 +117,14 @@ namespace WearDesign
                     _printDescRect.Width = float.Parse(settingsNode.Attributes["_printDescRectW"].Value);
                 if(settingsNode.Attributes["_printDescRectH"]!=null)
                     _printDescRect.Height = float.Parse(settingsNode.Attributes["_printDescRectH"].Value);
+                if(settingsNode.Attributes["_printLogoRectX"]!=null)
+                    _printLogoRect.X = float.Parse(settingsNode.Attributes["_printLogoRectX"].Value);
+                if(settingsNode.Attributes["_printLogoRectY"]!=null)
+                    _printLogoRect.Y = float.Parse(settingsNode.Attributes["_printLogoRectY"].Value);
+                if(settingsNode.Attributes["_printLogoRectW"]!=null)
+                    _printLogoRect.Width = float.Parse(settingsNode.Attributes["_printLogoRectW"].Value);
+                if(settingsNode.Attributes["_printLogoRectH"]!=null)
+                    _printLogoRect.Height = float.Parse(settingsNode.Attributes["_printLogoRectH"].Value);
                 masksNode = settingsNode.SelectNodes("MaskPart");
                 fabricsNodes = settingsNode.SelectSingleNode("Fabrics");
                 // Fabrics are read only if everything above succeeded, because an exception skips
@@ -540,6 +548,19 @@ namespace WearDesign
             settingsNode.Attributes.Append(attr);
             attr = doc.CreateAttribute("_printDescRectH");
             attr.Value = _printDescRect.Height.ToString();
+            settingsNode.Attributes.Append(attr);
+
+            attr = doc.CreateAttribute("_printLogoRectX");
+            attr.Value = _printLogoRect.X.ToString();
+            settingsNode.Attributes.Append(attr);
+            attr = doc.CreateAttribute("_printLogoRectY");
+            attr.Value = _printLogoRect.Y.ToString();
+            settingsNode.Attributes.Append(attr);
+            attr = doc.CreateAttribute("_printLogoRectW");
+            attr.Value = _printLogoRect.Width.ToString();
+            settingsNode.Attributes.Append(attr);
+            attr = doc.CreateAttribute("_printLogoRectH");
+            attr.Value = _printLogoRect.Height.ToString();
             settingsNode.Attributes.Append(attr);
 
             for (int i = 0; i < _listMask.Count; i++)

@@ -1306,12 +1306,6 @@ namespace Devices
 				useInts[i] = usages[i] ? 1 : 0;
 			}
 
-			for (int i = 0; i < usages.Length; i++)
-			{
-				useInts[i] = 1;
-			}
-
-
 			PrintNatural(mnp, useInts);
 			mnpRuler.DeletePerminentlyFor("");
 			mnp.DeletePerminentlyFor("");
